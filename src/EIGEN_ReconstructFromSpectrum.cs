@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Grasshopper.Kernel;
+using Rhino.Geometry;
+using System.Drawing;
+using System.Windows.Forms;
+
+using SawapanStatRhino;
+using SawapanStatica;
+using Grasshopper.Kernel.Types;
+
+namespace Millipede
+{
+    /// <summary>
+    /// Rebuilds a mesh from an eigen system using one weight per spectrum entry.
+    /// </summary>
+    public class EIGEN_ReconstructFromSpectrum : GH_Component
+    {
+        public EIGEN_ReconstructFromSpectrum()
+            : base(
+            "Reconstruct",
+            "Reconstruct",
+            "Reconstruct From spectrums",
+            "Millipede", "Eigen")
+        {
+        }
+
+        public override GH_Exposure Exposure
+        {
+            get
+            {
+                return GH_Exposure.senary;
+
+            }
+        }
+        public override void CreateAttributes()
+        {
+
+            MillipedeShared.MillC_UICapsule attr = new MillipedeShared.MillC_UICapsule(this);
+            this.Attributes = attr;
+        }
+
+
+        protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
+        {
+            pManager.AddGenericParameter("EigenSystem", "Ei", "EigenSystem", GH_ParamAccess.item);
+            pManager.AddNumberParameter("S", "S", "S", GH_ParamAccess.list);
+        }
+        protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
+        {
+            pManager.AddMeshParameter("Mesh", "Mesh", "Mesh", GH_ParamAccess.item);
+        }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+
+            GH_ObjectWrapper feoo = new GH_ObjectWrapper();
+            if (!DA.GetData(0, ref feoo)) { return; }
+            // Only a REigenMesh wrapper is accepted. Anything else gives no output.
+            if (!(feoo.Value is REigenMesh)) { return; }
+
+            REigenMesh eigenmesh = feoo.Value as REigenMesh;
+
+            List<double> doubles = new List<double>();
+            // The result of GetDataList is not checked. With no weights connected, an empty array
+            // is passed on.
+            DA.GetDataList(1, doubles);
+
+
+            DA.SetData(0, eigenmesh.ReconstructFromSpectrumWeights(doubles.ToArray()));
+
+
+        }
+        #region I/O settings
+        public override Guid ComponentGuid
+        {
+            get
+            {
+                return new Guid("{F6B2A9B0-275E-4FAF-AC47-C9383DE8D8A8}");
+            }
+        }
+        protected override Bitmap Icon
+        {
+            get
+            {
+                return Properties.Resources.eigen_07;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using Grasshopper.Kernel;
+using System.Drawing;
+using TalvinoStatica;
+using Grasshopper;
+using MillipedeShared;
+using Rhino.Geometry;
+using TalvinoStatRhino;
+
+namespace Millipede 
+{
+    public class MillC_Topostruct2D : GH_Component 
+    {
+        public MillC_Topostruct2D()
+            : base("Topostruct 2D model", "Topostruct 2D", "Topostruct 2D model", "Millipede", "Topostruct2D")
+        {
+        }
+
+        public override GH_Exposure Exposure
+        {
+          get{return GH_Exposure.tertiary;}
+        }
+
+        public override void CreateAttributes()
+        {
+            MillC_UICapsule Capsule = new MillC_UICapsule(this);
+            Capsule.BGColor = System.Drawing.Color.Black;
+            m_attributes = Capsule;
+        }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddGenericParameter("Model Components", "M", "All the components that make up this model [support, load, density, regions etc...]", GH_ParamAccess.list);
+            pManager.AddIntegerParameter("XResolution", "XR", "Number of cells along X", GH_ParamAccess.item, 12);
+         }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddGenericParameter("FE Model", "FE", "FE Model", GH_ParamAccess.item);
+            pManager.AddPointParameter("Cell Centres", "CP", "Cell Centres", GH_ParamAccess.list);
+            pManager.AddNumberParameter("Cell size", "Size", "Cell size", GH_ParamAccess.item);
+        }
+
+
+        /// <summary>
+        /// Largest applied load, used only to scale the load lines drawn below.
+        /// </summary>
+        double maximumload;
+        /// <summary>
+        /// Starts as an empty system, so preview drawing can run before any model has been built.
+        /// </summary>
+        RStatSystem2D FESystem = new RStatSystem2D();
+        public override void DrawViewportWires(IGH_PreviewArgs args)
+        {
+          double cs;
+          // Support ticks reach 0.2 of the element size each way from the node, 0.4 in total.
+          cs = FESystem.ElementSize * 0.2;
+          double LoadScale = 1;
+
+          // The largest load is drawn 0.9 element sizes long. With ElementSize 2 and maximumload
+          // 10, LoadScale is 0.18, so a load of 10 draws 1.8 long. When maximumload is 0 or less,
+          // the scale stays at 1 and no division is made.
+          if (maximumload > 0)
+          {
+            LoadScale = FESystem.ElementSize *.9/ maximumload;
+          }
+
+          foreach (var nd in FESystem.Nodes.Values)
+          {
+            // Only in-plane load components are checked and drawn. Everything is drawn at z = 0.
+            if (nd.AppliedLoad.x != 0 || nd.AppliedLoad.y != 0)
+            {
+              args.Display.DrawLine(new Point3d(nd.p.x, nd.p.y, 0), new Point3d(nd.p.x + nd.AppliedLoad.x * LoadScale, nd.p.y + nd.AppliedLoad.y * LoadScale, 0), System.Drawing.Color.DodgerBlue, 2);
+            }
+
+            #region Draw Supports
+            // Only X and Y translation flags get a marker: a horizontal red tick for X and a
+            // vertical one for Y. Other flags are not drawn.
+            if ((nd.SupportType & BOUNDARYCONDITIONS.NODE_X) != 0)
+            {
+              args.Display.DrawLine(new Point3d(nd.p.x - cs, nd.p.y, 0), new Point3d(nd.p.x + cs, nd.p.y, 0), Color.Red, 1);
+            }
+            if ((nd.SupportType & BOUNDARYCONDITIONS.NODE_Y) != 0)
+            {
+              args.Display.DrawLine(new Point3d(nd.p.x , nd.p.y-cs, 0), new Point3d(nd.p.x, nd.p.y+cs, 0), Color.Red, 1);
+            }
+            #endregion
+          }
+
+
+        }
+
+    
+
+        #region internals
+
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("{CDD5F431-9C55-470E-9EFA-FEB200EB9977}"); }
+        }
+
+        protected override System.Drawing.Bitmap Icon
+        {
+            get { return Properties.Resources.topo2d; }
+        }
+        #endregion
+
+    }
+}
