@@ -3,7 +3,7 @@ using System.Linq;
 
 using Grasshopper.Kernel;
 using MillipedeShared;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 using Rhino.Geometry;
 using GH = Grasshopper;
 

@@ -1,5 +1,6 @@
 using MillipedeShared;
 using SawapanStatRhino;
+using SawapanStatica;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -1,8 +1,8 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
-using TalvinoStatica;
-using TalvinoStatRhino;
+using SawapanStatica;
+using SawapanStatRhino;
 using System;
 using MillipedeShared;
 

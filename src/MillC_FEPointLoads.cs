@@ -3,8 +3,8 @@ using System;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 
-using TalvinoStatica;
-using TalvinoStatRhino;
+using SawapanStatica;
+using SawapanStatRhino;
 
 using GH = Grasshopper;
 using MillipedeShared;

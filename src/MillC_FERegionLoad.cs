@@ -3,8 +3,8 @@ using Grasshopper.Kernel.Types;
 using MillipedeShared;
 using Rhino;
 using Rhino.Geometry;
-using TalvinoStatica;
-using TalvinoStatRhino;
+using SawapanStatica;
+using SawapanStatRhino;
 using System;
 
 namespace Millipede

@@ -1,8 +1,8 @@
 using System;
 
 using Grasshopper.Kernel;
-using TalvinoStatica;
-using TalvinoStatRhino;
+using SawapanStatica;
+using SawapanStatRhino;
 using Rhino;
 using Rhino.Geometry;
 using GH_IO;

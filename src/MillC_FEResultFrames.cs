@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Grasshopper.Kernel;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 using GH = Grasshopper;
 using RH = Rhino;
 using MillipedeShared;
@@ -67,7 +67,7 @@ namespace Millipede
 
             // All six lists are filled in one loop, so index i in every output refers to the same
             // beam, in the order of system.Beams.
-            foreach(TalvinoStatica.StatBeam b in system.Beams)
+            foreach(SawapanStatica.StatBeam b in system.Beams)
             {
                 // Node 0 is reported as the start point and node 1 as the end point, matching the
                 // output names.

@@ -8,8 +8,8 @@ using Rhino.Collections;
 using GH = Grasshopper;
 
 using Grasshopper.Kernel;
-using TalvinoStatRhino;
-using TalvinoStatica;
+using SawapanStatRhino;
+using SawapanStatica;
 using MillipedeShared;
 
 

@@ -4,7 +4,7 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
-using TalvinoStatica;
+using SawapanStatica;
 
 namespace Millipede 
 {

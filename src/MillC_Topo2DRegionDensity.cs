@@ -2,7 +2,7 @@ using System;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 
-using TalvinoStatRhino;
+using SawapanStatRhino;
 using GH = Grasshopper;
 using RH = Rhino;
 

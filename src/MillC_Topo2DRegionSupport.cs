@@ -9,10 +9,10 @@ using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using Rhino.Collections;
 
-using Talvinosolversnet;
-using TalvinoStatica;
+using Sawapansolversnet;
+using SawapanStatica;
 using MillipedeShared;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 using Rhino;
 using Rhino.Commands;
 

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using System.Drawing;
-using TalvinoStatica;
+using SawapanStatica;
 using Grasshopper;
 using MillipedeShared;
 using Rhino.Geometry;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 
 namespace Millipede 
 {

@@ -4,11 +4,11 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using System.Drawing;
-using TalvinoStatica;
+using SawapanStatica;
 using Grasshopper;
 using MillipedeShared;
 using Rhino.Geometry;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 
 namespace Millipede 
 {

@@ -1,11 +1,11 @@
 using System;
 using Grasshopper.Kernel;
 using System.Drawing;
-using TalvinoStatica;
+using SawapanStatica;
 using Grasshopper;
 using MillipedeShared;
 using Rhino.Geometry;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 
 namespace Millipede 
 {

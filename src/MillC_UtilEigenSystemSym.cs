@@ -3,8 +3,8 @@ using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Talvinosolversnet;
-using TalvinoStatRhino;
+using Sawapansolversnet;
+using SawapanStatRhino;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using System.Drawing;
@@ -25,8 +25,8 @@ namespace Millipede
         /// Solver instances live in fields and are reused across solutions. Results are read back
         /// from them after each Calculate call.
         /// </summary>
-        Talvinosolversnet.C_eigensystemRSymD eigenr = new Talvinosolversnet.C_eigensystemRSymD();
-        Talvinosolversnet.C_eigensystemHermD eigenc = new Talvinosolversnet.C_eigensystemHermD();
+        Sawapansolversnet.C_eigensystemRSymD eigenr = new Sawapansolversnet.C_eigensystemRSymD();
+        Sawapansolversnet.C_eigensystemHermD eigenc = new Sawapansolversnet.C_eigensystemHermD();
 
         public MillC_UtilEigenSystemSym()
             : base("Symmetric EigenSystem", "EigenSystem", "Symmetric EigenSystem","Millipede", "Utilities")

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 
-using Talvinosolversnet;
+using Sawapansolversnet;
 using GH = Grasshopper;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
 
-using TalvinoStatRhino;
-using TalvinoStatica;
+using SawapanStatRhino;
+using SawapanStatica;
 using MillipedeShared;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Special;

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
 using System.Drawing;
-using TalvinoStatica;
+using SawapanStatica;
 using Grasshopper.GUI.Canvas;
 using Rhino.Geometry;
 using Grasshopper.GUI;
 using Grasshopper;
 using MillipedeShared;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 
 namespace Millipede 
 {

@@ -9,7 +9,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using MillipedeShared;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 
 namespace Millipede
 {

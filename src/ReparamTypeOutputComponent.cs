@@ -3,7 +3,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using System.Drawing;
 using MillipedeShared;
-using TalvinoStatRhino;
+using SawapanStatRhino;
 
 namespace Millipede 
 {

@@ -1,0 +1,3 @@
+namespace SawapanStatica { class __Ns { } }
+namespace SawapanStatRhino { class __Ns { } }
+namespace Sawapansolversnet { class __Ns { } }

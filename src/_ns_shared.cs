@@ -1,0 +1,2 @@
+namespace MillipedeShared { class __Ns { } }
+namespace Millipede.Properties { class __Ns { } }

@@ -1,0 +1,12 @@
+namespace Grasshopper { class __Ns { } }
+namespace Grasshopper.Kernel { class __Ns { } }
+namespace Grasshopper.Kernel.Types { class __Ns { } }
+namespace Grasshopper.Kernel.Data { class __Ns { } }
+namespace Grasshopper.Kernel.Parameters { class __Ns { } }
+namespace Grasshopper.Kernel.Special { class __Ns { } }
+namespace Grasshopper.Kernel.Undo { class __Ns { } }
+namespace Grasshopper.GUI { class __Ns { } }
+namespace Grasshopper.GUI.Canvas { class __Ns { } }
+namespace Grasshopper.GUI.Base { class __Ns { } }
+namespace GH_IO { class __Ns { } }
+namespace GH_IO.Serialization { class __Ns { } }
