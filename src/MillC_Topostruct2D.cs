@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Grasshopper.Kernel;
 using System.Drawing;
 using SawapanStatica;
@@ -90,6 +91,64 @@ namespace Millipede
 
         }
 
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            List<Grasshopper.Kernel.Types.GH_ObjectWrapper> items = new List<Grasshopper.Kernel.Types.GH_ObjectWrapper>();
+            if (!DA.GetDataList(0, items)) return;
+
+            int xres = 12;
+            if (!DA.GetData(1, ref xres)) return;
+
+            // FESystem persists between solves, so its grid, regions and load cases are cleared first.
+            FESystem.Clear();
+            FESystem.ClearRegions();
+            FESystem.ClearBoundaries();
+            FESystem.LoadCases.Clear();
+            FESystem.CurrentLoadCase = 0;
+
+            // Regions (boundaries among them) are added before BuildSystem, which takes its extent from them.
+            foreach (Grasshopper.Kernel.Types.GH_ObjectWrapper item in items)
+            {
+                if (item.Value is RstatRegion2D) FESystem.AddRegion((RstatRegion2D)item.Value);
+            }
+
+            if (xres < 2) xres = 2;
+            if (xres > 200) xres = 200;
+
+            FESystem.BuildSystem(xres);
+
+            foreach (Grasshopper.Kernel.Types.GH_ObjectWrapper item in items)
+            {
+                if (item.Value is RStatLoadCase) (item.Value as RStatLoadCase).ApplyToSystem(FESystem);
+            }
+            for (int i = 0; i < FESystem.LoadCases.Count; i++)
+            {
+                FESystem.LoadCases[i].Apply(FESystem, false);
+            }
+
+            // Centres in Quads.Values order, the order of every per-cell list downstream.
+            List<Point3d> pts = new List<Point3d>();
+            foreach (StatPlate2DSquare q in FESystem.Quads.Values)
+            {
+                pts.Add(q.CentrePoint.ToPoint3d());
+            }
+
+            FESystem.UpdatePropertiesFromRegions();
+
+            // Only the in-plane load components count, as in the preview.
+            maximumload = 0;
+            foreach (StatNode2D n in FESystem.Nodes.Values)
+            {
+                double l2 = n.AppliedLoad.x * n.AppliedLoad.x + n.AppliedLoad.y * n.AppliedLoad.y;
+                if (l2 > maximumload) maximumload = l2;
+            }
+            maximumload = Math.Sqrt(maximumload);
+
+            DA.SetData(0, FESystem);
+            DA.SetDataList(1, pts);
+            DA.SetData(2, FESystem.ElementSize);
+        }
     
 
         #region internals

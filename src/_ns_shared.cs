@@ -1,2 +1,0 @@
-namespace MillipedeShared { class __Ns { } }
-namespace Millipede.Properties { class __Ns { } }
