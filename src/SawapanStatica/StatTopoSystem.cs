@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using SawapanStatRhino;
+
+namespace SawapanStatica
+{
+    /// <summary>
+    /// The settings, results and load cases that the 2D and 3D topology-optimisation grids share.
+    /// </summary>
+    public abstract class StatTopoSystem
+    {
+        /// <summary>Edge length of the square (2D) or cubic (3D) cells.</summary>
+        public double ElementSize { get; set; }
+
+        /// <summary>Number of cells along X.</summary>
+        public int ResolutionX { get; set; }
+
+        /// <summary>Self-weight coefficient: self weight = density × 9.81 × volume × DeadLoadFactor.</summary>
+        public double DeadLoadFactor { get; set; }
+
+        /// <summary>Strength of the density smoothing in each optimisation step.</summary>
+        public double OptDensitySmoothingStrength { get; set; } = 0.1;
+
+        /// <summary>Exponent p of the stiffness penalisation, stiffness ∝ density^p.</summary>
+        public double OptPenalizationFactor { get; set; } = 3.0;
+
+        /// <summary>Target mean density as a fraction (0.4 = 40 %), despite the name.</summary>
+        public double OptTargetDensityPercent { get; set; } = 0.4;
+
+        /// <summary>Lowest density a cell may take.</summary>
+        public double OptMinimumAllowedDensity { get; set; } = 0.001;
+
+        public bool PeriodicX { get; set; }
+
+        public bool PeriodicY { get; set; }
+
+        /// <summary>Largest nodal displacement of the last analysis.</summary>
+        public double MaxDeflection { get; set; }
+
+        /// <summary>The load cases, registered by RStatLoadCase.ApplyToSystem.</summary>
+        public List<RStatLoadCase> LoadCases { get; } = new List<RStatLoadCase>();
+
+        /// <summary>Index into LoadCases of the case analysed when not all cases are.</summary>
+        public int CurrentLoadCase { get; set; }
+
+        /// <summary>Drops the grid and the results of the last analysis; settings and load cases stay.</summary>
+        public virtual void Clear()
+        {
+            ElementSize = 0;
+            ResolutionX = 0;
+            MaxDeflection = 0;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the host (RhinoCommon): Rhino.Display. The pipeline draws nothing on screen; it records each call in Drawn.
+using System.Collections.Generic;
+using System.Drawing;
+using Rhino.Geometry;
+
+namespace Rhino.Display
+{
+    /// <summary>A bitmap prepared for drawing in viewports.</summary>
+    public class DisplayBitmap
+    {
+        public DisplayBitmap(Bitmap bitmap) { Bitmap = bitmap; }
+        public Bitmap Bitmap { get; }
+        public Size Size => Bitmap.Size;
+    }
+
+    /// <summary>One recorded draw call: the method name, its points, colour, thickness and any geometry object passed.</summary>
+    public class DrawnItem
+    {
+        public string Method;
+        public Point3d[] Points;
+        public Color Color;
+        public int Thickness;
+        public object Geometry;
+        public override string ToString() => $"{Method} {string.Join(" ", Points ?? new Point3d[0])} {Color.Name} {Thickness}";
+    }
+
+    public class DisplayPipeline
+    {
+        /// <summary>Everything drawn, in call order.</summary>
+        public readonly List<DrawnItem> Drawn = new List<DrawnItem>();
+        void Record(string method, Point3d[] points, Color color, int thickness, object geometry = null) =>
+            Drawn.Add(new DrawnItem { Method = method, Points = points, Color = color, Thickness = thickness, Geometry = geometry });
+
+        public void DrawLine(Point3d from, Point3d to, Color color, int thickness) => Record("DrawLine", new[] { from, to }, color, thickness);
+        public void DrawLine(Point3d from, Point3d to, Color color) => DrawLine(from, to, color, 1);
+        public void DrawLine(Line line, Color color, int thickness) => DrawLine(line.From, line.To, color, thickness);
+        public void DrawLine(Line line, Color color) => DrawLine(line.From, line.To, color, 1);
+    }
+}

@@ -1,0 +1,400 @@
+// Stand-in for the host (RhinoCommon): Mesh and its vertex, face, normal, colour and texture-coordinate lists (Rhino.Geometry), with the members project code calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using Rhino.Geometry.Collections;
+
+namespace Rhino.Geometry
+{
+    /// <summary>Base of the geometry classes.</summary>
+    [Serializable]
+    public abstract class GeometryBase
+    {
+        public abstract BoundingBox GetBoundingBox(bool accurate);
+        public abstract GeometryBase Duplicate();
+    }
+
+    /// <summary>A triangle (C == D) or quad face by vertex indices.</summary>
+    [Serializable]
+    public struct MeshFace : IEquatable<MeshFace>
+    {
+        public int A { get; set; }
+        public int B { get; set; }
+        public int C { get; set; }
+        public int D { get; set; }
+        public MeshFace(int a, int b, int c) { A = a; B = b; C = c; D = c; }
+        public MeshFace(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; }
+        public bool IsTriangle => C == D;
+        public bool IsQuad => C != D;
+        public bool IsValid() => A >= 0 && B >= 0 && C >= 0 && D >= 0 && A != B && B != C && C != A && (IsTriangle || (D != A && D != B));
+        public bool IsValid(int vertexCount) => IsValid() && A < vertexCount && B < vertexCount && C < vertexCount && D < vertexCount;
+        /// <summary>The same face with the opposite orientation.</summary>
+        public MeshFace Flip() => IsTriangle ? new MeshFace(A, C, B) : new MeshFace(A, D, C, B);
+        public int this[int corner] => corner == 0 ? A : corner == 1 ? B : corner == 2 ? C : corner == 3 ? D : throw new IndexOutOfRangeException();
+        public static bool operator ==(MeshFace x, MeshFace y) => x.A == y.A && x.B == y.B && x.C == y.C && x.D == y.D;
+        public static bool operator !=(MeshFace x, MeshFace y) => !(x == y);
+        public bool Equals(MeshFace o) => this == o;
+        public override bool Equals(object o) => o is MeshFace f && this == f;
+        public override int GetHashCode() => A ^ (B << 8) ^ (C << 16) ^ (D << 24);
+        public override string ToString() => IsTriangle ? $"T({A}, {B}, {C})" : $"Q({A}, {B}, {C}, {D})";
+    }
+
+    [Serializable]
+    public class Mesh : GeometryBase
+    {
+        public Mesh()
+        {
+            Vertices = new MeshVertexList(this); Faces = new MeshFaceList(this);
+            Normals = new MeshVertexNormalList(this); FaceNormals = new MeshFaceNormalList(this);
+            VertexColors = new MeshVertexColorList(); TextureCoordinates = new MeshTextureCoordinateList(this);
+        }
+        public MeshVertexList Vertices { get; }
+        public MeshFaceList Faces { get; }
+        public MeshVertexNormalList Normals { get; }
+        public MeshFaceNormalList FaceNormals { get; }
+        public MeshVertexColorList VertexColors { get; }
+        public MeshTextureCoordinateList TextureCoordinates { get; }
+
+        public bool IsValid
+        {
+            get
+            {
+                if (Vertices.Count == 0 || Faces.Count == 0) return false;
+                foreach (var f in Faces) if (!f.IsValid(Vertices.Count)) return false;
+                return true;
+            }
+        }
+
+        public Mesh DuplicateMesh()
+        {
+            var m = new Mesh();
+            m.Vertices.L.AddRange(Vertices.L); m.Faces.L.AddRange(Faces.L);
+            m.Normals.L.AddRange(Normals.L); m.FaceNormals.L.AddRange(FaceNormals.L);
+            m.VertexColors.L.AddRange(VertexColors.L); m.TextureCoordinates.L.AddRange(TextureCoordinates.L);
+            return m;
+        }
+        public override GeometryBase Duplicate() => DuplicateMesh();
+
+        public override BoundingBox GetBoundingBox(bool accurate)
+        {
+            var b = BoundingBox.Empty;
+            foreach (var v in Vertices.L) b.Union(v);
+            return b;
+        }
+
+        /// <summary>Adds the vertices and faces of another mesh; per-vertex data is kept where both meshes have it.</summary>
+        public void Append(Mesh other)
+        {
+            if (other == null || ReferenceEquals(other, this)) { if (other != null) Append(other.DuplicateMesh()); return; }
+            int nv = Vertices.Count, nf = Faces.Count;
+            bool keep(int mine, int mineOf, int theirs, int theirsOf) => (mine == mineOf) && (theirs == theirsOf) && (mineOf + theirsOf > 0);
+            bool kn = keep(Normals.Count, nv, other.Normals.Count, other.Vertices.Count) && (nv == 0 || Normals.Count > 0) && other.Normals.Count > 0;
+            bool kc = keep(VertexColors.Count, nv, other.VertexColors.Count, other.Vertices.Count) && (nv == 0 || VertexColors.Count > 0) && other.VertexColors.Count > 0;
+            bool kt = keep(TextureCoordinates.Count, nv, other.TextureCoordinates.Count, other.Vertices.Count) && (nv == 0 || TextureCoordinates.Count > 0) && other.TextureCoordinates.Count > 0;
+            bool kf = keep(FaceNormals.Count, nf, other.FaceNormals.Count, other.Faces.Count) && (nf == 0 || FaceNormals.Count > 0) && other.FaceNormals.Count > 0;
+            Vertices.L.AddRange(other.Vertices.L);
+            foreach (var f in other.Faces.L) Faces.L.Add(new MeshFace(f.A + nv, f.B + nv, f.C + nv, f.D + nv));
+            if (kn) Normals.L.AddRange(other.Normals.L); else Normals.L.Clear();
+            if (kc) VertexColors.L.AddRange(other.VertexColors.L); else VertexColors.L.Clear();
+            if (kt) TextureCoordinates.L.AddRange(other.TextureCoordinates.L); else TextureCoordinates.L.Clear();
+            if (kf) FaceNormals.L.AddRange(other.FaceNormals.L); else FaceNormals.L.Clear();
+        }
+
+        /// <summary>Index of the topology vertex (coincident vertices share one) for each vertex.</summary>
+        internal int[] TopologyIndex()
+        {
+            var map = new Dictionary<Point3f, int>();
+            var t = new int[Vertices.Count];
+            for (int i = 0; i < t.Length; i++)
+            {
+                if (!map.TryGetValue(Vertices.L[i], out int k)) { k = map.Count; map.Add(Vertices.L[i], k); }
+                t[i] = k;
+            }
+            return t;
+        }
+
+        internal static IEnumerable<(int, int)> FaceEdges(MeshFace f)
+        {
+            yield return (f.A, f.B); yield return (f.B, f.C);
+            if (f.IsQuad) { yield return (f.C, f.D); yield return (f.D, f.A); }
+            else yield return (f.C, f.A);
+        }
+
+        /// <summary>For each vertex, true when it lies on a naked edge (an edge used by one face only).</summary>
+        public bool[] GetNakedEdgePointStatus()
+        {
+            var top = TopologyIndex();
+            var count = new Dictionary<(int, int), int>();
+            foreach (var f in Faces.L)
+                foreach (var (a, b) in FaceEdges(f))
+                {
+                    int p = top[a], q = top[b];
+                    var key = p < q ? (p, q) : (q, p);
+                    count.TryGetValue(key, out int c); count[key] = c + 1;
+                }
+            var nakedTop = new HashSet<int>();
+            foreach (var kv in count) if (kv.Value == 1) { nakedTop.Add(kv.Key.Item1); nakedTop.Add(kv.Key.Item2); }
+            var r = new bool[Vertices.Count];
+            for (int i = 0; i < r.Length; i++) r[i] = nakedTop.Contains(top[i]);
+            return r;
+        }
+
+        /// <summary>Flips faces so that neighbours across each shared edge agree with the first face of their piece; returns the number flipped.</summary>
+        public int UnifyNormals()
+        {
+            var top = TopologyIndex();
+            int nf = Faces.Count;
+            var edgeFaces = new Dictionary<(int, int), List<int>>();
+            for (int i = 0; i < nf; i++)
+                foreach (var (a, b) in FaceEdges(Faces.L[i]))
+                {
+                    int p = top[a], q = top[b]; var key = p < q ? (p, q) : (q, p);
+                    if (!edgeFaces.TryGetValue(key, out var l)) edgeFaces[key] = l = new List<int>();
+                    l.Add(i);
+                }
+            var done = new bool[nf]; int flipped = 0;
+            var queue = new Queue<int>();
+            for (int s = 0; s < nf; s++)
+            {
+                if (done[s]) continue;
+                done[s] = true; queue.Enqueue(s);
+                while (queue.Count > 0)
+                {
+                    int i = queue.Dequeue();
+                    foreach (var (a, b) in FaceEdges(Faces.L[i]))
+                    {
+                        int p = top[a], q = top[b]; var key = p < q ? (p, q) : (q, p);
+                        var l = edgeFaces[key];
+                        if (l.Count != 2) continue;
+                        int j = l[0] == i ? l[1] : l[0];
+                        if (done[j]) continue;
+                        bool same = false; // neighbour runs the shared edge in the same direction: opposite orientation
+                        foreach (var (c, d) in FaceEdges(Faces.L[j])) if (top[c] == p && top[d] == q) same = true;
+                        if (same)
+                        {
+                            Faces.L[j] = Faces.L[j].Flip(); flipped++;
+                            if (j < FaceNormals.Count) FaceNormals.L[j] = -FaceNormals.L[j];
+                        }
+                        done[j] = true; queue.Enqueue(j);
+                    }
+                }
+            }
+            if (flipped > 0 && Normals.Count == Vertices.Count) Normals.ComputeNormals();
+            return flipped;
+        }
+
+        /// <summary>Unit normal of a face (quads: cross product of the diagonals); zero if degenerate.</summary>
+        internal Vector3d FaceNormal(MeshFace f)
+        {
+            Point3d a = Vertices.L[f.A], b = Vertices.L[f.B], c = Vertices.L[f.C], d = Vertices.L[f.D];
+            var n = f.IsQuad ? Vector3d.CrossProduct(c - a, d - b) : Vector3d.CrossProduct(b - a, c - a);
+            if (!n.Unitize()) n = Vector3d.Zero;
+            return n;
+        }
+    }
+}
+
+namespace Rhino.Geometry.Collections
+{
+    public class MeshVertexList : IEnumerable<Point3f>
+    {
+        readonly Mesh m; internal readonly List<Point3f> L = new List<Point3f>();
+        internal MeshVertexList(Mesh mesh) { m = mesh; }
+        /// <summary>Setting a larger count adds vertices at the origin; a smaller one drops the last vertices.</summary>
+        public int Count
+        {
+            get => L.Count;
+            set { if (value < L.Count) L.RemoveRange(value, L.Count - value); else while (L.Count < value) L.Add(new Point3f()); }
+        }
+        public Point3f this[int index] { get => L[index]; set => L[index] = value; }
+        public int Add(float x, float y, float z) { L.Add(new Point3f(x, y, z)); return L.Count - 1; }
+        public int Add(double x, double y, double z) => Add((float)x, (float)y, (float)z);
+        public int Add(Point3f vertex) { L.Add(vertex); return L.Count - 1; }
+        public int Add(Point3d vertex) => Add(vertex.X, vertex.Y, vertex.Z);
+        public void AddVertices(IEnumerable<Point3d> vertices) { foreach (var v in vertices) Add(v); }
+        public void AddVertices(IEnumerable<Point3f> vertices) { L.AddRange(vertices); }
+        public bool SetVertex(int index, double x, double y, double z) => SetVertex(index, new Point3f((float)x, (float)y, (float)z));
+        public bool SetVertex(int index, float x, float y, float z) => SetVertex(index, new Point3f(x, y, z));
+        public bool SetVertex(int index, Point3d vertex) => SetVertex(index, (Point3f)vertex);
+        /// <summary>Sets a vertex; index == Count appends.</summary>
+        public bool SetVertex(int index, Point3f vertex)
+        {
+            if (index < 0 || index > L.Count) return false;
+            if (index == L.Count) L.Add(vertex); else L[index] = vertex;
+            return true;
+        }
+        public Point3d Point3dAt(int index) => L[index];
+        public Point3d[] ToPoint3dArray() { var a = new Point3d[L.Count]; for (int i = 0; i < a.Length; i++) a[i] = L[i]; return a; }
+        public void Clear() => L.Clear();
+        /// <summary>Merges vertices at the same location (and, unless ignored, with equal normals / colours and texture coordinates); faces are renumbered.</summary>
+        public bool CombineIdentical(bool ignoreNormals, bool ignoreAdditional)
+        {
+            int n = L.Count;
+            bool hn = !ignoreNormals && m.Normals.Count == n, hc = !ignoreAdditional && m.VertexColors.Count == n, ht = !ignoreAdditional && m.TextureCoordinates.Count == n;
+            var map = new Dictionary<(Point3f, Vector3f, int, Point2f), int>();
+            var remap = new int[n]; var keep = new List<int>();
+            for (int i = 0; i < n; i++)
+            {
+                var key = (L[i], hn ? m.Normals.L[i] : default(Vector3f), hc ? m.VertexColors.L[i].ToArgb() : 0, ht ? m.TextureCoordinates.L[i] : default(Point2f));
+                if (!map.TryGetValue(key, out int k)) { k = keep.Count; map.Add(key, k); keep.Add(i); }
+                remap[i] = k;
+            }
+            if (keep.Count == n) return true;
+            List<T> pick<T>(List<T> src) { var r = new List<T>(keep.Count); foreach (int i in keep) r.Add(src[i]); return r; }
+            void replace<T>(List<T> list) { if (list.Count == n) { var r = pick(list); list.Clear(); list.AddRange(r); } else list.Clear(); }
+            replace(L); replace(m.Normals.L); replace(m.VertexColors.L); replace(m.TextureCoordinates.L);
+            var faces = m.Faces.L;
+            for (int i = 0; i < faces.Count; i++)
+            {
+                var f = faces[i];
+                faces[i] = new MeshFace(remap[f.A], remap[f.B], remap[f.C], remap[f.D]);
+            }
+            return true;
+        }
+        public IEnumerator<Point3f> GetEnumerator() => L.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+    }
+
+    public class MeshFaceList : IEnumerable<MeshFace>
+    {
+        readonly Mesh m; internal readonly List<MeshFace> L = new List<MeshFace>();
+        internal MeshFaceList(Mesh mesh) { m = mesh; }
+        /// <summary>Setting a larger count adds faces (0,0,0); a smaller one drops the last faces.</summary>
+        public int Count
+        {
+            get => L.Count;
+            set { if (value < L.Count) L.RemoveRange(value, L.Count - value); else while (L.Count < value) L.Add(new MeshFace()); }
+        }
+        public MeshFace this[int index] { get => L[index]; set => L[index] = value; }
+        public int QuadCount { get { int c = 0; foreach (var f in L) if (f.IsQuad) c++; return c; } }
+        public int TriangleCount => L.Count - QuadCount;
+        public int AddFace(int vertex1, int vertex2, int vertex3) => AddFace(new MeshFace(vertex1, vertex2, vertex3));
+        public int AddFace(int vertex1, int vertex2, int vertex3, int vertex4) => AddFace(new MeshFace(vertex1, vertex2, vertex3, vertex4));
+        public int AddFace(MeshFace face) { L.Add(face); return L.Count - 1; }
+        public void AddFaces(IEnumerable<MeshFace> faces) => L.AddRange(faces);
+        public MeshFace GetFace(int index) => L[index];
+        public bool SetFace(int index, int vertex1, int vertex2, int vertex3) => SetFace(index, new MeshFace(vertex1, vertex2, vertex3));
+        public bool SetFace(int index, int vertex1, int vertex2, int vertex3, int vertex4) => SetFace(index, new MeshFace(vertex1, vertex2, vertex3, vertex4));
+        /// <summary>Sets a face; index == Count appends.</summary>
+        public bool SetFace(int index, MeshFace face)
+        {
+            if (index < 0 || index > L.Count) return false;
+            if (index == L.Count) L.Add(face); else L[index] = face;
+            return true;
+        }
+        public Point3d GetFaceCenter(int index)
+        {
+            var f = L[index]; var v = m.Vertices.L;
+            return f.IsQuad ? ((Point3d)v[f.A] + v[f.B] + v[f.C] + v[f.D]) / 4.0 : ((Point3d)v[f.A] + v[f.B] + v[f.C]) / 3.0;
+        }
+        public void Clear() => L.Clear();
+        /// <summary>Splits each quad along its shorter diagonal: the face keeps the first triangle, the second is appended at the end.</summary>
+        public bool ConvertQuadsToTriangles()
+        {
+            int n = L.Count; var v = m.Vertices.L;
+            bool fn = m.FaceNormals.Count == n;
+            for (int i = 0; i < n; i++)
+            {
+                var f = L[i];
+                if (!f.IsQuad) continue;
+                double ac = ((Point3d)v[f.A]).DistanceToSquared(v[f.C]), bd = ((Point3d)v[f.B]).DistanceToSquared(v[f.D]);
+                if (bd < ac) { L[i] = new MeshFace(f.A, f.B, f.D); L.Add(new MeshFace(f.B, f.C, f.D)); }
+                else { L[i] = new MeshFace(f.A, f.B, f.C); L.Add(new MeshFace(f.A, f.C, f.D)); }
+                if (fn) m.FaceNormals.L.Add(m.FaceNormals.L[i]);
+            }
+            if (!fn) m.FaceNormals.L.Clear();
+            return true;
+        }
+        public IEnumerator<MeshFace> GetEnumerator() => L.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+    }
+
+    public class MeshVertexNormalList : IEnumerable<Vector3f>
+    {
+        readonly Mesh m; internal readonly List<Vector3f> L = new List<Vector3f>();
+        internal MeshVertexNormalList(Mesh mesh) { m = mesh; }
+        public int Count => L.Count;
+        public Vector3f this[int index] { get => L[index]; set => L[index] = value; }
+        public int Add(float x, float y, float z) { L.Add(new Vector3f(x, y, z)); return L.Count - 1; }
+        public int Add(double x, double y, double z) => Add((float)x, (float)y, (float)z);
+        public int Add(Vector3f normal) { L.Add(normal); return L.Count - 1; }
+        public int Add(Vector3d normal) => Add(normal.X, normal.Y, normal.Z);
+        public void Clear() => L.Clear();
+        /// <summary>Vertex normals: the normalised sum of the unit normals of the faces using each vertex (face normals are recomputed too).</summary>
+        public bool ComputeNormals()
+        {
+            m.FaceNormals.ComputeFaceNormals();
+            var acc = new Vector3d[m.Vertices.Count];
+            for (int i = 0; i < m.Faces.Count; i++)
+            {
+                var f = m.Faces.L[i]; Vector3d n = m.FaceNormals.L[i];
+                acc[f.A] += n; acc[f.B] += n; acc[f.C] += n; if (f.IsQuad) acc[f.D] += n;
+            }
+            L.Clear();
+            foreach (var a in acc) { var n = a; n.Unitize(); L.Add((Vector3f)n); }
+            return true;
+        }
+        public IEnumerator<Vector3f> GetEnumerator() => L.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+    }
+
+    public class MeshFaceNormalList : IEnumerable<Vector3f>
+    {
+        readonly Mesh m; internal readonly List<Vector3f> L = new List<Vector3f>();
+        internal MeshFaceNormalList(Mesh mesh) { m = mesh; }
+        public int Count => L.Count;
+        public Vector3f this[int index] { get => L[index]; set => L[index] = value; }
+        public void Clear() => L.Clear();
+        /// <summary>One unit normal per face (quads: cross product of the diagonals).</summary>
+        public bool ComputeFaceNormals()
+        {
+            L.Clear();
+            foreach (var f in m.Faces.L) L.Add((Vector3f)m.FaceNormal(f));
+            return true;
+        }
+        public IEnumerator<Vector3f> GetEnumerator() => L.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+    }
+
+    public class MeshVertexColorList : IEnumerable<Color>
+    {
+        internal readonly List<Color> L = new List<Color>();
+        public int Count => L.Count;
+        public Color this[int index] { get => L[index]; set => L[index] = value; }
+        public int Add(Color color) { L.Add(color); return L.Count - 1; }
+        public int Add(int red, int green, int blue) => Add(Color.FromArgb(red, green, blue));
+        public bool SetColor(int index, Color color)
+        {
+            if (index < 0 || index > L.Count) return false;
+            if (index == L.Count) L.Add(color); else L[index] = color;
+            return true;
+        }
+        public void Clear() => L.Clear();
+        public IEnumerator<Color> GetEnumerator() => L.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+    }
+
+    public class MeshTextureCoordinateList : IEnumerable<Point2f>
+    {
+        readonly Mesh m; internal readonly List<Point2f> L = new List<Point2f>();
+        internal MeshTextureCoordinateList(Mesh mesh) { m = mesh; }
+        public int Count => L.Count;
+        public Point2f this[int index] { get => L[index]; set => L[index] = value; }
+        public int Add(float s, float t) { L.Add(new Point2f(s, t)); return L.Count - 1; }
+        public int Add(double s, double t) => Add((float)s, (float)t);
+        public int Add(Point2f tc) { L.Add(tc); return L.Count - 1; }
+        public bool SetTextureCoordinate(int index, double s, double t) => SetTextureCoordinate(index, new Point2f(s, t));
+        public bool SetTextureCoordinate(int index, float s, float t) => SetTextureCoordinate(index, new Point2f(s, t));
+        /// <summary>Sets one coordinate; on a mesh with fewer coordinates than vertices the list is first filled with (0,0) up to the vertex count.</summary>
+        public bool SetTextureCoordinate(int index, Point2f tc)
+        {
+            if (index < 0 || index >= Math.Max(L.Count, m.Vertices.Count)) return false;
+            while (L.Count <= index) L.Add(new Point2f(0f, 0f));
+            L[index] = tc; return true;
+        }
+        public void Clear() => L.Clear();
+        public IEnumerator<Point2f> GetEnumerator() => L.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+    }
+}
