@@ -26,7 +26,7 @@ namespace SawapanStatRhino
         /// </summary>
         public void Apply(StatTopoSystem system, bool keepExisting)
         {
-            throw new NotImplementedException();
+            system.ApplyLoadCase(this, keepExisting);
         }
     }
 }

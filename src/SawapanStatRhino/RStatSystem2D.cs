@@ -74,6 +74,11 @@ namespace SawapanStatRhino
         }
 
         /// <summary>Opens the window whose progress bar the optimisation advances.</summary>
+        public override void ApplyLoadCase(RStatLoadCase loadCase, bool keepExisting)
+        {
+            throw new NotImplementedException();
+        }
+
         public void LaunhProgressWindow()
         {
             throw new NotImplementedException();

@@ -7,7 +7,7 @@ namespace SawapanStatica
     /// The 2D topology-optimisation grid: square plane-stress cells (Quads) on grid nodes (Nodes)
     /// in the world XY plane.
     /// </summary>
-    public class StatSystem2D : StatTopoSystem
+    public abstract class StatSystem2D : StatTopoSystem
     {
         /// <summary>What a coloured result mesh is coloured by.</summary>
         public enum MESHCOLORMODE

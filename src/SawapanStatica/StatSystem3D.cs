@@ -6,7 +6,7 @@ namespace SawapanStatica
     /// <summary>
     /// The 3D topology-optimisation grid: cubic cells (Cubes) on grid nodes (Nodes).
     /// </summary>
-    public class StatSystem3D : StatTopoSystem
+    public abstract class StatSystem3D : StatTopoSystem
     {
         /// <summary>What a coloured result mesh is coloured by.</summary>
         public enum MESHCOLORMODE

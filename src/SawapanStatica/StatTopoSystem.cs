@@ -42,6 +42,9 @@ namespace SawapanStatica
         /// <summary>Index into LoadCases of the case analysed when not all cases are.</summary>
         public int CurrentLoadCase { get; set; }
 
+        /// <summary>Puts the load case's loads on the grid, as RStatLoadCase.Apply asks.</summary>
+        public abstract void ApplyLoadCase(RStatLoadCase loadCase, bool keepExisting);
+
         /// <summary>Drops the grid and the results of the last analysis; settings and load cases stay.</summary>
         public virtual void Clear()
         {
