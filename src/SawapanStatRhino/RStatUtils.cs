@@ -12,7 +12,22 @@ namespace SawapanStatRhino
         /// </summary>
         public static void GetMeshContour0(Mesh m, double iso, ref List<Line> contours)
         {
-            throw new NotImplementedException();
+            foreach (MeshFace f in m.Faces)
+            {
+                int[] v = { f.A, f.B, f.C };
+                var cut = new List<Point3d>(2);
+                for (int e = 0; e < 3; e++)
+                {
+                    int a = v[e], b = v[(e + 1) % 3];
+                    double va = m.TextureCoordinates[a].X, vb = m.TextureCoordinates[b].X;
+                    // A value equal to iso counts as above, so each edge is cut at most once and a triangle twice or never.
+                    if ((va >= iso) == (vb >= iso)) continue;
+                    double t = (iso - va) / (vb - va);
+                    Point3d pa = m.Vertices[a], pb = m.Vertices[b];
+                    cut.Add(pa + (pb - pa) * t);
+                }
+                if (cut.Count == 2 && cut[0].DistanceTo(cut[1]) > 0) contours.Add(new Line(cut[0], cut[1]));
+            }
         }
     }
 }

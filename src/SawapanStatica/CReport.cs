@@ -12,5 +12,12 @@ namespace SawapanStatica
         {
             FCalls.Clear();
         }
+
+        /// <summary>Counts one call of name.</summary>
+        public static void Call(string name)
+        {
+            FCalls.TryGetValue(name, out int n);
+            FCalls[name] = n + 1;
+        }
     }
 }

@@ -316,13 +316,16 @@ namespace Grasshopper.Kernel
         public bool SetDataList(int paramIndex, IEnumerable data) =>
             data != null && Put(paramIndex, data.Cast<object>(), null);
 
-        /// <summary>Copies the tree branch by branch, keeping its paths.</summary>
+        /// <summary>Copies the tree branch by branch, keeping its paths (empty branches too).</summary>
         public bool SetDataTree(int paramIndex, IGH_Structure tree)
         {
             if (tree == null) return false;
             bool ok = true;
             foreach (GH_Path path in tree.Paths)
+            {
+                if (paramIndex >= 0 && paramIndex < m_comp.Params.Output.Count) GH_ParamBase.Of(m_comp.Params.Output[paramIndex]).EnsurePath(path);
                 ok &= Put(paramIndex, tree.get_Branch(path).Cast<object>(), path);
+            }
             return ok;
         }
     }

@@ -33,6 +33,7 @@ namespace Grasshopper.Kernel
         List<IGH_Param> RecipientList { get; }
         IGH_Goo Coerce(object value);
         void Append(IGH_Goo goo, GH_Path path);
+        void EnsurePath(GH_Path path);
         void ClearData();
         void Collect();
     }
@@ -117,6 +118,7 @@ namespace Grasshopper.Kernel
         GH_DocumentObject IGH_ParamInternals.TopLevel => (GH_DocumentObject)m_owner ?? this;
         List<IGH_Param> IGH_ParamInternals.RecipientList => m_recipients;
         void IGH_ParamInternals.Append(IGH_Goo goo, GH_Path path) { m_data.Append((T)goo, path); }
+        void IGH_ParamInternals.EnsurePath(GH_Path path) { m_data.EnsurePath(path); }
         void IGH_ParamInternals.ClearData() { ClearData(); }
         void IGH_ParamInternals.Collect() { CollectData(); }
 
