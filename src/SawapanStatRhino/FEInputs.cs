@@ -71,6 +71,17 @@ namespace SawapanStatRhino
     public abstract class FERegion
     {
         public object Geom;
+
+        /// <summary>True when p is inside Geom or on its boundary within tolerance; a planar curve bounds the prism normal to its plane.</summary>
+        public bool Contains(Point3d p, double tolerance)
+        {
+            if (Geom is Box) return ((Box)Geom).Contains(p);
+            Curve c = Geom as Curve;
+            Plane plane;
+            if (c != null) return c.IsClosed && c.TryGetPlane(out plane) && c.Contains(p, plane, tolerance) != PointContainment.Outside;
+            Brep b = Geom as Brep;
+            return b != null && b.IsPointInside(p, tolerance, false);
+        }
     }
 
     /// <summary>Loads on the nodes, frame elements and shell elements inside the region (zero = none).</summary>

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+using Rhino.Geometry.Intersect;
 using SawapanStatica;
 
 namespace SawapanStatRhino
@@ -28,6 +31,9 @@ namespace SawapanStatRhino
         public List<FERegionMaterial> RegionMaterials = new List<FERegionMaterial>();
         public List<FERegionSupport> RegionSupports = new List<FERegionSupport>();
         public List<RStatLoadCase> LoadCases = new List<RStatLoadCase>();
+
+        RStatSystem sys;
+        readonly Dictionary<(long, long, long), List<StatNode>> grid = new Dictionary<(long, long, long), List<StatNode>>();
 
         /// <summary>Forgets every component added before.</summary>
         public void Clear()
@@ -61,10 +67,117 @@ namespace SawapanStatRhino
             return true;
         }
 
-        /// <summary>Builds nodes (ids 0..n-1 in Nodes order), beams, quads and load cases into the cleared system.</summary>
+        /// <summary>
+        /// Builds into the cleared system: curves split at their crossings (IntersectCurves) and at the points of
+        /// loads, supports and frame ends lying on them, then subdivided between the minimum and maximum span within
+        /// the curve tolerance; frame elements; nodes merged within NodeMergeTolerancce and numbered 0..n-1 in Nodes
+        /// order; supports (curves, points, regions), region cross sections, the loads and the load cases.
+        /// </summary>
         public void Proccess(RStatSystem system)
         {
-            throw new NotImplementedException();
+            sys = system;
+            grid.Clear();
+            system.Tolerance = NodeMergeTolerancce;
+            var marks = new List<Point3d>();
+            foreach (FEPointLoad l in PointLoads) marks.Add(l.P);
+            foreach (FEPointSupport s in PointSupports) marks.Add(s.P);
+            foreach (FeFrameElement f in Frames) marks.AddRange(new[] { f.P0, f.P1 });
+            foreach (RStatLoadCase lc in LoadCases) marks.AddRange(lc.Loads.OfType<FEPointLoad>().Select(l => l.P));
+            var cuts = Curves.Select(c => new List<double>()).ToList();
+            for (int i = 0; i < Curves.Count; i++)
+            {
+                Curve c = Curves[i].c;
+                double t;
+                for (int j = i + 1; IntersectCurves && j < Curves.Count; j++)
+                {
+                    foreach (IntersectionEvent e in Intersection.CurveCurve(c, Curves[j].c, IntersectionTolerancce, IntersectionTolerancce))
+                    {
+                        cuts[i].Add(e.ParameterA);
+                        cuts[j].Add(e.ParameterB);
+                    }
+                }
+                foreach (Point3d p in marks)
+                {
+                    if (c.ClosestPoint(p, out t) && c.PointAt(t).DistanceTo(p) <= IntersectionTolerancce) cuts[i].Add(t);
+                }
+                cuts[i].Sort();
+                var pieces = new List<Curve>();
+                foreach (double ct in cuts[i])
+                {
+                    Curve[] two = c.Split(ct);
+                    if (two == null) continue;
+                    pieces.Add(two[0]);
+                    c = two[1];
+                }
+                pieces.Add(c);
+                foreach (Curve piece in pieces)
+                {
+                    Polyline pl = piece.ToPolyline(CurveSubdivTolerance, 0, CurveSubdivminLength, CurveSubdivmaxLength).ToPolyline();
+                    for (int k = 0; k + 1 < pl.Count; k++)
+                    {
+                        StatBeam b = AddBeam(pl[k], pl[k + 1], Curves[i].CrossSection, Curves[i].AppliedLoad, Vector3d.ZAxis);
+                        if (b == null) continue;
+                        b.Node0.SupportType |= Curves[i].SupportType;
+                        b.Node1.SupportType |= Curves[i].SupportType;
+                    }
+                }
+            }
+            foreach (FeFrameElement f in Frames) AddBeam(f.P0, f.P1, f.CrossSection, f.AppliedLoad, f.UpVector);
+            foreach (FEPointSupport s in PointSupports)
+            {
+                StatNode n = system.NearestNode(s.P.ToCVector());
+                if (n != null) n.SupportType |= s.SupportType;
+            }
+            foreach (FERegionSupport r in RegionSupports)
+            {
+                foreach (StatNode n in system.Nodes)
+                {
+                    if (r.Contains(n.p.ToPoint3d(), NodeMergeTolerancce)) n.SupportType = r.AmmendSupport ? n.SupportType | r.SupportType : r.SupportType;
+                }
+            }
+            foreach (FERegionMaterial r in RegionMaterials)
+            {
+                foreach (StatBeam b in system.Beams)
+                {
+                    if (r.CrossSection != null && r.Contains(RStatSystem.PointOn(b, 0.5), NodeMergeTolerancce)) b.CrossSection = r.CrossSection;
+                }
+            }
+            C_vector[] f0 = system.Nodes.Select(n => n.Load).ToArray(), q0 = system.Beams.Select(b => b.AppliedLoad).ToArray();
+            foreach (object l in PointLoads.Cast<object>().Concat(RegionLoads)) system.ApplyLoad(l, f0, q0);
+            for (int i = 0; i < f0.Length; i++) system.Nodes[i].Load = f0[i];
+            for (int i = 0; i < q0.Length; i++) system.Beams[i].AppliedLoad = q0[i];
+            system.LoadCases.AddRange(LoadCases);
+        }
+
+        /// <summary>The node within NodeMergeTolerancce of p (searched in a grid of that cell size), or a new one.</summary>
+        StatNode GetNode(Point3d p)
+        {
+            double h = Math.Max(NodeMergeTolerancce, 1e-12);
+            long x = (long)Math.Floor(p.X / h), y = (long)Math.Floor(p.Y / h), z = (long)Math.Floor(p.Z / h);
+            List<StatNode> cell;
+            for (int d = 0; d < 27; d++)
+            {
+                if (!grid.TryGetValue((x + d % 3 - 1, y + d / 3 % 3 - 1, z + d / 9 - 1), out cell)) continue;
+                foreach (StatNode n in cell)
+                {
+                    if ((n.p - p.ToCVector()).Length <= NodeMergeTolerancce) return n;
+                }
+            }
+            var node = new StatNode(sys.Nodes.Count, p.ToCVector());
+            sys.Nodes.Add(node);
+            if (!grid.TryGetValue((x, y, z), out cell)) grid[(x, y, z)] = cell = new List<StatNode>();
+            cell.Add(node);
+            return node;
+        }
+
+        /// <summary>A beam from p0 to p1 with a copy of the load and up vector; null when the ends merge into one node.</summary>
+        StatBeam AddBeam(Point3d p0, Point3d p1, StatCrossSection cs, Vector3d load, Vector3d up)
+        {
+            StatNode n0 = GetNode(p0), n1 = GetNode(p1);
+            if (n0 == n1) return null;
+            var b = new StatBeam(n0, n1, cs) { AppliedLoad = load.ToCVector(), UpVector = up.ToCVector() };
+            sys.Beams.Add(b);
+            return b;
         }
     }
 }

@@ -39,6 +39,21 @@ namespace SawapanStatica
         /// <summary>Mass per metre of length [kg/m].</summary>
         public double MassPerLength { get { return Material == null ? 0 : Area * Material.Density; } }
 
+        /// <summary>Elastic section moduli [m³]: Wyy = Iyy / (Height/2), Wzz = Izz / (Width/2).</summary>
+        public double Wyy { get { return Height > 0 ? 2 * Iyy / Height : 0; } }
+        public double Wzz { get { return Width > 0 ? 2 * Izz / Width : 0; } }
+
+        /// <summary>Largest normal stress estimate [Pa] under axial force n and bending moments my, mz: |n|/A + |my|/Wyy + |mz|/Wzz.</summary>
+        public double Stress(double n, double my, double mz)
+        {
+            return Ratio(n, Area) + Ratio(my, Wyy) + Ratio(mz, Wzz);
+        }
+
+        static double Ratio(double f, double w)
+        {
+            return w > 0 ? Math.Abs(f) / w : 0;
+        }
+
         /// <summary>Section given by its constants only (nothing to draw: width and height are from the area).</summary>
         public void Generic(double area, double iyy, double izz, double jxx)
         {

@@ -53,7 +53,25 @@ namespace SawapanStatica
             CrossSection = crossSection;
         }
 
+        /// <summary>Line load [N/m] of the last solve, global: AppliedLoad, the load case's line loads and the self weight.</summary>
+        public C_vector TotalLoad = new C_vector();
+
         public double Length { get { return (Node1.p - Node0.p).Length; } }
+
+        /// <summary>
+        /// Local axes at Node0: Ex along the beam, Ez towards UpVector (global X, then Y, when that is along the beam), Ey = Ez × Ex.
+        /// </summary>
+        public CCoordSystem Axes()
+        {
+            C_vector ex = Node1.p - Node0.p, ez = null;
+            ex.Normalize();
+            foreach (C_vector up in new[] { UpVector, new C_vector(1, 0, 0), new C_vector(0, 1, 0) })
+            {
+                ez = up - ex * (up * ex);
+                if (ez.Normalize() > 1e-6 * up.Length) break;
+            }
+            return new CCoordSystem(Node0.p, ex, C_vector.Cross(ez, ex), ez);
+        }
     }
 
     /// <summary>

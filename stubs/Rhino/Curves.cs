@@ -125,20 +125,6 @@ namespace Rhino.Geometry
             for (int k = includeEnds ? 0 : 1; k <= (includeEnds ? last : segmentCount - 1); k++) r.Add(ParameterAtLength(len * k / segmentCount));
             return r.ToArray();
         }
-        /// <summary>Parameters at each multiple of the segment length along the curve (the start too when includeEnds, the end when it falls on a multiple).</summary>
-        public double[] DivideByLength(double segmentLength, bool includeEnds)
-        {
-            if (!(segmentLength > 0) || !IsValid) return null;
-            double len = GetLength(); var r = new List<double>();
-            if (includeEnds) r.Add(T[0]);
-            int n = (int)Math.Floor(len / segmentLength + 1e-9);
-            for (int k = 1; k <= n; k++)
-            {
-                if (k * segmentLength >= len - 1e-9 * len && !includeEnds) break;
-                r.Add(ParameterAtLength(Math.Min(k * segmentLength, len)));
-            }
-            return r.Count > 0 ? r.ToArray() : null;
-        }
         /// <summary>
         /// Where a point lies against this closed curve seen in a plane: Coincident within tolerance of the curve,
         /// otherwise Inside or Outside by the parity of crossings of a ray in the plane.
@@ -160,32 +146,54 @@ namespace Rhino.Geometry
         }
         public NurbsCurve ToNurbsCurve() => new NurbsCurve(P, T);
         public virtual Curve DuplicateCurve() => Like(new List<Point3d>(P), new List<double>(T));
-        public override GeometryBase Duplicate() => DuplicateCurve();
         public bool TryGetPolyline(out Polyline polyline) { polyline = new Polyline(P); return true; }
+        /// <summary>Plane of a planar curve: Newell's normal of the vertices, origin at the start; false when they span no plane or leave it.</summary>
+        public bool TryGetPlane(out Plane plane)
+        {
+            var n = Vector3d.Zero;
+            for (int i = 0; i < P.Count; i++) { Point3d a = P[i], b = P[(i + 1) % P.Count]; n += new Vector3d((a.Y - b.Y) * (a.Z + b.Z), (a.Z - b.Z) * (a.X + b.X), (a.X - b.X) * (a.Y + b.Y)); }
+            plane = Plane.Unset;
+            if (P.Count < 3 || n.Length <= RhinoMath.ZeroTolerance) return false;
+            plane = new Plane(P[0], n);
+            foreach (var p in P) if (Math.Abs(plane.DistanceTo(p)) > RhinoMath.SqrtEpsilon * (1 + GetLength())) return false;
+            return true;
+        }
+        /// <summary>
+        /// Polyline through the vertices (exact within any tolerance for these curves): a vertex closer than minimumLength to the
+        /// last kept one is skipped (never the end), a span longer than maximumLength is split evenly.
+        /// </summary>
+        public PolylineCurve ToPolyline(double tolerance, double angleTolerance, double minimumLength, double maximumLength)
+        {
+            var pts = new List<Point3d> { P[0] };
+            for (int i = 1; i < P.Count; i++)
+            {
+                var a = pts[pts.Count - 1];
+                if (i < P.Count - 1 && a.DistanceTo(P[i]) < minimumLength) continue;
+                int n = maximumLength > 0 ? Math.Max(1, (int)Math.Ceiling(a.DistanceTo(P[i]) / maximumLength)) : 1;
+                for (int k = 1; k <= n; k++) pts.Add(a + (P[i] - a) * ((double)k / n));
+            }
+            return new PolylineCurve(pts);
+        }
     }
 
     [Serializable]
     public class LineCurve : Curve
     {
-        public LineCurve() : this(Point3d.Origin, new Point3d(1, 0, 0)) { }
         /// <summary>Domain [0, length].</summary>
         public LineCurve(Point3d from, Point3d to) { SetVertices(new[] { from, to }, new[] { 0.0, from.DistanceTo(to) }); }
         public LineCurve(Line line) : this(line.From, line.To) { }
         public LineCurve(Line line, double t0, double t1) { SetVertices(new[] { line.From, line.To }, new[] { t0, t1 }); }
-        public Line Line { get => new Line(P[0], P[1]); set { P[0] = value.From; P[1] = value.To; } }
         internal override Curve Like(List<Point3d> pts, List<double> ts) => new LineCurve(new Line(pts[0], pts[pts.Count - 1]), ts[0], ts[ts.Count - 1]);
     }
 
     [Serializable]
     public class PolylineCurve : Curve
     {
-        public PolylineCurve() { }
         /// <summary>Parameter i at point i.</summary>
         public PolylineCurve(IEnumerable<Point3d> points) { P = new List<Point3d>(points); T = IndexParams(P.Count); }
         public PolylineCurve(IEnumerable<Point3d> points, IEnumerable<double> parameters) { P = new List<Point3d>(points); T = new List<double>(parameters); }
         public int PointCount => P.Count;
         public Point3d Point(int index) => P[index];
-        public void SetPoint(int index, Point3d point) => P[index] = point;
         public Polyline ToPolyline() => new Polyline(P);
         internal override Curve Like(List<Point3d> pts, List<double> ts) => new PolylineCurve(pts, ts);
     }
@@ -195,9 +203,6 @@ namespace Rhino.Geometry
     public class NurbsCurve : Curve
     {
         internal NurbsCurve(IEnumerable<Point3d> points, IEnumerable<double> parameters) { P = new List<Point3d>(points); T = new List<double>(parameters); }
-        public NurbsCurve(NurbsCurve other) : this(other.P, other.T) { }
-        public int Degree => 1;
-        public int Order => 2;
         internal override Curve Like(List<Point3d> pts, List<double> ts) => new NurbsCurve(pts, ts);
     }
 
@@ -221,7 +226,6 @@ namespace Rhino.Geometry
             st.Add(st[st.Count - 1] + c.Domain.Length);
             segs.Add(c); Rebuild(); return true;
         }
-        public bool Append(Line line) => Append(new LineCurve(line));
         void Rebuild()
         {
             P.Clear(); T.Clear();
