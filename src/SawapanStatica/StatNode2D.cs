@@ -17,6 +17,12 @@ namespace SawapanStatica
         /// <summary>The fixed degrees of freedom.</summary>
         public BOUNDARYCONDITIONS SupportType;
 
+        /// <summary>Displacement given to the fixed degrees of freedom.</summary>
+        public C_vector2D PrescribedDisplacement;
+
+        /// <summary>Mean density of the cells around the node.</summary>
+        public double Density;
+
         /// <summary>Stress averaged from the cells around the node.</summary>
         public StatStress2D Stress = new StatStress2D();
 
