@@ -1,11 +1,13 @@
-using System;
 using System.Collections.Generic;
+using MathNet.Numerics.LinearAlgebra;
+using NComplex = System.Numerics.Complex;
 
 namespace Sawapansolversnet
 {
     /// <summary>
     /// Dense complex Hermitian eigen solver for H = Re + i·Im, both given flat (n×n, row-major);
-    /// the results are read back from the properties after a Calculate call.
+    /// the results are read back from the properties after a Calculate call, which replaces earlier
+    /// results. Eigenvalues ascend; the eigenvectors are orthonormal.
     /// </summary>
     public class C_eigensystemHermD
     {
@@ -24,13 +26,32 @@ namespace Sawapansolversnet
         /// <summary>All n eigenpairs of H.</summary>
         public void CalculateCompleteEigenSystem(IList<double> re, IList<double> im, int n)
         {
-            throw new NotImplementedException();
+            CalculateEigenSystem(re, im, n, n);
         }
 
-        /// <summary>count eigenpairs of H (count ≤ 0 or ≥ n: all).</summary>
+        /// <summary>The count smallest eigenpairs of H (count ≤ 0 or ≥ n: all).</summary>
         public void CalculateEigenSystem(IList<double> re, IList<double> im, int n, int count)
         {
-            throw new NotImplementedException();
+            C_eigensystemRSymD.CheckSize(re.Count, n, "real matrix");
+            C_eigensystemRSymD.CheckSize(im.Count, n, "imaginary matrix");
+            var evd = Matrix<NComplex>.Build.Dense(n, n, (i, j) => new NComplex(re[i * n + j], im[i * n + j])).Evd(Symmetricity.Hermitian);
+            int k = count <= 0 || count > n ? n : count;
+            var values = new double[k];
+            var vectors = new double[k * n, 2];
+            for (int i = 0; i < k; i++)
+            {
+                values[i] = evd.EigenValues[i].Real;
+                for (int j = 0; j < n; j++)
+                {
+                    NComplex c = evd.EigenVectors[j, i];
+                    vectors[i * n + j, 0] = c.Real;
+                    vectors[i * n + j, 1] = c.Imaginary;
+                }
+            }
+            Dimension = n;
+            NumberOfVectorsCalculated = k;
+            EigenValues = values;
+            EigenVectors = vectors;
         }
     }
 }

@@ -1,17 +1,22 @@
 using System;
 using System.Collections.Generic;
+using MathNet.Numerics.LinearAlgebra;
+using MathNet.Numerics.LinearAlgebra.Double;
 
 namespace Sawapansolversnet
 {
     /// <summary>
     /// Sparse linear system A X = B of n unknowns: Initialize, fill B, add entries and locked
     /// values, then BuildSparseMatrix and CallPardisoSolver; the solution is X. Indices are 0-based.
+    /// A locked unknown's row becomes the identity and its column moves to the right-hand side.
     /// </summary>
     public class SparseSolver
     {
         private int n;
         private readonly Dictionary<(int, int), double> entries = new Dictionary<(int, int), double>();
         private readonly Dictionary<int, double> locked = new Dictionary<int, double>();
+        private SparseMatrix a;
+        private double[] rhs;
 
         /// <summary>The right-hand side, length n.</summary>
         public double[] B { get; private set; } = new double[0];
@@ -46,13 +51,27 @@ namespace Sawapansolversnet
         /// <summary>Assembles the compressed matrix from the entries and the locked values.</summary>
         public void BuildSparseMatrix()
         {
-            throw new NotImplementedException();
+            rhs = (double[])B.Clone();
+            var cells = new List<Tuple<int, int, double>>();
+            foreach (var kv in locked)
+            {
+                cells.Add(Tuple.Create(kv.Key, kv.Key, 1.0));
+                rhs[kv.Key] = kv.Value;
+            }
+            foreach (var e in entries)
+            {
+                (int r, int c) = e.Key;
+                if (locked.ContainsKey(r)) continue;
+                if (locked.TryGetValue(c, out double x)) rhs[r] -= e.Value * x;
+                else cells.Add(Tuple.Create(r, c, e.Value));
+            }
+            a = SparseMatrix.OfIndexed(n, n, cells);
         }
 
-        /// <summary>Solves A X = B into X.</summary>
+        /// <summary>Solves the built system A X = B into X by a managed direct LU factorisation (MathNet).</summary>
         public void CallPardisoSolver()
         {
-            throw new NotImplementedException();
+            X = DenseMatrix.OfMatrix(a).LU().Solve(Vector<double>.Build.DenseOfArray(rhs)).ToArray();
         }
 
         private int CheckIndex(uint i)
