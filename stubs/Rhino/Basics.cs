@@ -11,13 +11,6 @@ namespace Rhino
         public const double ZeroTolerance = 2.3283064365386962890625e-10;
         public const double SqrtEpsilon = 1.490116119385e-8;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
-        public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;
-        public static double ToDegrees(double radians) => radians * 180.0 / Math.PI;
-        public static double Clamp(double value, double bound1, double bound2)
-        {
-            double lo = Math.Min(bound1, bound2), hi = Math.Max(bound1, bound2);
-            return value < lo ? lo : value > hi ? hi : value;
-        }
     }
 }
 
@@ -27,12 +20,7 @@ namespace Rhino.Collections
     public class Point3dList : List<Point3d>
     {
         public Point3dList() { }
-        public Point3dList(int capacity) : base(capacity) { }
         public Point3dList(IEnumerable<Point3d> points) : base(points) { }
-        public void Add(double x, double y, double z) => Add(new Point3d(x, y, z));
-        public Point3d First => this[0];
-        public Point3d Last => this[Count - 1];
-        public BoundingBox BoundingBox => new BoundingBox(this);
     }
 }
 
@@ -51,8 +39,6 @@ namespace Rhino.Geometry
         public double Mid => 0.5 * (T0 + T1);
         public bool IsValid => RhinoMath.IsValidDouble(T0) && RhinoMath.IsValidDouble(T1);
         public bool IsIncreasing => IsValid && T0 < T1;
-        public bool IsDecreasing => IsValid && T0 > T1;
-        public bool IsSingleton => IsValid && T0 == T1;
         /// <summary>Maps a normalized parameter (0 at T0, 1 at T1) into the interval.</summary>
         public double ParameterAt(double normalizedParameter) => (1.0 - normalizedParameter) * T0 + normalizedParameter * T1;
         /// <summary>Maps an interval value to its normalized parameter (0 at T0, 1 at T1).</summary>
@@ -60,15 +46,6 @@ namespace Rhino.Geometry
             T1 == T0 ? (intervalParameter == T0 ? 0.0 : RhinoMath.UnsetValue) : (intervalParameter - T0) / (T1 - T0);
         public bool IncludesParameter(double t) => Min <= t && t <= Max;
         public bool IncludesParameter(double t, bool strict) => strict ? (Min < t && t < Max) : IncludesParameter(t);
-        public void Swap() { double t = T0; T0 = T1; T1 = t; }
-        public void MakeIncreasing() { if (T0 > T1) Swap(); }
-        public void Grow(double value)
-        {
-            if (!RhinoMath.IsValidDouble(value)) return;
-            if (!IsValid) { T0 = T1 = value; return; }
-            if (IsDecreasing) { Swap(); }
-            if (value < T0) T0 = value; else if (value > T1) T1 = value;
-        }
         public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
         public static bool operator !=(Interval a, Interval b) => !(a == b);
         public bool Equals(Interval o) => this == o;
@@ -92,11 +69,7 @@ namespace Rhino.Geometry
         }
         /// <summary>An invalid (empty) box: min greater than max.</summary>
         public static BoundingBox Empty => new BoundingBox(new Point3d(1, 0, 0), new Point3d(-1, 0, 0));
-        public static BoundingBox Unset => new BoundingBox(Point3d.Unset, Point3d.Unset);
         public bool IsValid => Min.IsValid && Max.IsValid && Min.X <= Max.X && Min.Y <= Max.Y && Min.Z <= Max.Z;
-        public Point3d Center => 0.5 * (Min + Max);
-        public Vector3d Diagonal => Max - Min;
-        public double Volume => IsValid ? Diagonal.X * Diagonal.Y * Diagonal.Z : 0.0;
         public void Union(Point3d p)
         {
             if (!p.IsValid) return;
@@ -105,7 +78,7 @@ namespace Rhino.Geometry
             Max = new Point3d(Math.Max(Max.X, p.X), Math.Max(Max.Y, p.Y), Math.Max(Max.Z, p.Z));
         }
         public void Union(BoundingBox b) { if (b.IsValid) { Union(b.Min); Union(b.Max); } }
-        public static BoundingBox Union(BoundingBox a, BoundingBox b) { a.Union(b); return a; }
+        public Vector3d Diagonal => Max - Min;
         public bool Contains(Point3d p) => Contains(p, false);
         public bool Contains(Point3d p, bool strict) => IsValid && (strict
             ? (p.X > Min.X && p.X < Max.X && p.Y > Min.Y && p.Y < Max.Y && p.Z > Min.Z && p.Z < Max.Z)
@@ -136,10 +109,7 @@ namespace Rhino.Geometry
             Plane = Plane.WorldXY;
             X = new Interval(bbox.Min.X, bbox.Max.X); Y = new Interval(bbox.Min.Y, bbox.Max.Y); Z = new Interval(bbox.Min.Z, bbox.Max.Z);
         }
-        public static Box Empty => new Box(Plane.WorldXY, new Interval(0, 0), new Interval(0, 0), new Interval(0, 0));
         public bool IsValid => Plane.IsValid && X.IsValid && Y.IsValid && Z.IsValid && X.Length != 0 && Y.Length != 0 && Z.Length != 0;
-        public Point3d Center => PointAt(0.5, 0.5, 0.5);
-        public double Volume => Math.Abs(X.Length * Y.Length * Z.Length);
         /// <summary>Point at normalized parameters (0..1 across each interval).</summary>
         public Point3d PointAt(double x, double y, double z) => Plane.PointAt(X.ParameterAt(x), Y.ParameterAt(y), Z.ParameterAt(z));
         public Point3d[] GetCorners()
@@ -152,7 +122,6 @@ namespace Rhino.Geometry
             }
             return c;
         }
-        public BoundingBox BoundingBox => new BoundingBox(GetCorners());
         public bool Contains(Point3d p) => Contains(p, false);
         public bool Contains(Point3d p, bool strict)
         {
@@ -164,17 +133,13 @@ namespace Rhino.Geometry
     }
 
     [Serializable]
-    public struct Line : IEquatable<Line>
+    public struct Line
     {
         public Point3d From { get; set; }
         public Point3d To { get; set; }
         public Line(Point3d from, Point3d to) { From = from; To = to; }
-        public Line(double x0, double y0, double z0, double x1, double y1, double z1) { From = new Point3d(x0, y0, z0); To = new Point3d(x1, y1, z1); }
-        public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
-        public bool IsValid => From.IsValid && To.IsValid && From != To;
         public double Length => From.DistanceTo(To);
         public Vector3d Direction => To - From;
-        public Vector3d UnitTangent { get { var d = Direction; d.Unitize(); return d; } }
         public Point3d PointAt(double t) => From + (To - From) * t;
         /// <summary>Parameter (0 at From, 1 at To) of the closest point on the infinite line.</summary>
         public double ClosestParameter(Point3d p)
@@ -189,14 +154,6 @@ namespace Rhino.Geometry
             return PointAt(t);
         }
         public double DistanceTo(Point3d p, bool limitToFiniteSegment) => ClosestPoint(p, limitToFiniteSegment).DistanceTo(p);
-        public void Flip() { var t = From; From = To; To = t; }
-        public BoundingBox BoundingBox => new BoundingBox(new[] { From, To });
-        public NurbsCurve ToNurbsCurve() => new LineCurve(this).ToNurbsCurve();
-        public static bool operator ==(Line a, Line b) => a.From == b.From && a.To == b.To;
-        public static bool operator !=(Line a, Line b) => !(a == b);
-        public bool Equals(Line o) => this == o;
-        public override bool Equals(object o) => o is Line l && this == l;
-        public override int GetHashCode() => From.GetHashCode() ^ (To.GetHashCode() * 397);
         public override string ToString() => $"{From},{To}";
     }
 
@@ -205,51 +162,6 @@ namespace Rhino.Geometry
     public class Polyline : Rhino.Collections.Point3dList
     {
         public Polyline() { }
-        public Polyline(int initialCapacity) : base(initialCapacity) { }
         public Polyline(IEnumerable<Point3d> collection) : base(collection) { }
-        public bool IsValid => Count >= 2;
-        public bool IsClosed => Count > 2 && this[0] == this[Count - 1];
-        public int SegmentCount => Math.Max(0, Count - 1);
-        public double Length
-        {
-            get { double l = 0; for (int i = 1; i < Count; i++) l += this[i - 1].DistanceTo(this[i]); return l; }
-        }
-        public Line SegmentAt(int index) => new Line(this[index], this[index + 1]);
-        public Line[] GetSegments()
-        {
-            var s = new Line[SegmentCount];
-            for (int i = 0; i < s.Length; i++) s[i] = SegmentAt(i);
-            return s;
-        }
-        public Point3d PointAt(double t)
-        {
-            if (Count == 0) return Point3d.Unset;
-            if (Count == 1) return this[0];
-            int i = Math.Max(0, Math.Min(Count - 2, (int)Math.Floor(t)));
-            return SegmentAt(i).PointAt(t - i);
-        }
-        public double ClosestParameter(Point3d p)
-        {
-            if (Count < 2) return 0;
-            double best = double.MaxValue, bt = 0;
-            for (int i = 0; i < Count - 1; i++)
-            {
-                var s = SegmentAt(i);
-                double t = Math.Max(0, Math.Min(1, s.ClosestParameter(p)));
-                double d = s.PointAt(t).DistanceToSquared(p);
-                if (d < best) { best = d; bt = i + t; }
-            }
-            return bt;
-        }
-        public Point3d ClosestPoint(Point3d p) => PointAt(ClosestParameter(p));
-        public Point3d CenterPoint()
-        {
-            var c = new Point3d(); int n = IsClosed ? Count - 1 : Count;
-            for (int i = 0; i < n; i++) c += this[i];
-            return n > 0 ? c / n : Point3d.Unset;
-        }
-        public Polyline Duplicate() => new Polyline(this);
-        public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
-        public NurbsCurve ToNurbsCurve() => new PolylineCurve(this).ToNurbsCurve();
     }
 }

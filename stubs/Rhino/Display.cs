@@ -10,7 +10,6 @@ namespace Rhino.Display
     {
         public DisplayBitmap(Bitmap bitmap) { Bitmap = bitmap; }
         public Bitmap Bitmap { get; }
-        public Size Size => Bitmap.Size;
     }
 
     /// <summary>One recorded draw call: the method name, its points, colour, thickness and any geometry object passed.</summary>
@@ -32,8 +31,5 @@ namespace Rhino.Display
             Drawn.Add(new DrawnItem { Method = method, Points = points, Color = color, Thickness = thickness, Geometry = geometry });
 
         public void DrawLine(Point3d from, Point3d to, Color color, int thickness) => Record("DrawLine", new[] { from, to }, color, thickness);
-        public void DrawLine(Point3d from, Point3d to, Color color) => DrawLine(from, to, color, 1);
-        public void DrawLine(Line line, Color color, int thickness) => DrawLine(line.From, line.To, color, thickness);
-        public void DrawLine(Line line, Color color) => DrawLine(line.From, line.To, color, 1);
     }
 }

@@ -5,12 +5,10 @@ using System.Collections.Generic;
 
 namespace Rhino.Geometry.Intersect
 {
-    public enum IntersectionEventType { Point = 1, Overlap = 2 }
 
     /// <summary>One curve/curve intersection: a point, or an overlap with its parameter ranges on both curves.</summary>
     public class IntersectionEvent
     {
-        public bool IsPoint => !IsOverlap;
         public bool IsOverlap { get; internal set; }
         public Point3d PointA { get; internal set; }
         public Point3d PointB { get; internal set; }
@@ -86,7 +84,7 @@ namespace Rhino.Geometry.Intersect
         static void AddPoint(CurveIntersections r, Point3d pA, Point3d pB, double tA, double tB, double tol)
         {
             foreach (var e in r.E)
-                if (e.IsPoint && e.PointA.DistanceTo(pA) <= tol && e.PointB.DistanceTo(pB) <= tol) return;
+                if (!e.IsOverlap && e.PointA.DistanceTo(pA) <= tol && e.PointB.DistanceTo(pB) <= tol) return;
                 else if (e.IsOverlap && new Line(e.PointA, e.PointA2).DistanceTo(pA, true) <= tol) return;
             r.E.Add(new IntersectionEvent { PointA = pA, PointB = pB, PointA2 = pA, PointB2 = pB, ParameterA = tA, ParameterB = tB,
                 OverlapA = new Interval(tA, tA), OverlapB = new Interval(tB, tB) });

@@ -12,7 +12,6 @@ namespace Rhino.Geometry
     public abstract class GeometryBase
     {
         public abstract BoundingBox GetBoundingBox(bool accurate);
-        public abstract GeometryBase Duplicate();
     }
 
     /// <summary>A triangle (C == D) or quad face by vertex indices.</summary>
@@ -27,11 +26,8 @@ namespace Rhino.Geometry
         public MeshFace(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; }
         public bool IsTriangle => C == D;
         public bool IsQuad => C != D;
-        public bool IsValid() => A >= 0 && B >= 0 && C >= 0 && D >= 0 && A != B && B != C && C != A && (IsTriangle || (D != A && D != B));
-        public bool IsValid(int vertexCount) => IsValid() && A < vertexCount && B < vertexCount && C < vertexCount && D < vertexCount;
         /// <summary>The same face with the opposite orientation.</summary>
         public MeshFace Flip() => IsTriangle ? new MeshFace(A, C, B) : new MeshFace(A, D, C, B);
-        public int this[int corner] => corner == 0 ? A : corner == 1 ? B : corner == 2 ? C : corner == 3 ? D : throw new IndexOutOfRangeException();
         public static bool operator ==(MeshFace x, MeshFace y) => x.A == y.A && x.B == y.B && x.C == y.C && x.D == y.D;
         public static bool operator !=(MeshFace x, MeshFace y) => !(x == y);
         public bool Equals(MeshFace o) => this == o;
@@ -61,7 +57,9 @@ namespace Rhino.Geometry
             get
             {
                 if (Vertices.Count == 0 || Faces.Count == 0) return false;
-                foreach (var f in Faces) if (!f.IsValid(Vertices.Count)) return false;
+                foreach (var f in Faces.L)
+                    if (f.A < 0 || f.B < 0 || f.C < 0 || f.D < 0 || f.A == f.B || f.B == f.C || f.C == f.A || (f.IsQuad && (f.D == f.A || f.D == f.B))
+                        || f.A >= Vertices.Count || f.B >= Vertices.Count || f.C >= Vertices.Count || f.D >= Vertices.Count) return false;
                 return true;
             }
         }
@@ -74,7 +72,6 @@ namespace Rhino.Geometry
             m.VertexColors.L.AddRange(VertexColors.L); m.TextureCoordinates.L.AddRange(TextureCoordinates.L);
             return m;
         }
-        public override GeometryBase Duplicate() => DuplicateMesh();
 
         public override BoundingBox GetBoundingBox(bool accurate)
         {
@@ -210,12 +207,7 @@ namespace Rhino.Geometry.Collections
         public Point3f this[int index] { get => L[index]; set => L[index] = value; }
         public int Add(float x, float y, float z) { L.Add(new Point3f(x, y, z)); return L.Count - 1; }
         public int Add(double x, double y, double z) => Add((float)x, (float)y, (float)z);
-        public int Add(Point3f vertex) { L.Add(vertex); return L.Count - 1; }
         public int Add(Point3d vertex) => Add(vertex.X, vertex.Y, vertex.Z);
-        public void AddVertices(IEnumerable<Point3d> vertices) { foreach (var v in vertices) Add(v); }
-        public void AddVertices(IEnumerable<Point3f> vertices) { L.AddRange(vertices); }
-        public bool SetVertex(int index, double x, double y, double z) => SetVertex(index, new Point3f((float)x, (float)y, (float)z));
-        public bool SetVertex(int index, float x, float y, float z) => SetVertex(index, new Point3f(x, y, z));
         public bool SetVertex(int index, Point3d vertex) => SetVertex(index, (Point3f)vertex);
         /// <summary>Sets a vertex; index == Count appends.</summary>
         public bool SetVertex(int index, Point3f vertex)
@@ -267,14 +259,10 @@ namespace Rhino.Geometry.Collections
             set { if (value < L.Count) L.RemoveRange(value, L.Count - value); else while (L.Count < value) L.Add(new MeshFace()); }
         }
         public MeshFace this[int index] { get => L[index]; set => L[index] = value; }
-        public int QuadCount { get { int c = 0; foreach (var f in L) if (f.IsQuad) c++; return c; } }
-        public int TriangleCount => L.Count - QuadCount;
         public int AddFace(int vertex1, int vertex2, int vertex3) => AddFace(new MeshFace(vertex1, vertex2, vertex3));
         public int AddFace(int vertex1, int vertex2, int vertex3, int vertex4) => AddFace(new MeshFace(vertex1, vertex2, vertex3, vertex4));
         public int AddFace(MeshFace face) { L.Add(face); return L.Count - 1; }
-        public void AddFaces(IEnumerable<MeshFace> faces) => L.AddRange(faces);
         public MeshFace GetFace(int index) => L[index];
-        public bool SetFace(int index, int vertex1, int vertex2, int vertex3) => SetFace(index, new MeshFace(vertex1, vertex2, vertex3));
         public bool SetFace(int index, int vertex1, int vertex2, int vertex3, int vertex4) => SetFace(index, new MeshFace(vertex1, vertex2, vertex3, vertex4));
         /// <summary>Sets a face; index == Count appends.</summary>
         public bool SetFace(int index, MeshFace face)
@@ -282,11 +270,6 @@ namespace Rhino.Geometry.Collections
             if (index < 0 || index > L.Count) return false;
             if (index == L.Count) L.Add(face); else L[index] = face;
             return true;
-        }
-        public Point3d GetFaceCenter(int index)
-        {
-            var f = L[index]; var v = m.Vertices.L;
-            return f.IsQuad ? ((Point3d)v[f.A] + v[f.B] + v[f.C] + v[f.D]) / 4.0 : ((Point3d)v[f.A] + v[f.B] + v[f.C]) / 3.0;
         }
         public void Clear() => L.Clear();
         /// <summary>Splits each quad along its shorter diagonal: the face keeps the first triangle, the second is appended at the end.</summary>
@@ -316,10 +299,6 @@ namespace Rhino.Geometry.Collections
         internal MeshVertexNormalList(Mesh mesh) { m = mesh; }
         public int Count => L.Count;
         public Vector3f this[int index] { get => L[index]; set => L[index] = value; }
-        public int Add(float x, float y, float z) { L.Add(new Vector3f(x, y, z)); return L.Count - 1; }
-        public int Add(double x, double y, double z) => Add((float)x, (float)y, (float)z);
-        public int Add(Vector3f normal) { L.Add(normal); return L.Count - 1; }
-        public int Add(Vector3d normal) => Add(normal.X, normal.Y, normal.Z);
         public void Clear() => L.Clear();
         /// <summary>Vertex normals: the normalised sum of the unit normals of the faces using each vertex (face normals are recomputed too).</summary>
         public bool ComputeNormals()
@@ -363,13 +342,6 @@ namespace Rhino.Geometry.Collections
         public int Count => L.Count;
         public Color this[int index] { get => L[index]; set => L[index] = value; }
         public int Add(Color color) { L.Add(color); return L.Count - 1; }
-        public int Add(int red, int green, int blue) => Add(Color.FromArgb(red, green, blue));
-        public bool SetColor(int index, Color color)
-        {
-            if (index < 0 || index > L.Count) return false;
-            if (index == L.Count) L.Add(color); else L[index] = color;
-            return true;
-        }
         public void Clear() => L.Clear();
         public IEnumerator<Color> GetEnumerator() => L.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
@@ -383,9 +355,7 @@ namespace Rhino.Geometry.Collections
         public Point2f this[int index] { get => L[index]; set => L[index] = value; }
         public int Add(float s, float t) { L.Add(new Point2f(s, t)); return L.Count - 1; }
         public int Add(double s, double t) => Add((float)s, (float)t);
-        public int Add(Point2f tc) { L.Add(tc); return L.Count - 1; }
         public bool SetTextureCoordinate(int index, double s, double t) => SetTextureCoordinate(index, new Point2f(s, t));
-        public bool SetTextureCoordinate(int index, float s, float t) => SetTextureCoordinate(index, new Point2f(s, t));
         /// <summary>Sets one coordinate; on a mesh with fewer coordinates than vertices the list is first filled with (0,0) up to the vertex count.</summary>
         public bool SetTextureCoordinate(int index, Point2f tc)
         {

@@ -29,18 +29,13 @@ namespace Rhino.Geometry
             Origin = origin; XAxis = x; YAxis = y; ZAxis = z;
         }
         /// <summary>Plane through three points: origin, a point on the X axis, a point in the plane.</summary>
-        public Plane(Point3d origin, Point3d xPoint, Point3d planePoint) : this(origin, xPoint - origin, planePoint - origin) { }
-        public Plane(Plane other) { this = other; }
 
         public static Plane WorldXY => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.XAxis, YAxis = Vector3d.YAxis, ZAxis = Vector3d.ZAxis };
-        public static Plane WorldYZ => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.YAxis, YAxis = Vector3d.ZAxis, ZAxis = Vector3d.XAxis };
-        public static Plane WorldZX => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.ZAxis, YAxis = Vector3d.XAxis, ZAxis = Vector3d.YAxis };
         public static Plane Unset => new Plane { Origin = Point3d.Unset, XAxis = Vector3d.Unset, YAxis = Vector3d.Unset, ZAxis = Vector3d.Unset };
 
         public double OriginX { get => Origin.X; set => Origin = new Point3d(value, Origin.Y, Origin.Z); }
         public double OriginY { get => Origin.Y; set => Origin = new Point3d(Origin.X, value, Origin.Z); }
         public double OriginZ { get => Origin.Z; set => Origin = new Point3d(Origin.X, Origin.Y, value); }
-        public Vector3d Normal => ZAxis;
         public bool IsValid => Origin.IsValid && XAxis.IsValid && YAxis.IsValid && ZAxis.IsValid
             && Math.Abs(XAxis.Length - 1) < 1e-6 && Math.Abs(YAxis.Length - 1) < 1e-6 && Math.Abs(XAxis * YAxis) < 1e-6;
 
@@ -56,13 +51,6 @@ namespace Rhino.Geometry
         }
         /// <summary>Signed distance along the Z axis.</summary>
         public double DistanceTo(Point3d testPoint) => (testPoint - Origin) * ZAxis;
-        /// <summary>Coordinates of the point in this plane's frame.</summary>
-        public bool RemapToPlaneSpace(Point3d ptSample, out Point3d ptPlane)
-        {
-            var d = ptSample - Origin; ptPlane = new Point3d(d * XAxis, d * YAxis, d * ZAxis); return true;
-        }
-        public void Flip() { var x = XAxis; XAxis = YAxis; YAxis = x; ZAxis = -ZAxis; }
-
         public static bool operator ==(Plane a, Plane b) => a.Origin == b.Origin && a.XAxis == b.XAxis && a.YAxis == b.YAxis && a.ZAxis == b.ZAxis;
         public static bool operator !=(Plane a, Plane b) => !(a == b);
         public bool Equals(Plane o) => this == o;

@@ -9,16 +9,9 @@ namespace Rhino.Geometry
         public double X, Y, Z;
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public Point3d(Point3f p) { X = p.X; Y = p.Y; Z = p.Z; }
-        public Point3d(Vector3d v) { X = v.X; Y = v.Y; Z = v.Z; }
-        public Point3d(Point3d p) { X = p.X; Y = p.Y; Z = p.Z; }
         public static Point3d Origin => new Point3d(0, 0, 0);
         public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
         public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
-        public double this[int i]
-        {
-            get { return i == 0 ? X : i == 1 ? Y : i == 2 ? Z : throw new IndexOutOfRangeException(); }
-            set { if (i == 0) X = value; else if (i == 1) Y = value; else if (i == 2) Z = value; else throw new IndexOutOfRangeException(); }
-        }
         public double DistanceTo(Point3d p) => Math.Sqrt(DistanceToSquared(p));
         public double DistanceToSquared(Point3d p) { double dx = X - p.X, dy = Y - p.Y, dz = Z - p.Z; return dx * dx + dy * dy + dz * dz; }
 
@@ -27,7 +20,6 @@ namespace Rhino.Geometry
         public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Point3d operator -(Point3d p) => new Point3d(-p.X, -p.Y, -p.Z);
         public static Point3d operator *(Point3d p, double t) => new Point3d(p.X * t, p.Y * t, p.Z * t);
         public static Point3d operator *(double t, Point3d p) => new Point3d(p.X * t, p.Y * t, p.Z * t);
         public static Point3d operator /(Point3d p, double t) => new Point3d(p.X / t, p.Y / t, p.Z / t);
@@ -35,7 +27,6 @@ namespace Rhino.Geometry
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
         public static implicit operator Point3d(Point3f p) => new Point3d(p.X, p.Y, p.Z);
         public static explicit operator Point3d(Vector3d v) => new Point3d(v.X, v.Y, v.Z);
-        public static explicit operator Point3d(Vector3f v) => new Point3d(v.X, v.Y, v.Z);
         public bool Equals(Point3d p) => this == p;
         public override bool Equals(object o) => o is Point3d p && this == p;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
@@ -47,12 +38,8 @@ namespace Rhino.Geometry
     {
         public float X, Y, Z;
         public Point3f(float x, float y, float z) { X = x; Y = y; Z = z; }
-        public static Point3f Origin => new Point3f(0, 0, 0);
-        public double DistanceTo(Point3f p) => new Point3d(this).DistanceTo(new Point3d(p));
         public static bool operator ==(Point3f a, Point3f b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3f a, Point3f b) => !(a == b);
-        public static Vector3f operator -(Point3f a, Point3f b) => new Vector3f(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Point3f operator +(Point3f p, Vector3f v) => new Point3f(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static explicit operator Point3f(Point3d p) => new Point3f((float)p.X, (float)p.Y, (float)p.Z);
         public bool Equals(Point3f p) => this == p;
         public override bool Equals(object o) => o is Point3f p && this == p;
@@ -61,19 +48,9 @@ namespace Rhino.Geometry
     }
 
     [Serializable]
-    public struct Point2d
-    {
-        public double X, Y;
-        public Point2d(double x, double y) { X = x; Y = y; }
-        public double DistanceTo(Point2d p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
-        public override string ToString() => FormattableString.Invariant($"{X},{Y}");
-    }
-
-    [Serializable]
     public struct Point2f
     {
         public float X, Y;
-        public Point2f(float x, float y) { X = x; Y = y; }
         public Point2f(double x, double y) { X = (float)x; Y = (float)y; }
         public override string ToString() => FormattableString.Invariant($"{X},{Y}");
     }
@@ -83,9 +60,6 @@ namespace Rhino.Geometry
     {
         public double X, Y, Z;
         public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Vector3d(Point3d p) { X = p.X; Y = p.Y; Z = p.Z; }
-        public Vector3d(Vector3f v) { X = v.X; Y = v.Y; Z = v.Z; }
-        public Vector3d(Vector3d v) { X = v.X; Y = v.Y; Z = v.Z; }
         public static Vector3d Zero => new Vector3d(0, 0, 0);
         public static Vector3d XAxis => new Vector3d(1, 0, 0);
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
@@ -99,9 +73,6 @@ namespace Rhino.Geometry
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
         public double SquareLength => X * X + Y * Y + Z * Z;
         public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
-        public bool IsZero => X == 0 && Y == 0 && Z == 0;
-        public bool IsTiny(double tolerance) => Math.Abs(X) <= tolerance && Math.Abs(Y) <= tolerance && Math.Abs(Z) <= tolerance;
-        public bool IsTiny() => IsTiny(RhinoMath.ZeroTolerance);
         /// <summary>Scales to unit length; false (and unchanged) for a zero vector.</summary>
         public bool Unitize()
         {
@@ -109,7 +80,6 @@ namespace Rhino.Geometry
             if (!(l > 0) || double.IsInfinity(l)) return false;
             X /= l; Y /= l; Z /= l; return true;
         }
-        public void Reverse() { X = -X; Y = -Y; Z = -Z; }
         /// <summary>Sets this vector to one perpendicular to v (openNURBS rule: zero the smallest component, swap the other two).</summary>
         public bool PerpendicularTo(Vector3d v)
         {
@@ -131,17 +101,6 @@ namespace Rhino.Geometry
         }
         public static Vector3d CrossProduct(Vector3d a, Vector3d b) =>
             new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-        public static Vector3d Multiply(Vector3d v, double t) => v * t;
-        public static double Multiply(Vector3d a, Vector3d b) => a * b;
-        public static Vector3d Add(Vector3d a, Vector3d b) => a + b;
-        public static Vector3d Subtract(Vector3d a, Vector3d b) => a - b;
-        /// <summary>Angle between the vectors in radians, 0..π.</summary>
-        public static double VectorAngle(Vector3d a, Vector3d b)
-        {
-            if (!a.Unitize() || !b.Unitize()) return RhinoMath.UnsetValue;
-            double d = Math.Max(-1.0, Math.Min(1.0, a * b));
-            return Math.Acos(d);
-        }
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
@@ -164,7 +123,6 @@ namespace Rhino.Geometry
     {
         public float X, Y, Z;
         public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
-        public static Vector3f Zero => new Vector3f(0, 0, 0);
         public double Length => Math.Sqrt((double)X * X + (double)Y * Y + (double)Z * Z);
         public bool Unitize()
         {
@@ -172,9 +130,7 @@ namespace Rhino.Geometry
             if (!(l > 0)) return false;
             X = (float)(X / l); Y = (float)(Y / l); Z = (float)(Z / l); return true;
         }
-        public void Reverse() { X = -X; Y = -Y; Z = -Z; }
         public static Vector3f operator -(Vector3f v) => new Vector3f(-v.X, -v.Y, -v.Z);
-        public static Vector3f operator *(Vector3f v, float t) => new Vector3f(v.X * t, v.Y * t, v.Z * t);
         public static explicit operator Vector3f(Vector3d v) => new Vector3f((float)v.X, (float)v.Y, (float)v.Z);
         public override string ToString() => FormattableString.Invariant($"{X},{Y},{Z}");
     }
@@ -184,14 +140,6 @@ namespace Rhino.Geometry
     {
         public double X, Y;
         public Vector2d(double x, double y) { X = x; Y = y; }
-        public static Vector2d Zero => new Vector2d(0, 0);
-        public double Length => Math.Sqrt(X * X + Y * Y);
-        public bool Unitize() { double l = Length; if (!(l > 0)) return false; X /= l; Y /= l; return true; }
-        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-        public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-        public static Vector2d operator *(Vector2d v, double t) => new Vector2d(v.X * t, v.Y * t);
-        public static Vector2d operator *(double t, Vector2d v) => new Vector2d(v.X * t, v.Y * t);
-        public static double operator *(Vector2d a, Vector2d b) => a.X * b.X + a.Y * b.Y;
         public override string ToString() => FormattableString.Invariant($"{X},{Y}");
     }
 }

@@ -22,12 +22,6 @@ namespace Rhino.Geometry
             return true;
         }
         public Point3d PointAt(double u, double v) { Grid.Eval(u, v, out var p, out _, out _); return p; }
-        /// <summary>Unit normal, the cross product of the partial derivatives.</summary>
-        public Vector3d NormalAt(double u, double v)
-        {
-            Grid.Eval(u, v, out _, out var du, out var dv);
-            var n = Vector3d.CrossProduct(du, dv); n.Unitize(); return n;
-        }
         /// <summary>Frame with its X axis along the u derivative and its Z axis along the normal.</summary>
         public bool FrameAt(double u, double v, out Plane frame)
         {
@@ -82,8 +76,6 @@ namespace Rhino.Geometry
         internal NurbsSurface(Point3d[,] grid, double[] u, double[] v) { G = grid; U = u; V = v; }
         internal override NurbsSurface Grid => this;
         internal NurbsSurface Copy() => new NurbsSurface((Point3d[,])G.Clone(), (double[])U.Clone(), (double[])V.Clone());
-        public override GeometryBase Duplicate() => Copy();
-        public int Degree(int direction) => 1;
 
         static int Span(double[] a, double t)
         {
@@ -121,7 +113,6 @@ namespace Rhino.Geometry
         internal readonly NurbsSurface S;
         internal BrepFace(NurbsSurface s) { S = s; }
         internal override NurbsSurface Grid => S;
-        public override GeometryBase Duplicate() => S.Copy();
     }
 
     /// <summary>Faces given as grid surfaces.</summary>
@@ -132,8 +123,6 @@ namespace Rhino.Geometry
         public Brep() { Faces = new BrepFaceList(this); }
         public BrepFaceList Faces { get; }
         public bool IsValid => F.Count > 0;
-        public Brep DuplicateBrep() { var b = new Brep(); foreach (var f in F) b.F.Add(new BrepFace(f.S.Copy())); return b; }
-        public override GeometryBase Duplicate() => DuplicateBrep();
         public override BoundingBox GetBoundingBox(bool accurate) { var b = BoundingBox.Empty; foreach (var f in F) b.Union(f.GetBoundingBox(accurate)); return b; }
 
         public static Brep CreateFromSurface(Surface surface) { var b = new Brep(); b.F.Add(new BrepFace(surface.ToNurbsSurface())); return b; }
