@@ -70,8 +70,8 @@ namespace Millipede.Tests
             var lines = C<MillC_Topo2DResultsStressLines>(Out(s), new Point3d(2, 0.5, 0));
             d.NewSolution(false);
             var u = (Vector3d)V(nodes, 1).Last();
-            // σ = E ε = 0.0025; -0.3 ε across.
-            Assert.All(V(cells, 2), v => Assert.Equal(0.0025, (double)v, 9));
+            // σ = E ε = 210e9 × 0.0025; -0.3 ε across.
+            Assert.All(V(cells, 2), v => Assert.Equal(5.25e8, (double)v, 0));
             Assert.Equal(R(0.01, -0.00075, Math.Sqrt(0.01 * 0.01 + 0.00075 * 0.00075)), R(u.X, u.Y, (double)V(s, 1)[0]));
             var c = lines.Params.Output.Select(o => (Curve)Run.Values(o)[0]).ToArray();
             Assert.Equal(new[] { 0.0, 4, 0, 1 }, new[] { c[0].PointAtStart.X, c[0].PointAtEnd.X, c[1].PointAtStart.Y, c[1].PointAtEnd.Y });
@@ -152,7 +152,7 @@ namespace Millipede.Tests
             s.ExpireSolution(true);
             Assert.Equal(R(100, -100), Loads(Fe(s)));
             var sw = S(2, 2, 2, new object[] { 5, 1.0, 1, 0.5 }, Left());
-            var area = S(2, 2, 2, new object[] { 5, 1.0 }, Left(), Load(Q(-1, -1, 3, 3), 0, -9.81 * 0.5));
+            var area = S(2, 2, 2, new object[] { 5, 1.0 }, Left(), Load(Q(-1, -1, 3, 3), 0, -7850 * 9.81 * 0.5));
             Assert.Equal(Fe(area).MaxDeflection, Fe(sw).MaxDeflection, 12);
         }
 

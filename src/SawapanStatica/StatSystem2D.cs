@@ -46,11 +46,10 @@ namespace SawapanStatica
         /// <summary>The window opened by LaunhProgressWindow, closed when an action is done.</summary>
         protected ProgressWindow Progress;
 
-        // There is no material input: a cell of density 1 is 1 m thick with a Young's modulus of
-        // 1 Pa, a mass density of 1 kg/m³ and Poisson's ratio 0.3, so stresses follow the loads and
-        // displacements scale as 1/E.
-        const double Nu = 0.3;
-        static readonly double[,] D = { { 1 / (1 - Nu * Nu), Nu / (1 - Nu * Nu), 0 }, { Nu / (1 - Nu * Nu), 1 / (1 - Nu * Nu), 0 }, { 0, 0, 0.5 / (1 + Nu) } };
+        // There is no material input: a cell of density 1 is 1 m thick stock steel, as in the 3D twin.
+        static readonly StatMaterial Mat = new StatMaterial(MATERIALTYPES.Steel, "Steel");
+        static readonly double Nu = Mat.Poisson, E = Mat.Em / (1 - Nu * Nu);
+        static readonly double[,] D = { { E, Nu * E, 0 }, { Nu * E, E, 0 }, { 0, 0, Mat.Em * 0.5 / (1 + Nu) } };
         static readonly double[,] KE = ElementStiffness();
 
         public override void Clear()
@@ -132,7 +131,7 @@ namespace SawapanStatica
         /// <summary>Self weight (density × 9.81 × volume × DeadLoadFactor × the case's factor) per unit density, a quarter per corner, down Y.</summary>
         double Weight()
         {
-            return 9.81 * ElementSize * ElementSize * DeadLoadFactor * SelfWeightFactor / 4;
+            return Mat.Density * 9.81 * ElementSize * ElementSize * DeadLoadFactor * SelfWeightFactor / 4;
         }
 
         void AddSelfWeight(double[] f, double w)
@@ -335,7 +334,7 @@ namespace SawapanStatica
                         foreach (var v in new[] { fin, a })
                         {
                             double t = v.Sum(Math.Abs);
-                            for (int i = 0; i < v.Length && t > 0; i++) spring[i] += 0.1 * Math.Abs(v[i]) / t;
+                            for (int i = 0; i < v.Length && t > 0; i++) spring[i] += 0.1 * Mat.Em * Math.Abs(v[i]) / t;
                         }
                         c1 = 1; sign = -1;
                     }
