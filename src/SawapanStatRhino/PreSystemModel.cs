@@ -9,7 +9,7 @@ namespace SawapanStatRhino
 {
     /// <summary>
     /// Collects the model components of the FEA System component and turns them into an
-    /// RStatSystem: curves split and intersected, nodes merged, meshes to quads, regions, supports,
+    /// RStatSystem: curves split and intersected, nodes merged, mesh faces and shells to quads, regions, supports,
     /// loads and load cases applied.
     /// </summary>
     public class PreSystemModel
@@ -69,9 +69,10 @@ namespace SawapanStatRhino
 
         /// <summary>
         /// Builds into the cleared system: curves split at their crossings (IntersectCurves) and at the points of
-        /// loads, supports and frame ends lying on them, then subdivided between the minimum and maximum span within
-        /// the curve tolerance; frame elements; nodes merged within NodeMergeTolerancce and numbered 0..n-1 in Nodes
-        /// order; supports (curves, points, regions), region cross sections, the loads and the load cases.
+        /// loads, supports, frame ends and shell corners lying on them, then subdivided between the minimum and maximum
+        /// span within the curve tolerance; frame elements; a quad per mesh face (a triangle repeats its last node) and
+        /// shell element; nodes merged within NodeMergeTolerancce and numbered 0..n-1 in Nodes order; supports (curves,
+        /// points, regions), region cross sections, shell materials and thicknesses, the loads and the load cases.
         /// </summary>
         public void Proccess(RStatSystem system)
         {
@@ -82,6 +83,8 @@ namespace SawapanStatRhino
             foreach (FEPointLoad l in PointLoads) marks.Add(l.P);
             foreach (FEPointSupport s in PointSupports) marks.Add(s.P);
             foreach (FeFrameElement f in Frames) marks.AddRange(new[] { f.P0, f.P1 });
+            foreach (FEMesh m in Meshes) marks.AddRange(m.m.Vertices.ToPoint3dArray());
+            foreach (FeShellElement s in Shells) marks.AddRange(s.P);
             foreach (RStatLoadCase lc in LoadCases) marks.AddRange(lc.Loads.OfType<FEPointLoad>().Select(l => l.P));
             var cuts = Curves.Select(c => new List<double>()).ToList();
             for (int i = 0; i < Curves.Count; i++)
@@ -123,6 +126,14 @@ namespace SawapanStatRhino
                 }
             }
             foreach (FeFrameElement f in Frames) AddBeam(f.P0, f.P1, f.CrossSection, f.AppliedLoad, f.UpVector);
+            foreach (FEMesh m in Meshes)
+            {
+                foreach (MeshFace fc in m.m.Faces)
+                {
+                    AddQuad(new[] { fc.A, fc.B, fc.C, fc.D }.Select(i => m.m.Vertices.Point3dAt(i)), m.Material, m.Thickness, m.AppliedAreaLoad, m.NormalAreaLoad);
+                }
+            }
+            foreach (FeShellElement s in Shells) AddQuad(s.P, s.Material, s.Thickness, s.AppliedAreaLoad, s.NormalAreaLoad);
             foreach (FEPointSupport s in PointSupports)
             {
                 StatNode n = system.NearestNode(s.P.ToCVector());
@@ -141,11 +152,23 @@ namespace SawapanStatRhino
                 {
                     if (r.CrossSection != null && r.Contains(RStatSystem.PointOn(b, 0.5), NodeMergeTolerancce)) b.CrossSection = r.CrossSection;
                 }
+                foreach (StatShellQuad q in system.Quads)
+                {
+                    if (!r.Contains(q.Centre.ToPoint3d(), NodeMergeTolerancce)) continue;
+                    if (r.ShellMaterial != null) q.Material = r.ShellMaterial;
+                    if (r.ShellThickness != 0) q.Thickness = r.ShellThickness;
+                }
             }
-            C_vector[] f0 = system.Nodes.Select(n => n.Load).ToArray(), q0 = system.Beams.Select(b => b.AppliedLoad).ToArray();
-            foreach (object l in PointLoads.Cast<object>().Concat(RegionLoads)) system.ApplyLoad(l, f0, q0);
+            C_vector[] f0 = system.Nodes.Select(n => n.Load).ToArray(), q0 = system.Beams.Select(b => b.AppliedLoad).ToArray(), a0 = system.Quads.Select(q => q.AppliedAreaLoad).ToArray();
+            double[] n0 = system.Quads.Select(q => q.NormalAreaLoad).ToArray();
+            foreach (object l in PointLoads.Cast<object>().Concat(RegionLoads)) system.ApplyLoad(l, f0, q0, a0, n0);
             for (int i = 0; i < f0.Length; i++) system.Nodes[i].Load = f0[i];
             for (int i = 0; i < q0.Length; i++) system.Beams[i].AppliedLoad = q0[i];
+            for (int i = 0; i < a0.Length; i++)
+            {
+                system.Quads[i].AppliedAreaLoad = a0[i];
+                system.Quads[i].NormalAreaLoad = n0[i];
+            }
             system.LoadCases.AddRange(LoadCases);
         }
 
@@ -168,6 +191,14 @@ namespace SawapanStatRhino
             if (!grid.TryGetValue((x, y, z), out cell)) grid[(x, y, z)] = cell = new List<StatNode>();
             cell.Add(node);
             return node;
+        }
+
+        /// <summary>A quad on the corners' nodes with a copy of the loads; a triangle when two merge, none when fewer than three are left.</summary>
+        void AddQuad(IEnumerable<Point3d> corners, StatMaterial m, double t, Vector3d load, double normal)
+        {
+            StatNode[] n = corners.Select(GetNode).Distinct().ToArray();
+            if (n.Length < 3) return;
+            sys.Quads.Add(new StatShellQuad(n[0], n[1], n[2], n[n.Length - 1], m, t) { AppliedAreaLoad = load.ToCVector(), NormalAreaLoad = normal });
         }
 
         /// <summary>A beam from p0 to p1 with a copy of the load and up vector; null when the ends merge into one node.</summary>

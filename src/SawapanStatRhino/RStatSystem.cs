@@ -26,7 +26,7 @@ namespace SawapanStatRhino
 
         int[] eq;
         Skyline K;
-        readonly List<double[,]> beamK = new List<double[,]>();
+        readonly List<double[,]> beamK = new List<double[,]>(), quadK = new List<double[,]>();
         ProgressWindow progress;
 
         /// <summary>Removes nodes, elements, load cases and results.</summary>
@@ -48,30 +48,39 @@ namespace SawapanStatRhino
         RStatLoadCase Current { get { return CurrentLoadCase >= 0 && CurrentLoadCase < LoadCases.Count ? LoadCases[CurrentLoadCase] : null; } }
 
         /// <summary>
-        /// Size optimisation of the beams by optimality criteria: each of beamIterations steps solves the current
-        /// (or every) load case and moves each beam's density x (StiffnessMultiplier = x^beamPenalty) towards
-        /// stiffness, keeping the volume at beamTarget (a fraction) of the full one; then a final solve.
+        /// Size optimisation of the beams and quads by optimality criteria: each step solves the current (or every)
+        /// load case and moves each beam's (for beamIterations steps) and quad's (quadIterations) density x
+        /// (StiffnessMultiplier = x^penalty) towards stiffness, keeping the volume at the target (a fraction) of the
+        /// full one; then a final solve.
         /// </summary>
         public void Optimization(int quadIterations, int beamIterations, bool allLoadCases, double beamTarget, double quadTarget, double beamPenalty, double quadPenalty)
         {
             try
             {
                 var cases = allLoadCases && LoadCases.Count > 0 ? LoadCases : new List<RStatLoadCase> { Current };
-                for (int it = 0; it < beamIterations; it++)
+                int steps = Math.Max(beamIterations, quadIterations);
+                for (int it = 0; it < steps; it++)
                 {
                     Factorize();
-                    var energy = new double[Beams.Count];
+                    var ebeam = new double[Beams.Count];
+                    var equad = new double[Quads.Count];
                     foreach (RStatLoadCase lc in cases)
                     {
                         double[] u = Displacements(lc);
-                        for (int j = 0; j < Beams.Count; j++)
-                        {
-                            double[] ue = BeamDofs(Beams[j], u), ku = Multiply(beamK[j], ue);
-                            for (int k = 0; k < 12; k++) energy[j] += ue[k] * ku[k];
-                        }
+                        for (int j = 0; j < Beams.Count; j++) ebeam[j] += Energy(beamK[j], BeamDofs(Beams[j], u));
+                        for (int j = 0; j < Quads.Count; j++) equad[j] += Energy(quadK[j], QuadDofs(Quads[j], u));
                     }
-                    UpdateBeams(energy, beamTarget, beamPenalty);
-                    if (progress != null) progress.Advance(it + 1, beamIterations);
+                    if (it < beamIterations)
+                    {
+                        double[] m = Update(Beams.Select(b => b.StiffnessMultiplier), Beams.Select(b => b.CrossSection.Area * b.Length).ToArray(), ebeam, beamTarget, beamPenalty);
+                        for (int j = 0; j < Beams.Count; j++) Beams[j].StiffnessMultiplier = m[j];
+                    }
+                    if (it < quadIterations)
+                    {
+                        double[] m = Update(Quads.Select(q => q.StiffnessMultiplier), Quads.Select(q => q.Area * q.Thickness).ToArray(), equad, quadTarget, quadPenalty);
+                        for (int j = 0; j < Quads.Count; j++) Quads[j].StiffnessMultiplier = m[j];
+                    }
+                    if (progress != null) progress.Advance(it + 1, steps);
                 }
                 SolveSystem();
             }
@@ -86,13 +95,54 @@ namespace SawapanStatRhino
         public void LaunhProgressWindow()
         {
             if (progress != null) progress.Close();
-            progress = new ProgressWindow("Frame optimisation");
+            progress = new ProgressWindow("FE optimisation");
         }
 
-        /// <summary>Shell mesh displaced by deflectionScale × u and coloured by mode at a layer (-1..1).</summary>
+        /// <summary>
+        /// The shells as a mesh with unshared corners, displaced by deflectionScale × u and coloured through the legend
+        /// by mode: displacements at the nodes, stresses at the layer plane (-1 bottom … +1 top), bending and the
+        /// multiplier per quad. With showThickness each quad is a slab of its thickness (bottom, top and sides).
+        /// </summary>
         public Mesh GetColoredMesh(double deflectionScale, MESHCOLORMODE mode, double plane, RLegendData legend, bool showThickness)
         {
-            throw new NotImplementedException();
+            var m = new Mesh();
+            var values = new List<double>();
+            var t = new TensorSym();
+            var es = new EigenSystem2D();
+            foreach (StatShellQuad q in Quads)
+            {
+                StatNode[] c = q.Node.Distinct().ToArray();
+                q.GetStressTensor(ref t, plane, ref es);
+                double v = mode == MESHCOLORMODE.VONMISES_STRESS ? t.VonMises : mode == MESHCOLORMODE.PRINCIPAL_STRESS_1 ? es.Values[0] : mode == MESHCOLORMODE.PRINCIPAL_STRESS_2 ? es.Values[1]
+                    : mode == MESHCOLORMODE.BENDING_MOMENT ? Math.Sqrt(Math.Pow(q.Moment.EigenVal1, 2) + Math.Pow(q.Moment.EigenVal2, 2)) : q.StiffnessMultiplier;
+                int v0 = m.Vertices.Count, k = c.Length;
+                foreach (double side in showThickness ? new[] { -0.5, 0.5 } : new[] { 0.0 })
+                {
+                    foreach (StatNode n in c)
+                    {
+                        m.Vertices.Add((n.p + n.u * deflectionScale + q.Csys.Ez * (side * q.Thickness)).ToPoint3d());
+                        C_vector u = n.u;
+                        values.Add(mode == MESHCOLORMODE.VECTORLENGTH ? u.Length : mode <= MESHCOLORMODE.DISPLACEMENT_Z ? Comp(u, (int)mode - 1) : v);
+                    }
+                }
+                int[] f = Enumerable.Range(v0, k).ToArray();
+                if (showThickness)
+                {
+                    for (int i = 0; i < k; i++) m.Faces.AddFace(f[i], f[(i + 1) % k], f[(i + 1) % k] + k, f[i] + k);
+                    AddFace(m, f.Reverse().ToArray());
+                    f = f.Select(i => i + k).ToArray();
+                }
+                AddFace(m, f);
+            }
+            legend.Fit(values);
+            foreach (double v in values) m.VertexColors.Add(legend.GetColor(v));
+            return m;
+        }
+
+        static void AddFace(Mesh m, int[] f)
+        {
+            if (f.Length == 3) m.Faces.AddFace(f[0], f[1], f[2]);
+            else m.Faces.AddFace(f[0], f[1], f[2], f[3]);
         }
 
         /// <summary>
@@ -146,10 +196,11 @@ namespace SawapanStatRhino
         }
 
         /// <summary>
-        /// Adds a point load (to the nearest node) or a load region's node load (to the nodes inside) and line load
-        /// (to the beams whose middle is inside) into f (by node id) and q (by beam index); other objects are skipped.
+        /// Adds a point load (to the nearest node) or a load region's node load (to the nodes inside), line load
+        /// (to the beams whose middle is inside) and area and normal loads (to the quads whose centre is inside) into
+        /// f (by node id), q (by beam index), a and an (by quad index); other objects are skipped.
         /// </summary>
-        internal void ApplyLoad(object load, C_vector[] f, C_vector[] q)
+        internal void ApplyLoad(object load, C_vector[] f, C_vector[] q, C_vector[] a, double[] an)
         {
             var pl = load as FEPointLoad;
             var rl = load as FERegionLoad;
@@ -164,10 +215,16 @@ namespace SawapanStatRhino
             {
                 if (rl.Contains(PointOn(Beams[j], 0.5), Tolerance)) q[j] += rl.LineLoad.ToCVector();
             }
+            for (int j = 0; j < Quads.Count; j++)
+            {
+                if (!rl.Contains(Quads[j].Centre.ToPoint3d(), Tolerance)) continue;
+                a[j] += rl.AreaLoad.ToCVector();
+                an[j] += rl.AreaNormalLoad;
+            }
         }
 
         /// <summary>
-        /// Numbers the free DOFs, assembles the stiffness of the beams into the skyline and factorises it; throws
+        /// Numbers the free DOFs, assembles the stiffness of the beams and quads into the skyline and factorises it; throws
         /// when the model can move freely (a mechanism or too few supports), leaving zero results.
         /// </summary>
         void Factorize()
@@ -195,6 +252,13 @@ namespace SawapanStatRhino
                 beamK.Add(k);
                 AddElement(new[] { b.Node0, b.Node1 }, k);
             }
+            quadK.Clear();
+            foreach (StatShellQuad q in Quads)
+            {
+                double[,] k = Rotate(q.Stiffness(), q.Csys);
+                quadK.Add(k);
+                AddElement(q.Node, k);
+            }
             int bad = K.Factor();
             if (bad < 0) return;
             foreach (StatBeam b in Beams) b.TotalLoad = new C_vector();
@@ -219,13 +283,14 @@ namespace SawapanStatRhino
 
         /// <summary>
         /// The load vector of a case (the model loads, the case's loads and the self weight × DeadLoadFactor × the case's
-        /// SelfWeightFactor × StiffnessMultiplier, beam line loads as consistent nodal loads) solved into displacements by DOF;
-        /// sets TotalLoad.
+        /// SelfWeightFactor × StiffnessMultiplier, beam line loads and quad area loads as consistent nodal loads) solved
+        /// into displacements by DOF; sets TotalLoad.
         /// </summary>
         double[] Displacements(RStatLoadCase lc)
         {
-            C_vector[] f = Nodes.Select(n => n.Load).ToArray(), q = Beams.Select(b => b.AppliedLoad).ToArray();
-            if (lc != null) foreach (object l in lc.Loads) ApplyLoad(l, f, q);
+            C_vector[] f = Nodes.Select(n => n.Load).ToArray(), q = Beams.Select(b => b.AppliedLoad).ToArray(), a = Quads.Select(s => s.AppliedAreaLoad).ToArray();
+            double[] an = Quads.Select(s => s.NormalAreaLoad).ToArray();
+            if (lc != null) foreach (object l in lc.Loads) ApplyLoad(l, f, q, a, an);
             double sw = -Gravity * DeadLoadFactor * (lc == null ? 1 : lc.SelfWeightFactor);
             var F = new double[eq.Length];
             for (int i = 0; i < Nodes.Count; i++) Add(F, 6 * i, f[i]);
@@ -236,6 +301,13 @@ namespace SawapanStatRhino
                 double[] fe = BeamLoads(b);
                 for (int k = 0; k < 12; k++) F[6 * (k < 6 ? b.Node0.id : b.Node1.id) + k % 6] += fe[k];
             }
+            for (int j = 0; j < Quads.Count; j++)
+            {
+                StatShellQuad s = Quads[j];
+                C_vector p = a[j] + s.Csys.Ez * an[j] + new C_vector(0, 0, sw * s.Material.Density * s.Thickness * s.StiffnessMultiplier);
+                double[] w = s.NodeAreas();
+                for (int k = 0; k < 4; k++) Add(F, 6 * s.Node[k].id, p * w[k]);
+            }
             var rhs = new double[eq.Count(e => e >= 0)];
             for (int d = 0; d < eq.Length; d++) if (eq[d] >= 0) rhs[eq[d]] = F[d];
             double[] x = K.Solve(rhs);
@@ -243,8 +315,9 @@ namespace SawapanStatRhino
         }
 
         /// <summary>
-        /// Node displacements and rotations, beam end forces (global, on the beam), MaxStress, MaximumDisplacement and
-        /// TotalWeight (9.81·ρ·A·L·StiffnessMultiplier: the multiplier scales a beam's area).
+        /// Node displacements and rotations, beam end forces (global, on the beam), MaxStress, quad resultants and stresses,
+        /// MaximumDisplacement and TotalWeight (9.81·ρ·volume·StiffnessMultiplier: the multiplier scales a beam's area
+        /// and a quad's material).
         /// </summary>
         void Results(double[] u)
         {
@@ -268,6 +341,13 @@ namespace SawapanStatRhino
                 b.MaxStress = Enumerable.Range(0, 11).Max(i => Value(b, b.Axes(), i / 10.0, FRAMECOLORMODE.MAX_STRESS));
                 TotalWeight += Gravity * b.CrossSection.MassPerLength * b.Length * b.StiffnessMultiplier;
             }
+            foreach (StatShellQuad q in Quads)
+            {
+                C_vector[] R = { q.Csys.Ex, q.Csys.Ey, q.Csys.Ez };
+                double[] ug = QuadDofs(q, u);
+                q.SetResults(Enumerable.Range(0, 24).Select(i => Enumerable.Range(0, 3).Sum(c => Comp(R[i % 3], c) * ug[i / 3 * 3 + c])).ToArray());
+                TotalWeight += Gravity * q.Material.Density * q.Area * q.Thickness * q.StiffnessMultiplier;
+            }
         }
 
         /// <summary>Global 12×12 stiffness of a beam: E, G, A, Iyy, Izz, Jxx times its StiffnessMultiplier, section z along Axes().Ez.</summary>
@@ -284,12 +364,18 @@ namespace SawapanStatRhino
             }
             Bend(k, 1, 5, E * cs.Izz, L, 1);
             Bend(k, 2, 4, E * cs.Iyy, L, -1);
-            CCoordSystem ax = b.Axes();
+            return Rotate(k, b.Axes());
+        }
+
+        /// <summary>A matrix over local DOF triples (components along ax's Ex, Ey, Ez) turned to global axes.</summary>
+        static double[,] Rotate(double[,] k, CCoordSystem ax)
+        {
             C_vector[] R = { ax.Ex, ax.Ey, ax.Ez };
-            var g = new double[12, 12];
-            for (int i = 0; i < 12; i++)
+            int n = k.GetLength(0);
+            var g = new double[n, n];
+            for (int i = 0; i < n; i++)
             {
-                for (int j = 0; j < 12; j++)
+                for (int j = 0; j < n; j++)
                 {
                     for (int p = 0; p < 3; p++)
                     {
@@ -411,12 +497,12 @@ namespace SawapanStatRhino
         }
 
         /// <summary>
-        /// Optimality-criteria step: x_new = x·√(p·energy/x / (λ·V)) within ±0.2 and [0.01, 1], λ found by bisection so
-        /// that Σ x_new·V = target·Σ V; StiffnessMultiplier = x_new^p.
+        /// Optimality-criteria step from the multipliers x^p: x_new = x·√(p·energy/x / (λ·V)) within ±0.2 and [0.01, 1],
+        /// λ found by bisection so that Σ x_new·V = target·Σ V; returns the new multipliers x_new^p.
         /// </summary>
-        void UpdateBeams(double[] energy, double target, double p)
+        static double[] Update(IEnumerable<double> multipliers, double[] V, double[] energy, double target, double p)
         {
-            double[] x = Beams.Select(b => Math.Pow(b.StiffnessMultiplier, 1 / p)).ToArray(), V = Beams.Select(b => b.CrossSection.Area * b.Length).ToArray();
+            double[] x = multipliers.Select(m => Math.Pow(m, 1 / p)).ToArray();
             double lo = 1e-40, hi = 1e40, goal = target * V.Sum();
             double[] xn = x;
             for (int it = 0; it < 200 && hi > lo * (1 + 1e-9); it++)
@@ -426,7 +512,18 @@ namespace SawapanStatRhino
                 if (xn.Select((xi, j) => xi * V[j]).Sum() > goal) lo = mid;
                 else hi = mid;
             }
-            for (int j = 0; j < Beams.Count; j++) Beams[j].StiffnessMultiplier = Math.Pow(xn[j], p);
+            return xn.Select(v => Math.Pow(v, p)).ToArray();
+        }
+
+        static double Energy(double[,] k, double[] ue)
+        {
+            double[] ku = Multiply(k, ue);
+            return Enumerable.Range(0, ue.Length).Sum(i => ue[i] * ku[i]);
+        }
+
+        static double[] QuadDofs(StatShellQuad q, double[] u)
+        {
+            return Enumerable.Range(0, 24).Select(k => u[6 * q.Node[k / 6].id + k % 6]).ToArray();
         }
 
         static double[] BeamDofs(StatBeam b, double[] u)
