@@ -141,12 +141,12 @@ namespace SawapanStatica
 
         /// <summary>
         /// Solves K u = f for stiffness density^p, the supports holding their prescribed displacements;
-        /// spring (if given) adds to the diagonal. Banded Cholesky: the nodes are numbered across the
-        /// shorter side of the grid.
+        /// spring (if given) adds to the diagonal. Skyline Cholesky: the nodes are numbered across the
+        /// shorter side of the grid, which keeps the profile narrow.
         /// </summary>
         double[] Solve(double[] f, double p, double[] spring)
         {
-            int n = f.Length, bw = 0;
+            int n = f.Length;
             var fix = new bool[n];
             var d = new double[n];
             foreach (var nd in Nodes.Values)
@@ -154,8 +154,9 @@ namespace SawapanStatica
                 if ((nd.SupportType & BOUNDARYCONDITIONS.NODE_X) != 0) { fix[2 * nd.id] = true; d[2 * nd.id] = nd.PrescribedDisplacement.x; }
                 if ((nd.SupportType & BOUNDARYCONDITIONS.NODE_Y) != 0) { fix[2 * nd.id + 1] = true; d[2 * nd.id + 1] = nd.PrescribedDisplacement.y; }
             }
-            foreach (var q in Quads.Values) { var g = Dofs(q); bw = Math.Max(bw, g.Max() - g.Min()); }
-            var a = new double[n, bw + 1];
+            var first = Enumerable.Range(0, n).ToArray();
+            foreach (var q in Quads.Values) { var g = Dofs(q); foreach (int i in g) first[i] = Math.Min(first[i], g.Min()); }
+            var a = new Skyline(first);
             var r = (double[])f.Clone();
             foreach (var q in Quads.Values)
             {
@@ -166,34 +167,16 @@ namespace SawapanStatica
                     {
                         if (fix[g[i]]) continue;
                         if (fix[g[j]]) r[g[i]] -= e * KE[i, j] * d[g[j]];
-                        else if (g[i] >= g[j]) a[g[i], g[i] - g[j]] += e * KE[i, j];
+                        else if (g[i] >= g[j]) a.Add(g[i], g[j], e * KE[i, j]);
                     }
             }
             for (int i = 0; i < n; i++)
             {
-                if (fix[i]) { a[i, 0] = 1; r[i] = d[i]; }
-                else if (spring != null) a[i, 0] += spring[i];
+                if (fix[i]) { a.Add(i, i, 1); r[i] = d[i]; }
+                else if (spring != null) a.Add(i, i, spring[i]);
             }
-            for (int i = 0; i < n; i++)
-                for (int j = Math.Max(0, i - bw); j <= i; j++)
-                {
-                    double s = a[i, i - j];
-                    for (int k = Math.Max(0, i - bw); k < j; k++) s -= a[i, i - k] * a[j, j - k];
-                    if (i > j) a[i, i - j] = s / a[j, 0];
-                    else if (s > 1e-10 * a[i, 0]) a[i, 0] = Math.Sqrt(s);
-                    else throw Fail("The model can move freely: its supports must hold it in X and Y.");
-                }
-            for (int i = 0; i < n; i++)
-            {
-                for (int k = Math.Max(0, i - bw); k < i; k++) r[i] -= a[i, i - k] * r[k];
-                r[i] /= a[i, 0];
-            }
-            for (int i = n - 1; i >= 0; i--)
-            {
-                for (int k = i + 1; k <= Math.Min(n - 1, i + bw); k++) r[i] -= a[k, k - i] * r[k];
-                r[i] /= a[i, 0];
-            }
-            return r;
+            if (a.Factor() >= 0) throw Fail("The model can move freely: its supports must hold it in X and Y.");
+            return a.Solve(r);
         }
 
         /// <summary>Stores u in the nodes, and the stresses, Von Mises stresses and MaxDeflection it gives.</summary>
