@@ -553,24 +553,9 @@ namespace SawapanStatRhino
                         rows[ia][idx[3 * t + b]] = v + W[t] * (g[3 * t + a] * g[3 * t + b]);
                     }
                 }
-            double[] x = start != null ? (double[])start.Clone() : new double[n], res = new double[n], z = new double[n], p = new double[n], ap = new double[n], diag = new double[n];
-            Func<double[], double[], double> dot = (s, y) => { double d = 0; for (int i = 0; i < n; i++) d += s[i] * y[i]; return d; };
-            Action<double[], double[]> mul = (s, y) => { for (int i = 0; i < n; i++) { double d = 0; foreach (var kv in rows[i]) d += kv.Value * s[kv.Key]; y[i] = d; } };
+            double[] x = start != null ? (double[])start.Clone() : new double[n], diag = new double[n];
             for (int i = 0; i < n; i++) diag[i] = rows[i].TryGetValue(i, out double dd) && dd > 0 ? dd : 1;
-            mul(x, ap);
-            for (int i = 0; i < n; i++) { res[i] = rhs[i] - ap[i]; p[i] = z[i] = res[i] / diag[i]; }
-            double rz = dot(res, z), stop = 1e-24 * Math.Max(dot(rhs, rhs), 1e-300);
-            for (int it = 0; it < 10 * n + 100 && dot(res, res) > stop; it++)
-            {
-                mul(p, ap);
-                double pap = dot(p, ap);
-                if (pap <= 0) break;
-                double al = rz / pap;
-                for (int i = 0; i < n; i++) { x[i] += al * p[i]; res[i] -= al * ap[i]; z[i] = res[i] / diag[i]; }
-                double rz1 = dot(res, z);
-                for (int i = 0; i < n; i++) p[i] = z[i] + rz1 / rz * p[i];
-                rz = rz1;
-            }
+            ConjugateGradient.Solve((s, y) => { for (int i = 0; i < n; i++) { double d = 0; foreach (var kv in rows[i]) d += kv.Value * s[kv.Key]; y[i] = d; } }, diag, rhs, x, 1e-12, 10 * n + 100);
             return x;
         }
 

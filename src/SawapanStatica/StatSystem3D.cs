@@ -383,41 +383,20 @@ namespace SawapanStatica
             for (int i = 0; i < y.Length; i++) if (!act[i]) y[i] = 0;
         }
 
-        /// <summary>Jacobi-preconditioned conjugate gradients for K x = f, starting from x.</summary>
+        /// <summary>Jacobi-preconditioned conjugate gradients for K x = f over the free DOFs, starting from x.</summary>
         void Pcg(double[] f, double[] x, double[] s)
         {
             int m = f.Length;
             var dg = new double[m];
             for (int e = 0; e < cs.Length; e++) for (int r = 0; r < 24; r++) dg[dof[24 * e + r]] += s[e] * K0[25 * r];
-            var r0 = new double[m];
-            var q = new double[m];
-            var z = new double[m];
-            MulK(x, q, s);
-            for (int i = 0; i < m; i++) r0[i] = act[i] ? f[i] - q[i] : 0;
-            double fn = Math.Sqrt(f.Sum(v => v * v)), rz = 0;
-            if (fn == 0)
+            var b = new double[m];
+            for (int i = 0; i < m; i++) if (act[i]) b[i] = f[i]; else dg[i] = 1;
+            if (Array.TrueForAll(b, v => v == 0))
             {
                 Array.Clear(x, 0, m);
                 return;
             }
-            for (int i = 0; i < m; i++) { z[i] = act[i] ? r0[i] / dg[i] : 0; rz += r0[i] * z[i]; }
-            var pd = (double[])z.Clone();
-            for (int it = 0; it < 5000 && Math.Sqrt(r0.Sum(v => v * v)) > 1e-8 * fn; it++)
-            {
-                MulK(pd, q, s);
-                double pq = 0, rzn = 0;
-                for (int i = 0; i < m; i++) pq += pd[i] * q[i];
-                double al = rz / pq;
-                for (int i = 0; i < m; i++)
-                {
-                    x[i] += al * pd[i];
-                    r0[i] -= al * q[i];
-                    z[i] = act[i] ? r0[i] / dg[i] : 0;
-                    rzn += r0[i] * z[i];
-                }
-                for (int i = 0; i < m; i++) pd[i] = z[i] + rzn / rz * pd[i];
-                rz = rzn;
-            }
+            ConjugateGradient.Solve((v, y) => MulK(v, y, s), dg, b, x, 1e-8, 5000);
         }
 
         /// <summary>The strain-displacement matrix (6×24; strains xx,yy,zz,xy,yz,zx) of a cube of edge h at local point (ξ,η,ζ).</summary>
