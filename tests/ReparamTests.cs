@@ -12,11 +12,11 @@ namespace Millipede.Tests
 {
     public class ReparamTests
     {
-        // A flat 4.6 x 4.6 grid of 10 x 10 quads.
-        static Mesh Grid()
+        // A flat grid of 10 x 10 quads, 4.6 x 4.6 unless the cell is given.
+        static Mesh Grid(double cell = 0.46)
         {
             var m = new Mesh();
-            for (int j = 0; j < 121; j++) m.Vertices.Add(j % 11 * 0.46, j / 11 * 0.46, 0);
+            for (int j = 0; j < 121; j++) m.Vertices.Add(j % 11 * cell, j / 11 * cell, 0);
             for (int j = 0; j < 110; j++) if (j % 11 < 10) m.Faces.AddFace(j, j + 1, j + 12, j + 11);
             return m;
         }
@@ -114,7 +114,7 @@ namespace Millipede.Tests
             var c = Add<ROUT_Curves>(doc, GridSystem(doc, field));
             doc.NewSolution(false);
             object[] lines = Run.Values(c.Params.Output[0]);
-            Assert.Equal(8, lines.Length);
+            Assert.Equal(10, lines.Length);
             Assert.Equal(new[] { 1.0, 2, 3, 4 }, Levels(lines, 1));
         }
 
@@ -146,9 +146,12 @@ namespace Millipede.Tests
             var sys = GridSystem(doc);
             var q = Add<ROUT_Quads>(doc, sys);
             var p = Add<ROUT_Planes>(doc, sys);
+            var q5 = Add<ROUT_Quads>(doc, Reparam(doc, Grid(0.5), Along(new Vector3d(1, 0, 0))).Params.Output[0]);
             doc.NewSolution(false);
             var m = (Mesh)Run.Values(q.Params.Output[0])[0];
             Assert.Equal(new[] { 25, 16 }, new[] { m.Vertices.Count, m.Faces.Count });
+            // A 5 x 5 grid: the nodes on its upper borders are found too.
+            Assert.Equal(36, ((Mesh)Run.Values(q5.Params.Output[0])[0]).Vertices.Count);
             Assert.Equal(25, Run.Values(p.Params.Output[0]).Count(x => ((Plane)x).XAxis.X > 0.999 && Math.Abs(((Plane)x).Origin.X % 1 - 0.5) > 0.49));
             Assert.All(Run.Values(p.Params.Output[1]), x => Assert.Equal(1.0, (double)x, 6));
         }

@@ -246,19 +246,23 @@ namespace SawapanStatRhino
             {
                 // Values within round-off of a line are put on it, so lines along vertices stay whole.
                 double[] val = (fam == 0 ? U : Vp).Select(x => Math.Abs(x * NetDensity - Math.Round(x * NetDensity)) < 1e-9 ? Math.Round(x * NetDensity) / NetDensity : x).ToArray();
+                // A level on a vertex counts as above it, except on the lowest value, where it counts as
+                // below: so a line on the lower border is drawn like the one on the upper border.
+                double min = val.Min();
                 foreach (var t in Faces)
                 {
                     int q = 3 * t.Index;
                     double lo = Math.Min(val[wedge[q]], Math.Min(val[wedge[q + 1]], val[wedge[q + 2]]));
                     double hi = Math.Max(val[wedge[q]], Math.Max(val[wedge[q + 1]], val[wedge[q + 2]]));
-                    for (int j = (int)Math.Floor(lo * NetDensity) + 1; j <= (int)Math.Floor(hi * NetDensity); j++)
+                    for (int j = (int)Math.Floor(lo * NetDensity) + (lo == min ? 0 : 1); j <= (int)Math.Floor(hi * NetDensity); j++)
                     {
                         double lev = j / (double)NetDensity;
+                        Func<double, bool> above = x => lev == min ? x > lev : x >= lev;
                         var seg = new List<(int, int, int, int)>();
                         for (int c = 0; c < 3; c++)
                         {
                             int wa = wedge[q + c], wb = wedge[q + (c + 1) % 3];
-                            if (val[wa] >= lev == val[wb] >= lev) continue;
+                            if (above(val[wa]) == above(val[wb])) continue;
                             if (wa > wb) { int s = wa; wa = wb; wb = s; }
                             var key = (wa, wb, fam, j);
                             double f = (lev - val[wa]) / (val[wb] - val[wa]);
@@ -581,8 +585,9 @@ namespace SawapanStatRhino
                 {
                     int q = 3 * t;
                     double[] us = { U[wedge[q]], U[wedge[q + 1]], U[wedge[q + 2]] }, vs = { Vp[wedge[q]], Vp[wedge[q + 1]], Vp[wedge[q + 2]] };
-                    for (int i = (int)Math.Floor(Math.Min(us[0], Math.Min(us[1], us[2])) * dn); i <= (int)Math.Floor(Math.Max(us[0], Math.Max(us[1], us[2])) * dn); i++)
-                        for (int j = (int)Math.Floor(Math.Min(vs[0], Math.Min(vs[1], vs[2])) * dn); j <= (int)Math.Floor(Math.Max(vs[0], Math.Max(vs[1], vs[2])) * dn); j++)
+                    // Widened by the round-off that GetPolylines snaps, so a facet reaching a net line covers its cell.
+                    for (int i = (int)Math.Floor(Math.Min(us[0], Math.Min(us[1], us[2])) * dn - 1e-9); i <= (int)Math.Floor(Math.Max(us[0], Math.Max(us[1], us[2])) * dn + 1e-9); i++)
+                        for (int j = (int)Math.Floor(Math.Min(vs[0], Math.Min(vs[1], vs[2])) * dn - 1e-9); j <= (int)Math.Floor(Math.Max(vs[0], Math.Max(vs[1], vs[2])) * dn + 1e-9); j++)
                         {
                             if (!buckets.ContainsKey((i, j))) buckets[(i, j)] = new List<int>();
                             buckets[(i, j)].Add(t);
