@@ -147,13 +147,14 @@ namespace Millipede.Tests
             // Two cantilevers, one loaded: the other thins out, the loaded one keeps its stiffness.
             var s = Frame(out _, new object[] { Ln(0, 0, 1, 0), Ln(0, 0, 0, 1) }, Kn(1));
             var frames = Add(new MillC_FEResultFrames(), s);
-            double before = (double)Out(s, 1)[0];
+            double before = (double)Out(s, 1)[0], weight = (double)Out(s, 2)[0];
             s.Params.Input[2].SetPersistentData(2);
             s.Params.Input[4].SetPersistentData(0.9);
             s.ExpireSolution(true);
             double[] m = Out(frames, 5).Cast<double>().ToArray();
             Assert.Equal(1, m[0], 9);
             Assert.Equal(0.6 * 0.6, m[1], 9);
+            Assert.Equal((1 + 0.6) / 2 * weight, (double)Out(s, 2)[0], 6);
             Assert.Equal(before, (double)Out(s, 1)[0], 12);
 
             RectangleF r = s.Attributes.Bounds;

@@ -28,6 +28,7 @@ namespace SawapanStatRhino
         Skyline K;
         readonly List<double[,]> beamK = new List<double[,]>(), quadK = new List<double[,]>();
         ProgressWindow progress;
+        double beamPenaltyUsed = 1, quadPenaltyUsed = 1; // of each kind's last optimisation: density = StiffnessMultiplier^(1/P)
 
         /// <summary>Removes nodes, elements, load cases and results.</summary>
         public override void Clear()
@@ -74,11 +75,13 @@ namespace SawapanStatRhino
                     {
                         double[] m = Update(Beams.Select(b => b.StiffnessMultiplier), Beams.Select(b => b.CrossSection.Area * b.Length).ToArray(), ebeam, beamTarget, beamPenalty);
                         for (int j = 0; j < Beams.Count; j++) Beams[j].StiffnessMultiplier = m[j];
+                        beamPenaltyUsed = beamPenalty;
                     }
                     if (it < quadIterations)
                     {
                         double[] m = Update(Quads.Select(q => q.StiffnessMultiplier), Quads.Select(q => q.Area * q.Thickness).ToArray(), equad, quadTarget, quadPenalty);
                         for (int j = 0; j < Quads.Count; j++) Quads[j].StiffnessMultiplier = m[j];
+                        quadPenaltyUsed = quadPenalty;
                     }
                     if (progress != null) progress.Advance(it + 1, steps);
                 }
@@ -283,7 +286,7 @@ namespace SawapanStatRhino
 
         /// <summary>
         /// The load vector of a case (the model loads, the case's loads and the self weight × DeadLoadFactor × the case's
-        /// SelfWeightFactor × StiffnessMultiplier, beam line loads and quad area loads as consistent nodal loads) solved
+        /// SelfWeightFactor × the density StiffnessMultiplier^(1/P), beam line loads and quad area loads as consistent nodal loads) solved
         /// into displacements by DOF; sets TotalLoad.
         /// </summary>
         double[] Displacements(RStatLoadCase lc)
@@ -297,14 +300,14 @@ namespace SawapanStatRhino
             for (int j = 0; j < Beams.Count; j++)
             {
                 StatBeam b = Beams[j];
-                b.TotalLoad = q[j] + new C_vector(0, 0, sw * b.CrossSection.MassPerLength * b.StiffnessMultiplier);
+                b.TotalLoad = q[j] + new C_vector(0, 0, sw * b.CrossSection.MassPerLength * Math.Pow(b.StiffnessMultiplier, 1 / beamPenaltyUsed));
                 double[] fe = BeamLoads(b);
                 for (int k = 0; k < 12; k++) F[6 * (k < 6 ? b.Node0.id : b.Node1.id) + k % 6] += fe[k];
             }
             for (int j = 0; j < Quads.Count; j++)
             {
                 StatShellQuad s = Quads[j];
-                C_vector p = a[j] + s.Csys.Ez * an[j] + new C_vector(0, 0, sw * s.Material.Density * s.Thickness * s.StiffnessMultiplier);
+                C_vector p = a[j] + s.Csys.Ez * an[j] + new C_vector(0, 0, sw * s.Material.Density * s.Thickness * Math.Pow(s.StiffnessMultiplier, 1 / quadPenaltyUsed));
                 double[] w = s.NodeAreas();
                 for (int k = 0; k < 4; k++) Add(F, 6 * s.Node[k].id, p * w[k]);
             }
@@ -316,8 +319,8 @@ namespace SawapanStatRhino
 
         /// <summary>
         /// Node displacements and rotations, beam end forces (global, on the beam), MaxStress, quad resultants and stresses,
-        /// MaximumDisplacement and TotalWeight (9.81·ρ·volume·StiffnessMultiplier: the multiplier scales a beam's area
-        /// and a quad's material).
+        /// MaximumDisplacement and TotalWeight (9.81·ρ·volume·density, the density StiffnessMultiplier^(1/P) of the last
+        /// optimisation: it scales a beam's area and a quad's material).
         /// </summary>
         void Results(double[] u)
         {
@@ -339,14 +342,14 @@ namespace SawapanStatRhino
                 b.ForceAtNode1 = new C_vector(r[6], r[7], r[8]);
                 b.MomentAt1 = new C_vector(r[9], r[10], r[11]);
                 b.MaxStress = Enumerable.Range(0, 11).Max(i => Value(b, b.Axes(), i / 10.0, FRAMECOLORMODE.MAX_STRESS));
-                TotalWeight += Gravity * b.CrossSection.MassPerLength * b.Length * b.StiffnessMultiplier;
+                TotalWeight += Gravity * b.CrossSection.MassPerLength * b.Length * Math.Pow(b.StiffnessMultiplier, 1 / beamPenaltyUsed);
             }
             foreach (StatShellQuad q in Quads)
             {
                 C_vector[] R = { q.Csys.Ex, q.Csys.Ey, q.Csys.Ez };
                 double[] ug = QuadDofs(q, u);
                 q.SetResults(Enumerable.Range(0, 24).Select(i => Enumerable.Range(0, 3).Sum(c => Comp(R[i % 3], c) * ug[i / 3 * 3 + c])).ToArray());
-                TotalWeight += Gravity * q.Material.Density * q.Area * q.Thickness * q.StiffnessMultiplier;
+                TotalWeight += Gravity * q.Material.Density * q.Area * q.Thickness * Math.Pow(q.StiffnessMultiplier, 1 / quadPenaltyUsed);
             }
         }
 
