@@ -109,12 +109,15 @@ namespace Millipede.Tests
                 Sup(d, Box(-.01, -.01, -.01, .01, .01, .01), 7), Sup(d, Box(-.01, .24, -.01, .01, .26, .01), 4), Load(d, Box(.875, -1, -1, 1.1, 1, 1), 1e6, 0, 0));
             var cells = C<MillC_Topo3DResultsCells>(d, O(s));
             var lines = C<MillC_Topo3DResultsStressLines>(d, O(s), new Point3d(.5, .125, .125));
+            var iso = C<MillC_Topo3DResultsIsoMesh>(d, O(s), 1e4);
             var nodes = Run.Solved(d, C<MillC_Topo3DResultsNodes>(d, O(s)));
             // F / A = 125000 Pa, half at the loaded layer's centres; u(L) = F (L - h/2) / EA.
             var pt = V(nodes).Cast<Point3d>().ToList();
             var u = V(nodes, 1).Cast<Vector3d>();
             Assert.All(V(cells).Cast<Plane>().Zip(V(cells, 1).Cast<Vector3d>(), (p, v) => v.X / (p.Origin.X < .875 ? 125000 : 62500)), r => Assert.InRange(r, .999, 1.001));
             Assert.InRange(u.Where((v, i) => pt[i].X == 1).Average(v => v.X) / 5.580e-7, .99, 1.01);
+            // The iso skin half a cell past the end moves with the end: 1.0625 + D u.
+            Assert.Equal(1.0625 + 1e4 * u.Where((v, i) => pt[i].X == 1).Max(v => v.X), ((Mesh)V(iso)[0]).GetBoundingBox(true).Max.X, 6);
             var l = ((PolylineCurve)V(lines)[0]).ToPolyline();
             Assert.Equal(0, l.Min(p => p.X), 3);
             Assert.InRange(l.Max(p => p.X), .9375, 1);

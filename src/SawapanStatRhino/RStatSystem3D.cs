@@ -131,7 +131,9 @@ namespace SawapanStatRhino
                 double t = (iso - cv[a]) / (cv[b] - cv[a]);
                 raw.Add(cp[a] + (cp[b] - cp[a]) * t);
                 vv.Add(cval[a] + (cval[b] - cval[a]) * t);
-                return ev[key] = m.Vertices.Add((raw[raw.Count - 1] + (cu[a] + (cu[b] - cu[a]) * t) * deflection).ToPoint3d());
+                // A corner with no node (the padding) moves with the node at the edge's other end.
+                C_vector ua = cu[a] ?? cu[b], ub = cu[b] ?? cu[a];
+                return ev[key] = m.Vertices.Add((raw[raw.Count - 1] + (ua + (ub - ua) * t) * deflection).ToPoint3d());
             }
             void Tri(int a, int b, int c, C_vector outward)
             {
@@ -150,7 +152,7 @@ namespace SawapanStatRhino
                             bool has = x >= 0 && y >= 0 && z >= 0 && x <= ResolutionX && y <= NY && z <= NZ && Nodes.TryGetValue(nk, out n);
                             gk[a] = (x + 1) + (long)px * ((y + 1) + (long)py * (z + 1));
                             cp[a] = Origin + new C_vector(x, y, z) * ElementSize;
-                            cu[a] = has ? n.u : new C_vector();
+                            cu[a] = has ? n.u : null;
                             cv[a] = has ? n.Density : 0;
                             cval[a] = has ? vals[nk] : 0;
                             if (cv[a] >= iso) inside++;
