@@ -314,7 +314,7 @@ namespace SawapanStatica
         void Analyse(RStatLoadCase lc, double p, double[] dc)
         {
             int n = cs.Length, m = 3 * ns.Length;
-            if (n > 0 && ns.All(x => x.SupportType == 0)) throw new InvalidOperationException("The model has no supports.");
+            if (n > 0 && ns.All(x => x.SupportType == 0)) { CloseProgress(); throw new InvalidOperationException("The model has no supports."); }
             double h = ElementSize, g = Mat.Density * 9.81 * h * h * h * DeadLoadFactor * (lc?.SelfWeightFactor ?? 1) / 8;
             var s = new double[n];
             var f = new double[m];
