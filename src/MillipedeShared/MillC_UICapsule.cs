@@ -52,6 +52,9 @@ namespace MillipedeShared
                 graphics.DrawString(outputs[i].NickName, SmallFont, text, r.Right - 2, r.Y + 2 + 10 * i, right);
             iconSlot = 0;
             DrawMe(canvas, graphics);
+            // The text is drawn here, not in DrawMe, so that overrides that set it show it too.
+            if (!string.IsNullOrEmpty(ComponentText))
+                graphics.DrawString(ComponentText, SmallFont, text, r.X + r.Width / 2, r.Y + 30, new StringFormat { Alignment = StringAlignment.Center });
             if (!string.IsNullOrEmpty(TheMessage))
                 graphics.DrawString(TheMessage, SmallFont, Brushes.Black, r.X, r.Bottom + 2);
         }
@@ -62,17 +65,12 @@ namespace MillipedeShared
         }
 
         /// <summary>
-        /// Draws the middle of the capsule: the component image and, under it, the component text.
+        /// Draws the middle of the capsule: the component image (Render draws the text under it).
         /// </summary>
         protected virtual void DrawMe(GH_Canvas canvas, Graphics graphics)
         {
             float cx = Bounds.X + Bounds.Width / 2;
             if (ComponentImage != null) graphics.DrawImage(ComponentImage, cx - 12, Bounds.Y + 4, 24, 24);
-            if (!string.IsNullOrEmpty(ComponentText))
-            {
-                var centre = new StringFormat { Alignment = StringAlignment.Center };
-                graphics.DrawString(ComponentText, SmallFont, TextBrush(), cx, Bounds.Y + 30, centre);
-            }
         }
 
         /// <summary>
