@@ -1,6 +1,9 @@
 using System.Linq;
 using Grasshopper.Kernel;
 
+// Mono's WinForms and libgdiplus are not thread-safe (text drawing and X set-up crash the test host now and then): the test classes run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Millipede.Tests
 {
     /// <summary>
