@@ -43,9 +43,6 @@ namespace SawapanStatica
         /// <summary>Factor on the self weight of the load case now on the nodes.</summary>
         protected double SelfWeightFactor = 1;
 
-        /// <summary>The window opened by LaunhProgressWindow, closed when an action is done.</summary>
-        protected ProgressWindow Progress;
-
         // There is no material input: a cell of density 1 is 1 m thick stock steel, as in the 3D twin.
         static readonly StatMaterial Mat = new StatMaterial(MATERIALTYPES.Steel, "Steel");
         static readonly double Nu = Mat.Poisson, E = Mat.Em / (1 - Nu * Nu);
@@ -204,19 +201,6 @@ namespace SawapanStatica
             }
             foreach (var nd in Nodes.Values)
                 if (count[nd.id] > 0) nd.Stress.Set(nd.Stress.xx / count[nd.id], nd.Stress.xy / count[nd.id], nd.Stress.yy / count[nd.id]);
-        }
-
-        protected void CloseProgress()
-        {
-            if (Progress != null) Progress.Close();
-            Progress = null;
-        }
-
-        /// <summary>Closes the progress window and gives the error to throw.</summary>
-        Exception Fail(string message)
-        {
-            CloseProgress();
-            return new InvalidOperationException(message);
         }
 
         /// <summary>

@@ -45,8 +45,6 @@ namespace SawapanStatica
         /// <summary>Nodal forces of each load case, by node key, as ApplyLoadCase found them.</summary>
         protected readonly Dictionary<RStatLoadCase, Dictionary<int, C_vector>> CaseLoads = new Dictionary<RStatLoadCase, Dictionary<int, C_vector>>();
 
-        protected ProgressWindow Progress;
-
         static readonly StatMaterial Mat = new StatMaterial(MATERIALTYPES.Steel, "Steel");
         static readonly int[,] Corner = { { 0, 0, 0 }, { 1, 0, 0 }, { 1, 1, 0 }, { 0, 1, 0 }, { 0, 0, 1 }, { 1, 0, 1 }, { 1, 1, 1 }, { 0, 1, 1 } };
         static readonly double[,] D0 = Elasticity();
@@ -244,12 +242,6 @@ namespace SawapanStatica
             CloseProgress();
         }
 
-        protected void CloseProgress()
-        {
-            Progress?.Close();
-            Progress = null;
-        }
-
         /// <summary>
         /// Flattens the grid for the analysis: nodes tied across periodic ends (master), the DOFs
         /// of each cell, the free DOFs (act) and the cells' neighbours.
@@ -314,7 +306,7 @@ namespace SawapanStatica
         void Analyse(RStatLoadCase lc, double p, double[] dc)
         {
             int n = cs.Length, m = 3 * ns.Length;
-            if (n > 0 && ns.All(x => x.SupportType == 0)) { CloseProgress(); throw new InvalidOperationException("The model has no supports."); }
+            if (n > 0 && ns.All(x => x.SupportType == 0)) throw Fail("The model has no supports.");
             double h = ElementSize, g = Mat.Density * 9.81 * h * h * h * DeadLoadFactor * (lc?.SelfWeightFactor ?? 1) / 8;
             var s = new double[n];
             var f = new double[m];

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using SawapanStatRhino;
 
@@ -41,6 +42,22 @@ namespace SawapanStatica
 
         /// <summary>Index into LoadCases of the case analysed when not all cases are.</summary>
         public int CurrentLoadCase { get; set; }
+
+        /// <summary>The window opened by LaunhProgressWindow, closed when an action is done.</summary>
+        protected ProgressWindow Progress;
+
+        protected void CloseProgress()
+        {
+            Progress?.Close();
+            Progress = null;
+        }
+
+        /// <summary>Closes the progress window and gives the error to throw.</summary>
+        protected Exception Fail(string message)
+        {
+            CloseProgress();
+            return new InvalidOperationException(message);
+        }
 
         /// <summary>Puts the load case's loads on the grid, as RStatLoadCase.Apply asks.</summary>
         public abstract void ApplyLoadCase(RStatLoadCase loadCase, bool keepExisting);
