@@ -28,7 +28,7 @@ namespace SawapanStatRhino
         Skyline K;
         readonly List<double[,]> beamK = new List<double[,]>(), quadK = new List<double[,]>();
         ProgressWindow progress;
-        double beamPenaltyUsed = 1, quadPenaltyUsed = 1; // of each kind's last optimisation: density = StiffnessMultiplier^(1/P)
+        double beamPenaltyUsed = 1, quadPenaltyUsed = 1; // the P of each kind's last optimisation
 
         /// <summary>Removes nodes, elements, load cases and results.</summary>
         public override void Clear()
@@ -300,14 +300,14 @@ namespace SawapanStatRhino
             for (int j = 0; j < Beams.Count; j++)
             {
                 StatBeam b = Beams[j];
-                b.TotalLoad = q[j] + new C_vector(0, 0, sw * b.CrossSection.MassPerLength * Math.Pow(b.StiffnessMultiplier, 1 / beamPenaltyUsed));
+                b.TotalLoad = q[j] + new C_vector(0, 0, sw * b.CrossSection.MassPerLength * Density(b));
                 double[] fe = BeamLoads(b);
                 for (int k = 0; k < 12; k++) F[6 * (k < 6 ? b.Node0.id : b.Node1.id) + k % 6] += fe[k];
             }
             for (int j = 0; j < Quads.Count; j++)
             {
                 StatShellQuad s = Quads[j];
-                C_vector p = a[j] + s.Csys.Ez * an[j] + new C_vector(0, 0, sw * s.Material.Density * s.Thickness * Math.Pow(s.StiffnessMultiplier, 1 / quadPenaltyUsed));
+                C_vector p = a[j] + s.Csys.Ez * an[j] + new C_vector(0, 0, sw * s.Material.Density * s.Thickness * Density(s));
                 double[] w = s.NodeAreas();
                 for (int k = 0; k < 4; k++) Add(F, 6 * s.Node[k].id, p * w[k]);
             }
@@ -342,16 +342,21 @@ namespace SawapanStatRhino
                 b.ForceAtNode1 = new C_vector(r[6], r[7], r[8]);
                 b.MomentAt1 = new C_vector(r[9], r[10], r[11]);
                 b.MaxStress = Enumerable.Range(0, 11).Max(i => Value(b, b.Axes(), i / 10.0, FRAMECOLORMODE.MAX_STRESS));
-                TotalWeight += Gravity * b.CrossSection.MassPerLength * b.Length * Math.Pow(b.StiffnessMultiplier, 1 / beamPenaltyUsed);
+                TotalWeight += Gravity * b.CrossSection.MassPerLength * b.Length * Density(b);
             }
             foreach (StatShellQuad q in Quads)
             {
                 C_vector[] R = { q.Csys.Ex, q.Csys.Ey, q.Csys.Ez };
                 double[] ug = QuadDofs(q, u);
                 q.SetResults(Enumerable.Range(0, 24).Select(i => Enumerable.Range(0, 3).Sum(c => Comp(R[i % 3], c) * ug[i / 3 * 3 + c])).ToArray());
-                TotalWeight += Gravity * q.Material.Density * q.Area * q.Thickness * Math.Pow(q.StiffnessMultiplier, 1 / quadPenaltyUsed);
+                TotalWeight += Gravity * q.Material.Density * q.Area * q.Thickness * Density(q);
             }
         }
+
+        /// <summary>The density of a beam or quad, which scales its mass: StiffnessMultiplier^(1/P), P of its kind's last optimisation.</summary>
+        double Density(StatBeam b) => Math.Pow(b.StiffnessMultiplier, 1 / beamPenaltyUsed);
+
+        double Density(StatShellQuad q) => Math.Pow(q.StiffnessMultiplier, 1 / quadPenaltyUsed);
 
         /// <summary>Global 12×12 stiffness of a beam: E, G, A, Iyy, Izz, Jxx times its StiffnessMultiplier, section z along Axes().Ez.</summary>
         static double[,] BeamStiffness(StatBeam b)
