@@ -249,6 +249,7 @@ namespace SawapanStatRhino
                 // A level on a vertex counts as above it, except on the lowest value, where it counts as
                 // below: so a line on the lower border is drawn like the one on the upper border.
                 double min = val.Min();
+                bool Above(double x, double lev) => lev == min ? x > lev : x >= lev;
                 foreach (var t in Faces)
                 {
                     int q = 3 * t.Index;
@@ -257,12 +258,11 @@ namespace SawapanStatRhino
                     for (int j = (int)Math.Floor(lo * NetDensity) + (lo == min ? 0 : 1); j <= (int)Math.Floor(hi * NetDensity); j++)
                     {
                         double lev = j / (double)NetDensity;
-                        Func<double, bool> above = x => lev == min ? x > lev : x >= lev;
                         var seg = new List<(int, int, int, int)>();
                         for (int c = 0; c < 3; c++)
                         {
                             int wa = wedge[q + c], wb = wedge[q + (c + 1) % 3];
-                            if (above(val[wa]) == above(val[wb])) continue;
+                            if (Above(val[wa], lev) == Above(val[wb], lev)) continue;
                             if (wa > wb) { int s = wa; wa = wb; wb = s; }
                             var key = (wa, wb, fam, j);
                             double f = (lev - val[wa]) / (val[wb] - val[wa]);
