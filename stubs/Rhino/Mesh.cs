@@ -194,9 +194,19 @@ namespace Rhino.Geometry
 
 namespace Rhino.Geometry.Collections
 {
-    public class MeshVertexList : IEnumerable<Point3f>
+    /// <summary>What the mesh's lists share: their items in L, read and set by index, cleared and enumerated.</summary>
+    public abstract class MeshList<T> : IEnumerable<T>
     {
-        readonly Mesh m; internal readonly List<Point3f> L = new List<Point3f>();
+        internal readonly List<T> L = new List<T>();
+        public T this[int index] { get => L[index]; set => L[index] = value; }
+        public void Clear() => L.Clear();
+        public IEnumerator<T> GetEnumerator() => L.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+    }
+
+    public class MeshVertexList : MeshList<Point3f>
+    {
+        readonly Mesh m;
         internal MeshVertexList(Mesh mesh) { m = mesh; }
         /// <summary>Setting a larger count adds vertices at the origin; a smaller one drops the last vertices.</summary>
         public int Count
@@ -204,7 +214,6 @@ namespace Rhino.Geometry.Collections
             get => L.Count;
             set { if (value < L.Count) L.RemoveRange(value, L.Count - value); else while (L.Count < value) L.Add(new Point3f()); }
         }
-        public Point3f this[int index] { get => L[index]; set => L[index] = value; }
         public int Add(float x, float y, float z) { L.Add(new Point3f(x, y, z)); return L.Count - 1; }
         public int Add(double x, double y, double z) => Add((float)x, (float)y, (float)z);
         public int Add(Point3d vertex) => Add(vertex.X, vertex.Y, vertex.Z);
@@ -218,7 +227,6 @@ namespace Rhino.Geometry.Collections
         }
         public Point3d Point3dAt(int index) => L[index];
         public Point3d[] ToPoint3dArray() { var a = new Point3d[L.Count]; for (int i = 0; i < a.Length; i++) a[i] = L[i]; return a; }
-        public void Clear() => L.Clear();
         /// <summary>Merges vertices at the same location (and, unless ignored, with equal normals / colours and texture coordinates); faces are renumbered.</summary>
         public bool CombineIdentical(bool ignoreNormals, bool ignoreAdditional)
         {
@@ -244,13 +252,11 @@ namespace Rhino.Geometry.Collections
             }
             return true;
         }
-        public IEnumerator<Point3f> GetEnumerator() => L.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
     }
 
-    public class MeshFaceList : IEnumerable<MeshFace>
+    public class MeshFaceList : MeshList<MeshFace>
     {
-        readonly Mesh m; internal readonly List<MeshFace> L = new List<MeshFace>();
+        readonly Mesh m;
         internal MeshFaceList(Mesh mesh) { m = mesh; }
         /// <summary>Setting a larger count adds faces (0,0,0); a smaller one drops the last faces.</summary>
         public int Count
@@ -258,7 +264,6 @@ namespace Rhino.Geometry.Collections
             get => L.Count;
             set { if (value < L.Count) L.RemoveRange(value, L.Count - value); else while (L.Count < value) L.Add(new MeshFace()); }
         }
-        public MeshFace this[int index] { get => L[index]; set => L[index] = value; }
         public int AddFace(int vertex1, int vertex2, int vertex3) => AddFace(new MeshFace(vertex1, vertex2, vertex3));
         public int AddFace(int vertex1, int vertex2, int vertex3, int vertex4) => AddFace(new MeshFace(vertex1, vertex2, vertex3, vertex4));
         public int AddFace(MeshFace face) { L.Add(face); return L.Count - 1; }
@@ -271,7 +276,6 @@ namespace Rhino.Geometry.Collections
             if (index == L.Count) L.Add(face); else L[index] = face;
             return true;
         }
-        public void Clear() => L.Clear();
         /// <summary>Splits each quad along its shorter diagonal: the face keeps the first triangle, the second is appended at the end.</summary>
         public bool ConvertQuadsToTriangles()
         {
@@ -289,17 +293,13 @@ namespace Rhino.Geometry.Collections
             if (!fn) m.FaceNormals.L.Clear();
             return true;
         }
-        public IEnumerator<MeshFace> GetEnumerator() => L.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
     }
 
-    public class MeshVertexNormalList : IEnumerable<Vector3f>
+    public class MeshVertexNormalList : MeshList<Vector3f>
     {
-        readonly Mesh m; internal readonly List<Vector3f> L = new List<Vector3f>();
+        readonly Mesh m;
         internal MeshVertexNormalList(Mesh mesh) { m = mesh; }
         public int Count => L.Count;
-        public Vector3f this[int index] { get => L[index]; set => L[index] = value; }
-        public void Clear() => L.Clear();
         /// <summary>Vertex normals: the normalised sum of the unit normals of the faces using each vertex (face normals are recomputed too).</summary>
         public bool ComputeNormals()
         {
@@ -314,17 +314,13 @@ namespace Rhino.Geometry.Collections
             foreach (var a in acc) { var n = a; n.Unitize(); L.Add((Vector3f)n); }
             return true;
         }
-        public IEnumerator<Vector3f> GetEnumerator() => L.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
     }
 
-    public class MeshFaceNormalList : IEnumerable<Vector3f>
+    public class MeshFaceNormalList : MeshList<Vector3f>
     {
-        readonly Mesh m; internal readonly List<Vector3f> L = new List<Vector3f>();
+        readonly Mesh m;
         internal MeshFaceNormalList(Mesh mesh) { m = mesh; }
         public int Count => L.Count;
-        public Vector3f this[int index] { get => L[index]; set => L[index] = value; }
-        public void Clear() => L.Clear();
         /// <summary>One unit normal per face (quads: cross product of the diagonals).</summary>
         public bool ComputeFaceNormals()
         {
@@ -332,27 +328,19 @@ namespace Rhino.Geometry.Collections
             foreach (var f in m.Faces.L) L.Add((Vector3f)m.FaceNormal(f));
             return true;
         }
-        public IEnumerator<Vector3f> GetEnumerator() => L.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
     }
 
-    public class MeshVertexColorList : IEnumerable<Color>
+    public class MeshVertexColorList : MeshList<Color>
     {
-        internal readonly List<Color> L = new List<Color>();
         public int Count => L.Count;
-        public Color this[int index] { get => L[index]; set => L[index] = value; }
         public int Add(Color color) { L.Add(color); return L.Count - 1; }
-        public void Clear() => L.Clear();
-        public IEnumerator<Color> GetEnumerator() => L.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
     }
 
-    public class MeshTextureCoordinateList : IEnumerable<Point2f>
+    public class MeshTextureCoordinateList : MeshList<Point2f>
     {
-        readonly Mesh m; internal readonly List<Point2f> L = new List<Point2f>();
+        readonly Mesh m;
         internal MeshTextureCoordinateList(Mesh mesh) { m = mesh; }
         public int Count => L.Count;
-        public Point2f this[int index] { get => L[index]; set => L[index] = value; }
         public int Add(float s, float t) { L.Add(new Point2f(s, t)); return L.Count - 1; }
         public int Add(double s, double t) => Add((float)s, (float)t);
         public bool SetTextureCoordinate(int index, double s, double t) => SetTextureCoordinate(index, new Point2f(s, t));
@@ -363,8 +351,5 @@ namespace Rhino.Geometry.Collections
             while (L.Count <= index) L.Add(new Point2f(0f, 0f));
             L[index] = tc; return true;
         }
-        public void Clear() => L.Clear();
-        public IEnumerator<Point2f> GetEnumerator() => L.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
     }
 }
