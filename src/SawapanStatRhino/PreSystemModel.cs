@@ -104,16 +104,7 @@ namespace SawapanStatRhino
                     if (c.ClosestPoint(p, out t) && c.PointAt(t).DistanceTo(p) <= IntersectionTolerancce) cuts[i].Add(t);
                 }
                 cuts[i].Sort();
-                var pieces = new List<Curve>();
-                foreach (double ct in cuts[i])
-                {
-                    Curve[] two = c.Split(ct);
-                    if (two == null) continue;
-                    pieces.Add(two[0]);
-                    c = two[1];
-                }
-                pieces.Add(c);
-                foreach (Curve piece in pieces)
+                foreach (Curve piece in RStatUtils.SplitAt(c, cuts[i]))
                 {
                     Polyline pl = piece.ToPolyline(CurveSubdivTolerance, 0, CurveSubdivminLength, CurveSubdivmaxLength).ToPolyline();
                     for (int k = 0; k + 1 < pl.Count; k++)

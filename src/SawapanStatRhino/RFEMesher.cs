@@ -89,17 +89,8 @@ namespace SawapanStatRhino
             /// <summary>Divides each piece between nodes into equal pieces of at most about meshSize.</summary>
             internal void Divide(double meshSize, double endTolerance)
             {
-                var pieces = new List<Curve>();
-                Curve rest = C;
-                foreach (double t in new List<double>(T))
-                {
-                    Curve[] sp = rest.Split(t);
-                    if (sp == null) continue;
-                    pieces.Add(sp[0]);
-                    rest = sp[1];
-                }
-                pieces.Add(rest);
-                foreach (Curve p in pieces)
+                // The pieces are split off before the loop adds to T.
+                foreach (Curve p in RStatUtils.SplitAt(C, T))
                 {
                     double len = p.GetLength();
                     if (len <= endTolerance) continue;

@@ -7,6 +7,24 @@ namespace SawapanStatRhino
     public static class RStatUtils
     {
         /// <summary>
+        /// The pieces of c between the ascending parameters, in order; a parameter where Split fails (an end of
+        /// what is left, or a repeat) is skipped.
+        /// </summary>
+        public static List<Curve> SplitAt(Curve c, IEnumerable<double> parameters)
+        {
+            var pieces = new List<Curve>();
+            foreach (double t in parameters)
+            {
+                Curve[] two = c.Split(t);
+                if (two == null) continue;
+                pieces.Add(two[0]);
+                c = two[1];
+            }
+            pieces.Add(c);
+            return pieces;
+        }
+
+        /// <summary>
         /// Appends to contours one line per triangle of m whose vertex values (texture coordinate
         /// U) straddle iso, between the interpolated crossings on its edges.
         /// </summary>
