@@ -300,8 +300,8 @@ namespace SawapanStatica
 
         /// <summary>
         /// Solves load case lc (null: region loads and self weight alone) with stiffness ∝
-        /// density^p, stores u, stresses and MaxDeflection and adds the compliance sensitivities
-        /// to dc if given.
+        /// density^p and stores u and MaxDeflection; adds the compliance sensitivities to dc if
+        /// given, else stores the stresses.
         /// </summary>
         void Analyse(RStatLoadCase lc, double p, double[] dc)
         {
@@ -338,16 +338,21 @@ namespace SawapanStatica
             var bm = Strain(0, 0, 0, h);
             for (int e = 0; e < n; e++)
             {
-                double w = 0, uz = 0;
                 for (int a = 0; a < 24; a++) ue[a] = x[dof[24 * e + a]];
-                for (int r = 0; r < 24; r++)
+                if (dc != null)
                 {
-                    double kr = 0;
-                    for (int c = 0; c < 24; c++) kr += K0[24 * r + c] * ue[c];
-                    w += ue[r] * kr;
-                    if (r % 3 == 2) uz += ue[r];
+                    // An optimisation step needs the sensitivities alone: the last analysis gives the stresses.
+                    double w = 0, uz = 0;
+                    for (int r = 0; r < 24; r++)
+                    {
+                        double kr = 0;
+                        for (int c = 0; c < 24; c++) kr += K0[24 * r + c] * ue[c];
+                        w += ue[r] * kr;
+                        if (r % 3 == 2) uz += ue[r];
+                    }
+                    dc[e] += -p * Math.Pow(cs[e].Density, p - 1) * Mat.Em * h * w - 2 * g * uz;
+                    continue;
                 }
-                if (dc != null) dc[e] += -p * Math.Pow(cs[e].Density, p - 1) * Mat.Em * h * w - 2 * g * uz;
                 var eps = new double[6];
                 var sg = new double[6];
                 for (int r = 0; r < 6; r++) for (int c = 0; c < 24; c++) eps[r] += bm[r, c] * ue[c];
