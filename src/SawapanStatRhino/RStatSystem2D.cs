@@ -97,7 +97,7 @@ namespace SawapanStatRhino
                         nd.SupportType = r.Amend ? nd.SupportType | r.SupportType : r.SupportType;
                         nd.PrescribedDisplacement = new C_vector2D(r.Displacement.X, r.Displacement.Y);
                     }
-            ApplyLoadCase(Current() < 0 ? null : LoadCases[Current()], false);
+            ApplyLoadCase(Current, false);
         }
 
         /// <summary>

@@ -103,17 +103,11 @@ namespace SawapanStatica
             return g;
         }
 
-        /// <summary>Index of the current load case, -1 if there are none.</summary>
-        protected int Current()
-        {
-            return LoadCases.Count == 0 ? -1 : Math.Min(Math.Max(CurrentLoadCase, 0), LoadCases.Count - 1);
-        }
-
         /// <summary>The case after the current one, whose loads mark a compliant mechanism's output.</summary>
         int OutputCase()
         {
             if (LoadCases.Count < 2) throw Fail("A compliant mechanism needs two load cases: the current one drives it, the next one marks its output.");
-            return (Current() + 1) % LoadCases.Count;
+            return (CurrentIndex + 1) % LoadCases.Count;
         }
 
         /// <summary>Puts load case lc (if any) on the nodes and returns their loads as a vector.</summary>
@@ -213,7 +207,7 @@ namespace SawapanStatica
         {
             double p = penalization < 0 ? OptPenalizationFactor : penalization;
             double[] f = adjoint ? Loads(OutputCase()) : null;
-            double[] fc = Loads(Current());
+            double[] fc = Loads(CurrentIndex);
             if (!adjoint) { AddSelfWeight(fc, Weight()); f = fc; }
             Store(Solve(f, p, null), p);
             CloseProgress();
@@ -285,7 +279,7 @@ namespace SawapanStatica
             var cells = Quads.Values.ToList();
             var nb = Neighbours(cells);
             double p = OptPenalizationFactor, s = OptDensitySmoothingStrength, eta = compliantMechanism ? 0.3 : 0.5;
-            var cases = allCases && !compliantMechanism && LoadCases.Count > 0 ? Enumerable.Range(0, LoadCases.Count).ToList() : new List<int> { Current() };
+            var cases = allCases && !compliantMechanism && LoadCases.Count > 0 ? Enumerable.Range(0, LoadCases.Count).ToList() : new List<int> { CurrentIndex };
             for (int it = 0; it < iterations; it++)
             {
                 var dc = new double[cells.Count];

@@ -104,9 +104,6 @@ namespace SawapanStatica
             return Cubes.TryGetValue(CubeKey(i, j, k), out var c) ? c : null;
         }
 
-        /// <summary>The load case analysed alone: CurrentLoadCase within range, null without cases.</summary>
-        protected RStatLoadCase Current => LoadCases.Count == 0 ? null : LoadCases[Math.Max(0, Math.Min(CurrentLoadCase, LoadCases.Count - 1))];
-
         /// <summary>The external force on a node under load case lc: its region load plus the case's.</summary>
         protected C_vector NodeLoad(int key, StatNode3D n, RStatLoadCase lc)
         {

@@ -43,6 +43,12 @@ namespace SawapanStatica
         /// <summary>Index into LoadCases of the case analysed when not all cases are.</summary>
         public int CurrentLoadCase { get; set; }
 
+        /// <summary>Index of the load case analysed alone: CurrentLoadCase within range, -1 without cases.</summary>
+        protected int CurrentIndex => LoadCases.Count == 0 ? -1 : Math.Min(Math.Max(CurrentLoadCase, 0), LoadCases.Count - 1);
+
+        /// <summary>The load case analysed alone, null without cases.</summary>
+        protected RStatLoadCase Current => CurrentIndex < 0 ? null : LoadCases[CurrentIndex];
+
         /// <summary>The window opened by LaunhProgressWindow, closed when an action is done.</summary>
         protected ProgressWindow Progress;
 
