@@ -333,7 +333,7 @@ namespace SawapanStatica
                         if (!cells[e].IsDensityFixed)
                         {
                             double xe = x[e] * Math.Pow(Math.Max(0, -dcf[e]) / lm, eta);
-                            xn[e] = Math.Max(Math.Max(OptMinimumAllowedDensity, x[e] - 0.2), Math.Min(Math.Min(1, x[e] + 0.2), xe));
+                            xn[e] = MoveLimited(x[e], xe);
                         }
                         vol += xn[e];
                     }

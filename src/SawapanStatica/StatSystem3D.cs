@@ -194,7 +194,7 @@ namespace SawapanStatica
                     for (int e = 0; e < n; e++)
                     {
                         double r = cs[e].Density;
-                        rn[e] = cs[e].IsDensityFixed ? r : Math.Max(Math.Max(OptMinimumAllowedDensity, r - 0.2), Math.Min(Math.Min(1, r + 0.2), r * Math.Sqrt(Math.Max(0, -dc[e]) / lm)));
+                        rn[e] = cs[e].IsDensityFixed ? r : MoveLimited(r, r * Math.Sqrt(Math.Max(0, -dc[e]) / lm));
                         sum += rn[e];
                     }
                     if (sum > target) l1 = lm; else l2 = lm;

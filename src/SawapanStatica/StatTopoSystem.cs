@@ -49,6 +49,12 @@ namespace SawapanStatica
         /// <summary>The load case analysed alone, null without cases.</summary>
         protected RStatLoadCase Current => CurrentIndex < 0 ? null : LoadCases[CurrentIndex];
 
+        /// <summary>
+        /// The optimality-criteria update of a free cell of density x towards candidate: at most 0.2 away,
+        /// between OptMinimumAllowedDensity and 1.
+        /// </summary>
+        protected double MoveLimited(double x, double candidate) => Math.Max(Math.Max(OptMinimumAllowedDensity, x - 0.2), Math.Min(Math.Min(1, x + 0.2), candidate));
+
         /// <summary>The window opened by LaunhProgressWindow, closed when an action is done.</summary>
         protected ProgressWindow Progress;
 
