@@ -118,13 +118,10 @@ namespace Millipede
 
             FESystem.BuildSystem(xres);
 
+            // The load cases are registered only: UpdatePropertiesFromRegions puts the current one on the nodes.
             foreach (Grasshopper.Kernel.Types.GH_ObjectWrapper item in items)
             {
                 if (item.Value is RStatLoadCase) (item.Value as RStatLoadCase).ApplyToSystem(FESystem);
-            }
-            for (int i = 0; i < FESystem.LoadCases.Count; i++)
-            {
-                FESystem.LoadCases[i].Apply(FESystem, false);
             }
 
             // Centres in Quads.Values order, the order of every per-cell list downstream.
