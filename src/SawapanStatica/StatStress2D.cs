@@ -8,14 +8,6 @@ namespace SawapanStatica
     /// </summary>
     public class StatStress2D : TensorSym
     {
-        public StatStress2D()
-        {
-        }
-
-        public StatStress2D(double xx, double xy, double yy) : base(xx, xy, yy)
-        {
-        }
-
         double Angle { get { return 0.5 * Math.Atan2(2 * xy, xx - yy); } }
 
         /// <summary>Direction of EigenVal1; the X axis for a zero or isotropic stress.</summary>
