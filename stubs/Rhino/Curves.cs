@@ -25,23 +25,29 @@ namespace Rhino.Geometry
             set => SetDomain(value);
         }
         /// <summary>Linear reparameterisation onto an increasing interval.</summary>
-        internal virtual bool SetDomain(Interval d)
+        internal bool SetDomain(Interval d)
         {
             if (!d.IsIncreasing || T.Count < 2) return false;
-            var old = Domain;
-            for (int i = 0; i < T.Count; i++) T[i] = d.ParameterAt(old.NormalizedParameterAt(T[i]));
-            T[0] = d.T0; T[T.Count - 1] = d.T1;
+            Remap(T, d);
             return true;
+        }
+        /// <summary>Maps increasing parameters linearly onto d, the ends exactly.</summary>
+        internal static void Remap(IList<double> a, Interval d)
+        {
+            var old = new Interval(a[0], a[a.Count - 1]);
+            for (int i = 0; i < a.Count; i++) a[i] = d.ParameterAt(old.NormalizedParameterAt(a[i]));
+            a[0] = d.T0; a[a.Count - 1] = d.T1;
         }
         public Point3d PointAtStart => P[0];
         public Point3d PointAtEnd => P[P.Count - 1];
         public bool IsClosed => P.Count > 2 && P[0].DistanceTo(P[P.Count - 1]) <= RhinoMath.ZeroTolerance;
 
-        /// <summary>Span containing t (the one to the right at an interior vertex), clamped to the first/last span.</summary>
-        internal int Span(double t)
+        internal int Span(double t) => Span(T, t);
+        /// <summary>Span of increasing parameters a containing t (the one to the right at an interior one), clamped to the first/last span.</summary>
+        internal static int Span(IList<double> a, double t)
         {
-            int lo = 0, hi = T.Count - 2;
-            while (lo < hi) { int mid = (lo + hi + 1) / 2; if (T[mid] <= t) lo = mid; else hi = mid - 1; }
+            int lo = 0, hi = a.Count - 2;
+            while (lo < hi) { int mid = (lo + hi + 1) / 2; if (a[mid] <= t) lo = mid; else hi = mid - 1; }
             return lo;
         }
         public Point3d PointAt(double t)
@@ -98,7 +104,7 @@ namespace Rhino.Geometry
             return new[] { Like(p0, t0), Like(p1, t1) };
         }
         /// <summary>Reverses the direction; the domain [a,b] becomes [-b,-a].</summary>
-        public virtual bool Reverse()
+        public bool Reverse()
         {
             P.Reverse(); T.Reverse();
             for (int i = 0; i < T.Count; i++) T[i] = -T[i];
@@ -145,7 +151,7 @@ namespace Rhino.Geometry
             return inside ? PointContainment.Inside : PointContainment.Outside;
         }
         public NurbsCurve ToNurbsCurve() => new NurbsCurve(P, T);
-        public virtual Curve DuplicateCurve() => Like(new List<Point3d>(P), new List<double>(T));
+        public Curve DuplicateCurve() => Like(new List<Point3d>(P), new List<double>(T));
         public bool TryGetPolyline(out Polyline polyline) { polyline = new Polyline(P); return true; }
         /// <summary>Plane of a planar curve: Newell's normal of the vertices, origin at the start; false when they span no plane or leave it.</summary>
         public bool TryGetPlane(out Plane plane)
@@ -155,7 +161,8 @@ namespace Rhino.Geometry
             plane = Plane.Unset;
             if (P.Count < 3 || n.Length <= RhinoMath.ZeroTolerance) return false;
             plane = new Plane(P[0], n);
-            foreach (var p in P) if (Math.Abs(plane.DistanceTo(p)) > RhinoMath.SqrtEpsilon * (1 + GetLength())) return false;
+            double tolerance = RhinoMath.SqrtEpsilon * (1 + GetLength());
+            foreach (var p in P) if (Math.Abs(plane.DistanceTo(p)) > tolerance) return false;
             return true;
         }
         /// <summary>
@@ -206,55 +213,13 @@ namespace Rhino.Geometry
         internal override Curve Like(List<Point3d> pts, List<double> ts) => new NurbsCurve(pts, ts);
     }
 
-    /// <summary>A chain of segment curves; segment i runs over its own sub-interval of the domain.</summary>
+    /// <summary>A chain of segment curves. The stand-in builds none: project code only tests for one and reads its segments.</summary>
     [Serializable]
     public class PolyCurve : Curve
     {
         readonly List<Curve> segs = new List<Curve>();
-        readonly List<double> st = new List<double>(); // segment boundary parameters, SegmentCount + 1 of them
-        public PolyCurve() { }
         public int SegmentCount => segs.Count;
         public Curve SegmentCurve(int index) => index >= 0 && index < segs.Count ? segs[index] : null;
-        public Interval SegmentDomain(int index) => new Interval(st[index], st[index + 1]);
-        /// <summary>Appends a copy of the curve; its sub-interval continues the domain with the curve's own length of domain.</summary>
-        public bool Append(Curve curve)
-        {
-            if (curve == null || !curve.IsValid) return false;
-            if (curve is PolyCurve pc) { for (int i = 0; i < pc.SegmentCount; i++) Append(pc.segs[i]); return true; }
-            var c = curve.DuplicateCurve();
-            if (st.Count == 0) st.Add(c.Domain.T0);
-            st.Add(st[st.Count - 1] + c.Domain.Length);
-            segs.Add(c); Rebuild(); return true;
-        }
-        void Rebuild()
-        {
-            P.Clear(); T.Clear();
-            for (int i = 0; i < segs.Count; i++)
-            {
-                var c = segs[i]; var d = c.Domain; var sd = SegmentDomain(i);
-                for (int k = (i == 0 ? 0 : 1); k < c.P.Count; k++) { P.Add(c.P[k]); T.Add(sd.ParameterAt(d.NormalizedParameterAt(c.T[k]))); }
-            }
-        }
-        internal override bool SetDomain(Interval d)
-        {
-            if (!d.IsIncreasing || st.Count < 2) return false;
-            var old = Domain;
-            for (int i = 0; i < st.Count; i++) st[i] = d.ParameterAt(old.NormalizedParameterAt(st[i]));
-            Rebuild(); return true;
-        }
-        public override bool Reverse()
-        {
-            segs.Reverse(); foreach (var c in segs) c.Reverse();
-            st.Reverse(); for (int i = 0; i < st.Count; i++) st[i] = -st[i];
-            Rebuild(); return true;
-        }
-        /// <summary>Pieces of a PolyCurve come back as polyline curves.</summary>
         internal override Curve Like(List<Point3d> pts, List<double> ts) => new PolylineCurve(pts, ts);
-        public override Curve DuplicateCurve()
-        {
-            var r = new PolyCurve();
-            foreach (var c in segs) r.segs.Add(c.DuplicateCurve());
-            r.st.AddRange(st); r.Rebuild(); return r;
-        }
     }
 }

@@ -52,18 +52,6 @@ namespace Rhino.Geometry
         public MeshVertexColorList VertexColors { get; }
         public MeshTextureCoordinateList TextureCoordinates { get; }
 
-        public bool IsValid
-        {
-            get
-            {
-                if (Vertices.Count == 0 || Faces.Count == 0) return false;
-                foreach (var f in Faces.L)
-                    if (f.A < 0 || f.B < 0 || f.C < 0 || f.D < 0 || f.A == f.B || f.B == f.C || f.C == f.A || (f.IsQuad && (f.D == f.A || f.D == f.B))
-                        || f.A >= Vertices.Count || f.B >= Vertices.Count || f.C >= Vertices.Count || f.D >= Vertices.Count) return false;
-                return true;
-            }
-        }
-
         public Mesh DuplicateMesh()
         {
             var m = new Mesh();
@@ -83,13 +71,14 @@ namespace Rhino.Geometry
         /// <summary>Adds the vertices and faces of another mesh; per-vertex data is kept where both meshes have it.</summary>
         public void Append(Mesh other)
         {
-            if (other == null || ReferenceEquals(other, this)) { if (other != null) Append(other.DuplicateMesh()); return; }
+            if (other == null) return;
+            if (ReferenceEquals(other, this)) { Append(other.DuplicateMesh()); return; }
             int nv = Vertices.Count, nf = Faces.Count;
-            bool keep(int mine, int mineOf, int theirs, int theirsOf) => (mine == mineOf) && (theirs == theirsOf) && (mineOf + theirsOf > 0);
-            bool kn = keep(Normals.Count, nv, other.Normals.Count, other.Vertices.Count) && (nv == 0 || Normals.Count > 0) && other.Normals.Count > 0;
-            bool kc = keep(VertexColors.Count, nv, other.VertexColors.Count, other.Vertices.Count) && (nv == 0 || VertexColors.Count > 0) && other.VertexColors.Count > 0;
-            bool kt = keep(TextureCoordinates.Count, nv, other.TextureCoordinates.Count, other.Vertices.Count) && (nv == 0 || TextureCoordinates.Count > 0) && other.TextureCoordinates.Count > 0;
-            bool kf = keep(FaceNormals.Count, nf, other.FaceNormals.Count, other.Faces.Count) && (nf == 0 || FaceNormals.Count > 0) && other.FaceNormals.Count > 0;
+            bool keep(int mine, int mineOf, int theirs, int theirsOf) => mine == mineOf && theirs == theirsOf && theirs > 0;
+            bool kn = keep(Normals.Count, nv, other.Normals.Count, other.Vertices.Count);
+            bool kc = keep(VertexColors.Count, nv, other.VertexColors.Count, other.Vertices.Count);
+            bool kt = keep(TextureCoordinates.Count, nv, other.TextureCoordinates.Count, other.Vertices.Count);
+            bool kf = keep(FaceNormals.Count, nf, other.FaceNormals.Count, other.Faces.Count);
             Vertices.L.AddRange(other.Vertices.L);
             foreach (var f in other.Faces.L) Faces.L.Add(new MeshFace(f.A + nv, f.B + nv, f.C + nv, f.D + nv));
             if (kn) Normals.L.AddRange(other.Normals.L); else Normals.L.Clear();
@@ -117,6 +106,8 @@ namespace Rhino.Geometry
             if (f.IsQuad) { yield return (f.C, f.D); yield return (f.D, f.A); }
             else yield return (f.C, f.A);
         }
+        /// <summary>An edge between two topology vertices, the same either way round.</summary>
+        static (int, int) EdgeKey(int p, int q) => p < q ? (p, q) : (q, p);
 
         /// <summary>For each vertex, true when it lies on a naked edge (an edge used by one face only).</summary>
         public bool[] GetNakedEdgePointStatus()
@@ -126,8 +117,7 @@ namespace Rhino.Geometry
             foreach (var f in Faces.L)
                 foreach (var (a, b) in FaceEdges(f))
                 {
-                    int p = top[a], q = top[b];
-                    var key = p < q ? (p, q) : (q, p);
+                    var key = EdgeKey(top[a], top[b]);
                     count.TryGetValue(key, out int c); count[key] = c + 1;
                 }
             var nakedTop = new HashSet<int>();
@@ -146,7 +136,7 @@ namespace Rhino.Geometry
             for (int i = 0; i < nf; i++)
                 foreach (var (a, b) in FaceEdges(Faces.L[i]))
                 {
-                    int p = top[a], q = top[b]; var key = p < q ? (p, q) : (q, p);
+                    var key = EdgeKey(top[a], top[b]);
                     if (!edgeFaces.TryGetValue(key, out var l)) edgeFaces[key] = l = new List<int>();
                     l.Add(i);
                 }
@@ -161,8 +151,8 @@ namespace Rhino.Geometry
                     int i = queue.Dequeue();
                     foreach (var (a, b) in FaceEdges(Faces.L[i]))
                     {
-                        int p = top[a], q = top[b]; var key = p < q ? (p, q) : (q, p);
-                        var l = edgeFaces[key];
+                        int p = top[a], q = top[b];
+                        var l = edgeFaces[EdgeKey(p, q)];
                         if (l.Count != 2) continue;
                         int j = l[0] == i ? l[1] : l[0];
                         if (done[j]) continue;

@@ -16,9 +16,7 @@ namespace Rhino.Geometry
         public bool SetDomain(int direction, Interval domain)
         {
             if (!domain.IsIncreasing || (direction != 0 && direction != 1)) return false;
-            var a = direction == 0 ? Grid.U : Grid.V; var old = new Interval(a[0], a[a.Length - 1]);
-            for (int i = 0; i < a.Length; i++) a[i] = domain.ParameterAt(old.NormalizedParameterAt(a[i]));
-            a[0] = domain.T0; a[a.Length - 1] = domain.T1;
+            Curve.Remap(direction == 0 ? Grid.U : Grid.V, domain);
             return true;
         }
         public Point3d PointAt(double u, double v) { Grid.Eval(u, v, out var p, out _, out _); return p; }
@@ -77,12 +75,6 @@ namespace Rhino.Geometry
         internal override NurbsSurface Grid => this;
         internal NurbsSurface Copy() => new NurbsSurface((Point3d[,])G.Clone(), (double[])U.Clone(), (double[])V.Clone());
 
-        static int Span(double[] a, double t)
-        {
-            int lo = 0, hi = a.Length - 2;
-            while (lo < hi) { int mid = (lo + hi + 1) / 2; if (a[mid] <= t) lo = mid; else hi = mid - 1; }
-            return lo;
-        }
         /// <summary>Point and derivatives (per unit cell parameter) in cell (i,j) at local a,b in 0..1.</summary>
         internal void CellEval(int i, int j, double a, double b, out Point3d p, out Vector3d da, out Vector3d db)
         {
@@ -93,7 +85,7 @@ namespace Rhino.Geometry
         }
         internal void Eval(double u, double v, out Point3d p, out Vector3d du, out Vector3d dv)
         {
-            int i = Span(U, u), j = Span(V, v);
+            int i = Curve.Span(U, u), j = Curve.Span(V, v);
             double hu = U[i + 1] - U[i], hv = V[j + 1] - V[j];
             CellEval(i, j, (u - U[i]) / hu, (v - V[j]) / hv, out p, out var da, out var db);
             du = da / hu; dv = db / hv;
@@ -122,7 +114,6 @@ namespace Rhino.Geometry
         internal readonly List<BrepFace> F = new List<BrepFace>();
         public Brep() { Faces = new BrepFaceList(this); }
         public BrepFaceList Faces { get; }
-        public bool IsValid => F.Count > 0;
         public override BoundingBox GetBoundingBox(bool accurate) { var b = BoundingBox.Empty; foreach (var f in F) b.Union(f.GetBoundingBox(accurate)); return b; }
 
         public static Brep CreateFromSurface(Surface surface) { var b = new Brep(); b.F.Add(new BrepFace(surface.ToNurbsSurface())); return b; }
