@@ -87,7 +87,7 @@ namespace Millipede.Tests
             var fe = Fe(s);
             Assert.Equal(R(0, -2000 / 36.0), Loads(fe));
             var dp = new Rhino.Display.DisplayPipeline();
-            m.DrawViewportWires(new GH_PreviewArgs(dp, Color.Black));
+            m.DrawViewportWires(new GH_PreviewArgs(dp));
             Assert.Equal(new[] { 6, 14 }, new[] { Color.DodgerBlue, Color.Red }.Select(c => dp.Drawn.Count(i => i.Color == c)));
             double c0 = Compliance(fe);
             s.Params.Input[2].SetPersistentData(25);

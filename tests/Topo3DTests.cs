@@ -73,7 +73,7 @@ namespace Millipede.Tests
             var fe = Fe(s);
             Assert.Equal(new object[] { 56, .25, -125.0 }, new[] { V(model, 1).Length, V(model, 2)[0], Math.Round(Load(fe).z, 9) });
             var dp = new Rhino.Display.DisplayPipeline();
-            model.DrawViewportWires(new GH_PreviewArgs(dp, Color.Black));
+            model.DrawViewportWires(new GH_PreviewArgs(dp));
             Assert.Equal(new[] { 45, 30 }, new[] { Color.Red, Color.DodgerBlue }.Select(k => dp.Drawn.Count(i => i.Color == k)));
 
             double c0 = fe.Nodes.Values.Sum(n => n.AppliedLoad * n.u);

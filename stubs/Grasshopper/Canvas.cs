@@ -23,9 +23,8 @@ namespace Grasshopper.GUI
 {
     public class GH_CanvasMouseEvent
     {
-        public GH_CanvasMouseEvent(PointF canvasLocation, MouseButtons button) { CanvasLocation = canvasLocation; Button = button; }
+        public GH_CanvasMouseEvent(PointF canvasLocation, MouseButtons button) { CanvasLocation = canvasLocation; }
         public PointF CanvasLocation { get; }
-        public MouseButtons Button { get; }
     }
 }
 
@@ -34,7 +33,6 @@ namespace Grasshopper.Kernel
     public interface IGH_Attributes
     {
         RectangleF Bounds { get; set; }
-        PointF Pivot { get; set; }
         void ExpireLayout();
         void PerformLayout();
         void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel);
@@ -50,7 +48,6 @@ namespace Grasshopper.Kernel
 
         public T Owner { get; }
         public virtual RectangleF Bounds { get; set; }
-        public virtual PointF Pivot { get; set; }
 
         public virtual void ExpireLayout() { m_layoutExpired = true; }
 
@@ -60,10 +57,10 @@ namespace Grasshopper.Kernel
             m_layoutExpired = false;
         }
 
-        /// <summary>A box at the pivot, wide enough for the nickname (6 pixels a character), 20 high.</summary>
+        /// <summary>A box at the origin, wide enough for the nickname (6 pixels a character), 20 high.</summary>
         protected virtual void Layout()
         {
-            Bounds = new RectangleF(Pivot, new SizeF(20 + 6 * (Owner.NickName ?? "").Length, 20));
+            Bounds = new RectangleF(PointF.Empty, new SizeF(20 + 6 * (Owner.NickName ?? "").Length, 20));
         }
 
         public virtual void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel)
@@ -98,7 +95,7 @@ namespace Grasshopper.Kernel.Attributes
         {
             int Column(List<IGH_Param> ps) => 10 + 6 * ps.Select(p => (p.NickName ?? "").Length).DefaultIfEmpty(0).Max();
             int rows = Math.Max(2, Math.Max(Owner.Params.Input.Count, Owner.Params.Output.Count));
-            Bounds = new RectangleF(Pivot, new SizeF(Column(Owner.Params.Input) + 24 + Column(Owner.Params.Output), 20 * rows));
+            Bounds = new RectangleF(PointF.Empty, new SizeF(Column(Owner.Params.Input) + 24 + Column(Owner.Params.Output), 20 * rows));
         }
     }
 

@@ -33,7 +33,6 @@ namespace Grasshopper.Kernel
         }
 
         public GH_ComponentParamServer Params { get; }
-        public string Message { get; set; }
 
         protected abstract void RegisterInputParams(GH_InputParamManager pManager);
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
@@ -41,19 +40,8 @@ namespace Grasshopper.Kernel
 
         public override void CreateAttributes() { m_attributes = new GH_ComponentAttributes(this); }
 
-        /// <summary>Draws the line-like outputs (GH_Line, and line or polyline curves) in the wire colour.</summary>
-        public virtual void DrawViewportWires(IGH_PreviewArgs args)
-        {
-            foreach (IGH_Param p in Params.Output)
-                foreach (IGH_Goo g in p.VolatileData.AllData(true))
-                {
-                    object v = GH_Conv.Plain(g);
-                    if (v is Line l) args.Display.DrawLine(l.From, l.To, args.WireColour, 1);
-                    else if (v is LineCurve lc) args.Display.DrawLine(lc.PointAtStart, lc.PointAtEnd, args.WireColour, 1);
-                    else if (v is PolylineCurve pc)
-                        for (int i = 1; i < pc.PointCount; i++) args.Display.DrawLine(pc.Point(i - 1), pc.Point(i), args.WireColour, 1);
-                }
-        }
+        /// <summary>The host draws the outputs' geometry here; in the stand-in only the components' own overrides draw.</summary>
+        public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
 
         /// <summary>The host fills a component's context menu; the component adds its own items here.</summary>
         public virtual bool AppendMenuItems(ToolStripDropDown menu)
@@ -129,7 +117,6 @@ namespace Grasshopper.Kernel
             internal GH_OutputParamManager(GH_Component owner) { m_owner = owner; }
 
             public int ParamCount => m_owner.Params.Output.Count;
-            public IGH_Param this[int index] => m_owner.Params.Output[index];
 
             int Add(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access)
             {
@@ -295,6 +282,7 @@ namespace Grasshopper.Kernel
         {
             if (!Check(m_comp.Params.Output, paramIndex, "Output")) return false;
             IGH_Param p = m_comp.Params.Output[paramIndex];
+            if (path != null) GH_ParamBase.Of(p).EnsurePath(path);
             bool ok = true;
             foreach (object item in items)
             {
@@ -321,11 +309,7 @@ namespace Grasshopper.Kernel
         {
             if (tree == null) return false;
             bool ok = true;
-            foreach (GH_Path path in tree.Paths)
-            {
-                if (paramIndex >= 0 && paramIndex < m_comp.Params.Output.Count) GH_ParamBase.Of(m_comp.Params.Output[paramIndex]).EnsurePath(path);
-                ok &= Put(paramIndex, tree.get_Branch(path).Cast<object>(), path);
-            }
+            foreach (GH_Path path in tree.Paths) ok &= Put(paramIndex, tree.get_Branch(path).Cast<object>(), path);
             return ok;
         }
     }

@@ -35,7 +35,6 @@ namespace Grasshopper.Kernel.Data
     {
         IList<GH_Path> Paths { get; }
         int PathCount { get; }
-        int DataCount { get; }
         bool IsEmpty { get; }
         IList get_Branch(GH_Path path);
         IEnumerable<IGH_Goo> AllData(bool skipNulls);

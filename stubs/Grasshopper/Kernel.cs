@@ -38,21 +38,18 @@ namespace Grasshopper.Kernel
     public interface IGH_Component : IGH_ActiveObject
     {
         GH_ComponentParamServer Params { get; }
-        string Message { get; set; }
     }
 
     public interface IGH_PreviewArgs
     {
         Rhino.Display.DisplayPipeline Display { get; }
-        Color WireColour { get; }
     }
 
     /// <summary>What the host hands to DrawViewportWires when it draws a viewport.</summary>
     public class GH_PreviewArgs : IGH_PreviewArgs
     {
-        public GH_PreviewArgs(Rhino.Display.DisplayPipeline display, Color wireColour) { Display = display; WireColour = wireColour; }
+        public GH_PreviewArgs(Rhino.Display.DisplayPipeline display) { Display = display; }
         public Rhino.Display.DisplayPipeline Display { get; }
-        public Color WireColour { get; }
     }
 
     public abstract class GH_InstanceDescription

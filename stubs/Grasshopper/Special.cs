@@ -6,23 +6,20 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.GUI.Base
 {
-    /// <summary>Slider state: the value stays within [Minimum, Maximum]; a change is reported to the owner.</summary>
+    /// <summary>Slider state: the value stays within [0, 1]; a change is reported to the owner.</summary>
     public class GH_SliderBase
     {
-        decimal m_min, m_max = 1, m_value;
+        decimal m_value;
         internal Action Changed;
 
         public GH_SliderBase() { }
-
-        public decimal Minimum { get => m_min; set { m_min = value; Value = m_value; } }
-        public decimal Maximum { get => m_max; set { m_max = value; Value = m_value; } }
 
         public decimal Value
         {
             get => m_value;
             set
             {
-                decimal v = Math.Max(Math.Min(m_min, m_max), Math.Min(Math.Max(m_min, m_max), value));
+                decimal v = Math.Max(0, Math.Min(1, value));
                 if (v == m_value) return;
                 m_value = v;
                 Changed?.Invoke();

@@ -45,7 +45,6 @@ namespace Rhino.Geometry
         public double NormalizedParameterAt(double intervalParameter) =>
             T1 == T0 ? (intervalParameter == T0 ? 0.0 : RhinoMath.UnsetValue) : (intervalParameter - T0) / (T1 - T0);
         public bool IncludesParameter(double t) => Min <= t && t <= Max;
-        public bool IncludesParameter(double t, bool strict) => strict ? (Min < t && t < Max) : IncludesParameter(t);
         public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
         public static bool operator !=(Interval a, Interval b) => !(a == b);
         public bool Equals(Interval o) => this == o;
@@ -79,19 +78,12 @@ namespace Rhino.Geometry
         }
         public void Union(BoundingBox b) { if (b.IsValid) { Union(b.Min); Union(b.Max); } }
         public Vector3d Diagonal => Max - Min;
-        public bool Contains(Point3d p) => Contains(p, false);
-        public bool Contains(Point3d p, bool strict) => IsValid && (strict
-            ? (p.X > Min.X && p.X < Max.X && p.Y > Min.Y && p.Y < Max.Y && p.Z > Min.Z && p.Z < Max.Z)
-            : (p.X >= Min.X && p.X <= Max.X && p.Y >= Min.Y && p.Y <= Max.Y && p.Z >= Min.Z && p.Z <= Max.Z));
+        public bool Contains(Point3d p) => IsValid && p.X >= Min.X && p.X <= Max.X && p.Y >= Min.Y && p.Y <= Max.Y && p.Z >= Min.Z && p.Z <= Max.Z;
         public void Inflate(double amount)
         {
             var d = new Vector3d(amount, amount, amount);
             Min -= d; Max += d;
         }
-        /// <summary>Corners: the four at Min.Z counter-clockwise from Min, then the four at Max.Z.</summary>
-        public Point3d[] GetCorners() => new[] {
-            new Point3d(Min.X, Min.Y, Min.Z), new Point3d(Max.X, Min.Y, Min.Z), new Point3d(Max.X, Max.Y, Min.Z), new Point3d(Min.X, Max.Y, Min.Z),
-            new Point3d(Min.X, Min.Y, Max.Z), new Point3d(Max.X, Min.Y, Max.Z), new Point3d(Max.X, Max.Y, Max.Z), new Point3d(Min.X, Max.Y, Max.Z) };
         public override string ToString() => $"{Min} - {Max}";
     }
 
@@ -103,7 +95,6 @@ namespace Rhino.Geometry
         public Interval X { get; set; }
         public Interval Y { get; set; }
         public Interval Z { get; set; }
-        public Box(Plane basePlane, Interval xSize, Interval ySize, Interval zSize) { Plane = basePlane; X = xSize; Y = ySize; Z = zSize; }
         public Box(BoundingBox bbox)
         {
             Plane = Plane.WorldXY;
@@ -122,12 +113,11 @@ namespace Rhino.Geometry
             }
             return c;
         }
-        public bool Contains(Point3d p) => Contains(p, false);
-        public bool Contains(Point3d p, bool strict)
+        public bool Contains(Point3d p)
         {
             Plane.ClosestParameter(p, out double u, out double v);
             double w = (p - Plane.Origin) * Plane.ZAxis;
-            return X.IncludesParameter(u, strict) && Y.IncludesParameter(v, strict) && Z.IncludesParameter(w, strict);
+            return X.IncludesParameter(u) && Y.IncludesParameter(v) && Z.IncludesParameter(w);
         }
         public override string ToString() => $"Box {X} x {Y} x {Z}";
     }

@@ -8,18 +8,16 @@ namespace Rhino.Display
     /// <summary>A bitmap prepared for drawing in viewports.</summary>
     public class DisplayBitmap
     {
-        public DisplayBitmap(Bitmap bitmap) { Bitmap = bitmap; }
-        public Bitmap Bitmap { get; }
+        public DisplayBitmap(Bitmap bitmap) { }
     }
 
-    /// <summary>One recorded draw call: the method name, its points, colour, thickness and any geometry object passed.</summary>
+    /// <summary>One recorded draw call: the method name, its points, colour and thickness.</summary>
     public class DrawnItem
     {
         public string Method;
         public Point3d[] Points;
         public Color Color;
         public int Thickness;
-        public object Geometry;
         public override string ToString() => $"{Method} {string.Join(" ", Points ?? new Point3d[0])} {Color.Name} {Thickness}";
     }
 
@@ -27,8 +25,8 @@ namespace Rhino.Display
     {
         /// <summary>Everything drawn, in call order.</summary>
         public readonly List<DrawnItem> Drawn = new List<DrawnItem>();
-        void Record(string method, Point3d[] points, Color color, int thickness, object geometry = null) =>
-            Drawn.Add(new DrawnItem { Method = method, Points = points, Color = color, Thickness = thickness, Geometry = geometry });
+        void Record(string method, Point3d[] points, Color color, int thickness) =>
+            Drawn.Add(new DrawnItem { Method = method, Points = points, Color = color, Thickness = thickness });
 
         public void DrawLine(Point3d from, Point3d to, Color color, int thickness) => Record("DrawLine", new[] { from, to }, color, thickness);
     }

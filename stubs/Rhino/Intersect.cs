@@ -13,7 +13,6 @@ namespace Rhino.Geometry.Intersect
         public Point3d PointA { get; internal set; }
         public Point3d PointB { get; internal set; }
         public Point3d PointA2 { get; internal set; }
-        public Point3d PointB2 { get; internal set; }
         public double ParameterA { get; internal set; }
         public double ParameterB { get; internal set; }
         public Interval OverlapA { get; internal set; }
@@ -23,8 +22,6 @@ namespace Rhino.Geometry.Intersect
     public class CurveIntersections : IEnumerable<IntersectionEvent>
     {
         internal readonly List<IntersectionEvent> E = new List<IntersectionEvent>();
-        public int Count => E.Count;
-        public IntersectionEvent this[int index] => E[index];
         public IEnumerator<IntersectionEvent> GetEnumerator() => E.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => E.GetEnumerator();
     }
@@ -62,7 +59,7 @@ namespace Rhino.Geometry.Intersect
                         {
                             var p0 = la0.PointAt(lo); var p1 = la0.PointAt(hi);
                             double u0 = Math.Max(0, Math.Min(1, lb0.ClosestParameter(p0))), u1 = Math.Max(0, Math.Min(1, lb0.ClosestParameter(p1)));
-                            r.E.Add(new IntersectionEvent { IsOverlap = true, PointA = p0, PointA2 = p1, PointB = lb0.PointAt(u0), PointB2 = lb0.PointAt(u1),
+                            r.E.Add(new IntersectionEvent { IsOverlap = true, PointA = p0, PointA2 = p1, PointB = lb0.PointAt(u0),
                                 ParameterA = pa(lo), ParameterB = pb(u0), OverlapA = new Interval(pa(lo), pa(hi)), OverlapB = new Interval(pb(u0), pb(u1)) });
                         }
                         else
@@ -86,7 +83,7 @@ namespace Rhino.Geometry.Intersect
             foreach (var e in r.E)
                 if (!e.IsOverlap && e.PointA.DistanceTo(pA) <= tol && e.PointB.DistanceTo(pB) <= tol) return;
                 else if (e.IsOverlap && new Line(e.PointA, e.PointA2).DistanceTo(pA, true) <= tol) return;
-            r.E.Add(new IntersectionEvent { PointA = pA, PointB = pB, PointA2 = pA, PointB2 = pB, ParameterA = tA, ParameterB = tB,
+            r.E.Add(new IntersectionEvent { PointA = pA, PointB = pB, PointA2 = pA, ParameterA = tA, ParameterB = tB,
                 OverlapA = new Interval(tA, tA), OverlapB = new Interval(tB, tB) });
         }
 

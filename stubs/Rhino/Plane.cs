@@ -28,26 +28,20 @@ namespace Rhino.Geometry
             var z = Vector3d.CrossProduct(x, y); z.Unitize();
             Origin = origin; XAxis = x; YAxis = y; ZAxis = z;
         }
-        /// <summary>Plane through three points: origin, a point on the X axis, a point in the plane.</summary>
 
         public static Plane WorldXY => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.XAxis, YAxis = Vector3d.YAxis, ZAxis = Vector3d.ZAxis };
         public static Plane Unset => new Plane { Origin = Point3d.Unset, XAxis = Vector3d.Unset, YAxis = Vector3d.Unset, ZAxis = Vector3d.Unset };
 
-        public double OriginX { get => Origin.X; set => Origin = new Point3d(value, Origin.Y, Origin.Z); }
-        public double OriginY { get => Origin.Y; set => Origin = new Point3d(Origin.X, value, Origin.Z); }
-        public double OriginZ { get => Origin.Z; set => Origin = new Point3d(Origin.X, Origin.Y, value); }
+        public double OriginX => Origin.X;
+        public double OriginY => Origin.Y;
+        public double OriginZ => Origin.Z;
         public bool IsValid => Origin.IsValid && XAxis.IsValid && YAxis.IsValid && ZAxis.IsValid
             && Math.Abs(XAxis.Length - 1) < 1e-6 && Math.Abs(YAxis.Length - 1) < 1e-6 && Math.Abs(XAxis * YAxis) < 1e-6;
 
-        public Point3d PointAt(double u, double v) => Origin + u * XAxis + v * YAxis;
         public Point3d PointAt(double u, double v, double w) => Origin + u * XAxis + v * YAxis + w * ZAxis;
         public bool ClosestParameter(Point3d testPoint, out double s, out double t)
         {
             var d = testPoint - Origin; s = d * XAxis; t = d * YAxis; return true;
-        }
-        public Point3d ClosestPoint(Point3d testPoint)
-        {
-            ClosestParameter(testPoint, out double s, out double t); return PointAt(s, t);
         }
         /// <summary>Signed distance along the Z axis.</summary>
         public double DistanceTo(Point3d testPoint) => (testPoint - Origin) * ZAxis;

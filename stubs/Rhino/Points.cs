@@ -16,13 +16,11 @@ namespace Rhino.Geometry
         public double DistanceToSquared(Point3d p) { double dx = X - p.X, dy = Y - p.Y, dz = Z - p.Z; return dx * dx + dy * dy + dz * dz; }
 
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
-        public static Point3d operator +(Vector3d v, Point3d p) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Point3d operator *(Point3d p, double t) => new Point3d(p.X * t, p.Y * t, p.Z * t);
         public static Point3d operator *(double t, Point3d p) => new Point3d(p.X * t, p.Y * t, p.Z * t);
-        public static Point3d operator /(Point3d p, double t) => new Point3d(p.X / t, p.Y / t, p.Z / t);
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
         public static implicit operator Point3d(Point3f p) => new Point3d(p.X, p.Y, p.Z);
@@ -103,7 +101,6 @@ namespace Rhino.Geometry
             new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
         public static Vector3d operator *(Vector3d v, double t) => new Vector3d(v.X * t, v.Y * t, v.Z * t);
         public static Vector3d operator *(double t, Vector3d v) => new Vector3d(v.X * t, v.Y * t, v.Z * t);
         public static Vector3d operator /(Vector3d v, double t) => new Vector3d(v.X / t, v.Y / t, v.Z / t);
@@ -123,13 +120,6 @@ namespace Rhino.Geometry
     {
         public float X, Y, Z;
         public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
-        public double Length => Math.Sqrt((double)X * X + (double)Y * Y + (double)Z * Z);
-        public bool Unitize()
-        {
-            double l = Length;
-            if (!(l > 0)) return false;
-            X = (float)(X / l); Y = (float)(Y / l); Z = (float)(Z / l); return true;
-        }
         public static Vector3f operator -(Vector3f v) => new Vector3f(-v.X, -v.Y, -v.Z);
         public static explicit operator Vector3f(Vector3d v) => new Vector3f((float)v.X, (float)v.Y, (float)v.Z);
         public override string ToString() => FormattableString.Invariant($"{X},{Y},{Z}");
