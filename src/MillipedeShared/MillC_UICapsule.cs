@@ -18,7 +18,7 @@ namespace MillipedeShared
     /// </summary>
     public class MillC_UICapsule : GH_ComponentAttributes
     {
-        static readonly Font SmallFont = new Font(FontFamily.GenericSansSerif, 6f);
+        internal static readonly Font SmallFont = new Font(FontFamily.GenericSansSerif, 6f);
         public Bitmap ComponentImage;
         public string ComponentText = "";
         public string TheMessage = "";
@@ -61,7 +61,13 @@ namespace MillipedeShared
 
         Brush TextBrush()
         {
-            return FillBack && BGColor.GetBrightness() < 0.5f ? Brushes.White : Brushes.Black;
+            return FillBack ? TextOn(BGColor) : Brushes.Black;
+        }
+
+        /// <summary>White text on a dark colour, black on a light one.</summary>
+        internal static Brush TextOn(Color background)
+        {
+            return background.GetBrightness() < 0.5f ? Brushes.White : Brushes.Black;
         }
 
         /// <summary>
@@ -138,7 +144,6 @@ namespace MillipedeShared
     /// </summary>
     public class MillC_Button
     {
-        static readonly Font LabelFont = new Font(FontFamily.GenericSansSerif, 6f);
         public string Label;
         public Color c = Color.Black;
         public float X, Y, Width, Height;
@@ -163,7 +168,7 @@ namespace MillipedeShared
         {
             using (var brush = new SolidBrush(c)) graphics.FillRectangle(brush, Bounds);
             var centre = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
-            graphics.DrawString(Label, LabelFont, c.GetBrightness() < 0.5f ? Brushes.White : Brushes.Black, Bounds, centre);
+            graphics.DrawString(Label, MillC_UICapsule.SmallFont, MillC_UICapsule.TextOn(c), Bounds, centre);
         }
     }
 }
