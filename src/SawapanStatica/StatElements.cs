@@ -5,7 +5,7 @@ namespace SawapanStatica
 {
     /// <summary>
     /// A node of the frame and shell model. Position p, results u (displacement) and r (rotation),
-    /// applied force Load [N] and moment LoadMoment [N·m], fixed DOFs SupportType.
+    /// applied force Load [N], fixed DOFs SupportType.
     /// </summary>
     public partial class StatNode
     {
@@ -15,7 +15,6 @@ namespace SawapanStatica
         public C_vector u = new C_vector();
         public C_vector r = new C_vector();
         public C_vector Load = new C_vector();
-        public C_vector LoadMoment = new C_vector();
         public BOUNDARYCONDITIONS SupportType;
 
         /// <summary>Scratch counter for algorithms that visit nodes.</summary>

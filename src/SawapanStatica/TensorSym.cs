@@ -62,8 +62,8 @@ namespace SawapanStatica
         }
 
         /// <summary>
-        /// Fills es with the principal values (larger first) and unit directions, locally and in
-        /// global coordinates through sys. New vectors are stored, so earlier reads stay valid.
+        /// Fills es with the principal values (larger first) and their unit directions in global
+        /// coordinates through sys. New vectors are stored, so earlier reads stay valid.
         /// </summary>
         public void BuildEigenSystem(ref EigenSystem2D es, CCoordSystem sys)
         {
@@ -72,8 +72,6 @@ namespace SawapanStatica
             double c = Math.Cos(a), s = Math.Sin(a);
             es.Values[0] = EigenVal1;
             es.Values[1] = EigenVal2;
-            es.VectorLocal[0] = new C_vector(c, s, 0);
-            es.VectorLocal[1] = new C_vector(-s, c, 0);
             es.VectorGlobal[0] = sys.Ex * c + sys.Ey * s;
             es.VectorGlobal[1] = sys.Ey * c - sys.Ex * s;
         }
