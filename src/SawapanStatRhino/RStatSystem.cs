@@ -125,7 +125,7 @@ namespace SawapanStatRhino
                     {
                         m.Vertices.Add((n.p + n.u * deflectionScale + q.Csys.Ez * (side * q.Thickness)).ToPoint3d());
                         C_vector u = n.u;
-                        values.Add(mode == MESHCOLORMODE.VECTORLENGTH ? u.Length : mode <= MESHCOLORMODE.DISPLACEMENT_Z ? Comp(u, (int)mode - 1) : v);
+                        values.Add(mode == MESHCOLORMODE.VECTORLENGTH ? u.Length : mode <= MESHCOLORMODE.DISPLACEMENT_Z ? u[(int)mode - 1] : v);
                     }
                 }
                 int[] f = Enumerable.Range(v0, k).ToArray();
@@ -348,7 +348,7 @@ namespace SawapanStatRhino
             {
                 C_vector[] R = { q.Csys.Ex, q.Csys.Ey, q.Csys.Ez };
                 double[] ug = QuadDofs(q, u);
-                q.SetResults(Enumerable.Range(0, 24).Select(i => Enumerable.Range(0, 3).Sum(c => Comp(R[i % 3], c) * ug[i / 3 * 3 + c])).ToArray());
+                q.SetResults(Enumerable.Range(0, 24).Select(i => Enumerable.Range(0, 3).Sum(c => R[i % 3][c] * ug[i / 3 * 3 + c])).ToArray());
                 TotalWeight += Gravity * q.Material.Density * q.Area * q.Thickness * Density(q);
             }
         }
@@ -387,7 +387,7 @@ namespace SawapanStatRhino
                 {
                     for (int p = 0; p < 3; p++)
                     {
-                        for (int q = 0; q < 3; q++) g[i, j] += Comp(R[p], i % 3) * k[i / 3 * 3 + p, j / 3 * 3 + q] * Comp(R[q], j % 3);
+                        for (int q = 0; q < 3; q++) g[i, j] += R[p][i % 3] * k[i / 3 * 3 + p, j / 3 * 3 + q] * R[q][j % 3];
                     }
                 }
             }
@@ -542,11 +542,6 @@ namespace SawapanStatRhino
         static double[] Multiply(double[,] k, double[] v)
         {
             return Enumerable.Range(0, v.Length).Select(i => Enumerable.Range(0, v.Length).Sum(j => k[i, j] * v[j])).ToArray();
-        }
-
-        static double Comp(C_vector v, int i)
-        {
-            return i == 0 ? v.x : i == 1 ? v.y : v.z;
         }
 
         static void Add(double[] F, int at, C_vector v)

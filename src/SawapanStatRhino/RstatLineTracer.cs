@@ -48,7 +48,7 @@ namespace SawapanStatRhino
                     {
                         for (int j = 0; j < 3; j++)
                         {
-                            for (int a = 0; a < 4; a++) nodeTensor[n.id][i, j] += s[a / 2, a % 2] * Comp(e[a / 2], i) * Comp(e[a % 2], j);
+                            for (int a = 0; a < 4; a++) nodeTensor[n.id][i, j] += s[a / 2, a % 2] * e[a / 2][i] * e[a % 2][j];
                         }
                     }
                 }
@@ -143,7 +143,7 @@ namespace SawapanStatRhino
                 double[] t = new double[4];
                 for (int a = 0; a < 4; a++)
                 {
-                    for (int k = 0; k < 9; k++) t[a] += Comp(e[a / 2], k / 3) * T[k / 3, k % 3] * Comp(e[a % 2], k % 3);
+                    for (int k = 0; k < 9; k++) t[a] += e[a / 2][k / 3] * T[k / 3, k % 3] * e[a % 2][k % 3];
                 }
                 if (t[0] == 0 && t[1] == 0 && t[3] == 0) return null;
                 var es = new EigenSystem2D();
@@ -152,11 +152,6 @@ namespace SawapanStatRhino
                 return prev != null && v * prev < 0 ? -v : v;
             }
             return null;
-        }
-
-        static double Comp(C_vector v, int i)
-        {
-            return i == 0 ? v.x : i == 1 ? v.y : v.z;
         }
     }
 }

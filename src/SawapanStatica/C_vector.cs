@@ -34,6 +34,9 @@ namespace SawapanStatica
 
         public double LengthSquared { get { return x * x + y * y + z * z; } }
 
+        /// <summary>Component i: x, y or z for 0, 1 or 2.</summary>
+        internal double this[int i] { get { return i == 0 ? x : i == 1 ? y : z; } }
+
         /// <summary>Scales the vector to unit length in place; a zero vector stays zero. Returns the old length.</summary>
         public double Normalize()
         {
