@@ -80,7 +80,8 @@ namespace SawapanStatRhino
             for (int k = 0; k < NumberOfVectors; k++)
             {
                 // sign: the first component of (nearly) the largest magnitude is positive
-                var phi = es.EigenVectors.Skip(k * n).Take(n).ToArray();
+                var phi = new double[n];
+                Array.Copy(es.EigenVectors, k * n, phi, 0, n);
                 double big = phi.Max(Math.Abs), sign = phi.First(u => Math.Abs(u) >= big * (1 - 1e-6)) < 0 ? -1 : 1;
                 var vk = this.modes[k] = new double[n];
                 for (int i = 0; i < n; i++)

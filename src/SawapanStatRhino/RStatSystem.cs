@@ -341,7 +341,8 @@ namespace SawapanStatRhino
                 b.MomentAt0 = new C_vector(r[3], r[4], r[5]);
                 b.ForceAtNode1 = new C_vector(r[6], r[7], r[8]);
                 b.MomentAt1 = new C_vector(r[9], r[10], r[11]);
-                b.MaxStress = Enumerable.Range(0, 11).Max(i => Value(b, b.Axes(), i / 10.0, FRAMECOLORMODE.MAX_STRESS));
+                CCoordSystem axes = b.Axes();
+                b.MaxStress = Enumerable.Range(0, 11).Max(i => Value(b, axes, i / 10.0, FRAMECOLORMODE.MAX_STRESS));
                 TotalWeight += Gravity * b.CrossSection.MassPerLength * b.Length * Density(b);
             }
             foreach (StatShellQuad q in Quads)
