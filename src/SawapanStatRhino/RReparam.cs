@@ -158,8 +158,8 @@ namespace SawapanStatRhino
                     ra[t.Index] = kp * (ca * kp);
                     rb[t.Index] = k * (cb * k);
                 }
-                a = Lsq(n, idx, ga, ra, null);
-                b = Lsq(n, idx, gb, rb, null);
+                a = Lsq(Normal(n, idx, ga), idx, ga, ra, null);
+                b = Lsq(Normal(n, idx, gb), idx, gb, rb, null);
                 double ma = 0, mb = 0;
                 for (int i = 0; i < n; i++) { ma += a[i] / n; mb += b[i] / n; }
                 for (int i = 0; i < n; i++) { a[i] -= ma; b[i] -= mb; }
@@ -219,6 +219,7 @@ namespace SawapanStatRhino
                 Y[t.Index] = C_vector.Cross(t.CoordSystem.Ez, KT[t.Index]) * m1;
             }
             bool warm = resume && U != null && U.Length == nw;
+            var normal = Normal(nw, wedge, G);
             for (int it = 0; it <= Math.Max(0, iterations); it++)
             {
                 if (it > 0)
@@ -228,8 +229,8 @@ namespace SawapanStatRhino
                         C_vector kp = C_vector.Cross(t.CoordSystem.Ez, KT[t.Index]);
                         Y[t.Index] = kp * (Gradient(t, Vp) * kp);
                     }
-                U = Lsq(nw, wedge, G, X, warm || it > 0 ? U : null);
-                Vp = Lsq(nw, wedge, G, Y, warm || it > 0 ? Vp : null);
+                U = Lsq(normal, wedge, G, X, warm || it > 0 ? U : null);
+                Vp = Lsq(normal, wedge, G, Y, warm || it > 0 ? Vp : null);
             }
             int sw = wedge[Corner(seed.Out[0])];
             double u0 = U[sw], v0 = Vp[sw];
@@ -540,23 +541,28 @@ namespace SawapanStatRhino
                 }
         }
 
-        // Minimises sum_t W_t |sum_c x[idx[3t+c]] g[3t+c] - r_t|^2 by preconditioned conjugate gradients.
-        double[] Lsq(int n, int[] idx, C_vector[] g, C_vector[] r, double[] start)
+        // The matrix, by rows, of the normal equations of sum_t W_t |sum_c x[idx[3t+c]] g[3t+c] - r_t|^2 over n unknowns.
+        Dictionary<int, double>[] Normal(int n, int[] idx, C_vector[] g)
         {
             var rows = new Dictionary<int, double>[n];
             for (int i = 0; i < n; i++) rows[i] = new Dictionary<int, double>();
-            var rhs = new double[n];
             for (int t = 0; t < Faces.Count; t++)
                 for (int a = 0; a < 3; a++)
-                {
-                    int ia = idx[3 * t + a];
-                    rhs[ia] += W[t] * (g[3 * t + a] * r[t]);
                     for (int b = 0; b < 3; b++)
                     {
-                        rows[ia].TryGetValue(idx[3 * t + b], out double v);
-                        rows[ia][idx[3 * t + b]] = v + W[t] * (g[3 * t + a] * g[3 * t + b]);
+                        rows[idx[3 * t + a]].TryGetValue(idx[3 * t + b], out double v);
+                        rows[idx[3 * t + a]][idx[3 * t + b]] = v + W[t] * (g[3 * t + a] * g[3 * t + b]);
                     }
-                }
+            return rows;
+        }
+
+        // Minimises that sum for r by preconditioned conjugate gradients, rows = Normal(n, idx, g).
+        double[] Lsq(Dictionary<int, double>[] rows, int[] idx, C_vector[] g, C_vector[] r, double[] start)
+        {
+            int n = rows.Length;
+            var rhs = new double[n];
+            for (int t = 0; t < Faces.Count; t++)
+                for (int a = 0; a < 3; a++) rhs[idx[3 * t + a]] += W[t] * (g[3 * t + a] * r[t]);
             double[] x = start != null ? (double[])start.Clone() : new double[n], diag = new double[n];
             for (int i = 0; i < n; i++) diag[i] = rows[i].TryGetValue(i, out double dd) && dd > 0 ? dd : 1;
             ConjugateGradient.Solve((s, y) => { for (int i = 0; i < n; i++) { double d = 0; foreach (var kv in rows[i]) d += kv.Value * s[kv.Key]; y[i] = d; } }, diag, rhs, x, 1e-12, 10 * n + 100);
