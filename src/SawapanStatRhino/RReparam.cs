@@ -490,27 +490,29 @@ namespace SawapanStatRhino
         void MakeCuts()
         {
             foreach (var e in Edges) e.Cut = false;
+            var singular = Faces.Where(t => TriIndex(t) != 0).ToList();
+            if (singular.Count == 0) return;
+            // Shortest paths from the border (from the first singular triangle on a closed mesh), by breadth-first search.
             var from = new Dictionary<RVertex, RHalfEdge>();
             var queue = new Queue<RVertex>();
             foreach (var h in HalfEdges)
                 if (h.Twin == null)
                     foreach (var x in new[] { h.Vertex, h.Next.Vertex })
                         if (!from.ContainsKey(x)) { from[x] = null; queue.Enqueue(x); }
-            foreach (var t in Faces)
+            if (queue.Count == 0) { from[singular[0][0]] = null; queue.Enqueue(singular[0][0]); }
+            while (queue.Count > 0)
             {
-                if (TriIndex(t) == 0) continue;
+                var x = queue.Dequeue();
+                foreach (var h in x.Out)
+                    foreach (var g in new[] { h, h.Next.Next })
+                    {
+                        var y = g == h ? h.Next.Vertex : g.Vertex;
+                        if (!from.ContainsKey(y)) { from[y] = g; queue.Enqueue(y); }
+                    }
+            }
+            foreach (var t in singular)
+            {
                 foreach (var h in Halves(t)) h.Edge.Cut = true;
-                if (queue.Count == 0 && from.Count == 0) { from[t[0]] = null; queue.Enqueue(t[0]); }
-                while (queue.Count > 0)
-                {
-                    var x = queue.Dequeue();
-                    foreach (var h in x.Out)
-                        foreach (var g in new[] { h, h.Next.Next })
-                        {
-                            var y = g == h ? h.Next.Vertex : g.Vertex;
-                            if (!from.ContainsKey(y)) { from[y] = g; queue.Enqueue(y); }
-                        }
-                }
                 for (var x = t[0]; from.TryGetValue(x, out RHalfEdge g) && g != null; x = g.Vertex == x ? g.Next.Vertex : g.Vertex)
                     g.Edge.Cut = true;
             }
