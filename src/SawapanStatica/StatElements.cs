@@ -165,12 +165,8 @@ namespace SawapanStatica
             return det;
         }
 
-        /// <summary>
-        /// Strain rows over the 24 local DOFs (u, v, w, θx, θy, θz per corner) at (r, s): membrane εx, εy, γxy;
-        /// curvatures κx, κy, κxy; transverse shears γxz, γyz from covariant shears tied at the edge middles (MITC4 on
-        /// a quad, MITC3 on a triangle); the drilling term θz − ½(∂v/∂x − ∂u/∂y). Returns det J.
-        /// </summary>
-        double Strains(double r, double s, double[][] B)
+        /// <summary>Rows over the 24 local DOFs of the covariant transverse shears at the tying points: the element's shape alone sets them.</summary>
+        double[][] TyingRows()
         {
             var n = new double[5][].Select(a => new double[4]).ToArray();
             var J = new double[4];
@@ -191,6 +187,18 @@ namespace SawapanStatica
                     t[e][6 * i + 3] = -n[0][i] * (wr * J[1] + ws * J[3]);
                 }
             }
+            return t;
+        }
+
+        /// <summary>
+        /// Strain rows over the 24 local DOFs (u, v, w, θx, θy, θz per corner) at (r, s): membrane εx, εy, γxy;
+        /// curvatures κx, κy, κxy; transverse shears γxz, γyz from the covariant shears t = TyingRows() tied at the edge
+        /// middles (MITC4 on a quad, MITC3 on a triangle); the drilling term θz − ½(∂v/∂x − ∂u/∂y). Returns det J.
+        /// </summary>
+        double Strains(double r, double s, double[][] B, double[][] t)
+        {
+            var n = new double[5][].Select(a => new double[4]).ToArray();
+            var J = new double[4];
             double det = Shape(r, s, n, J);
             for (int k = 0; k < 9; k++) B[k] = new double[24];
             for (int i = 0; i < 4; i++)
@@ -245,9 +253,10 @@ namespace SawapanStatica
             double[,] D = Elasticity();
             var k = new double[24, 24];
             var B = new double[9][];
+            double[][] t = TyingRows();
             foreach (double[] g in Points())
             {
-                double det = Strains(g[0], g[1], B) * g[2];
+                double det = Strains(g[0], g[1], B, t) * g[2];
                 for (int i = 0; i < 9; i++)
                 {
                     for (int j = 0; j < 9; j++)
@@ -284,7 +293,7 @@ namespace SawapanStatica
         public void SetResults(double[] ul)
         {
             var B = new double[9][];
-            Strains(Tri ? 1.0 / 3 : 0, Tri ? 1.0 / 3 : 0, B);
+            Strains(Tri ? 1.0 / 3 : 0, Tri ? 1.0 / 3 : 0, B, TyingRows());
             double[,] D = Elasticity();
             double[] e = B.Select(b => Enumerable.Range(0, 24).Sum(a => b[a] * ul[a])).ToArray();
             double[] f = Enumerable.Range(0, 6).Select(i => Enumerable.Range(0, 6).Sum(j => D[i, j] * e[j])).ToArray();
