@@ -239,15 +239,8 @@ namespace SawapanStatRhino
             {
                 for (int c = 0; c < 6; c++) eq[6 * n.id + c] = ((int)n.SupportType >> c & 1) != 0 ? -1 : neq++;
             }
-            int[] first = Enumerable.Range(0, neq).ToArray();
-            foreach (StatNode[] e in Beams.Select(b => new[] { b.Node0, b.Node1 }).Concat(Quads.Select(q => q.Node)))
-            {
-                var ids = e.SelectMany(n => Enumerable.Range(6 * n.id, 6)).Select(d => eq[d]).Where(d => d >= 0).ToList();
-                if (ids.Count == 0) continue;
-                int min = ids.Min();
-                foreach (int d in ids) first[d] = Math.Min(first[d], min);
-            }
-            K = new Skyline(first);
+            K = new Skyline(neq, Beams.Select(b => new[] { b.Node0, b.Node1 }).Concat(Quads.Select(q => q.Node))
+                .Select(e => e.SelectMany(n => Enumerable.Range(6 * n.id, 6)).Select(d => eq[d]).ToArray()));
             beamK.Clear();
             foreach (StatBeam b in Beams)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace SawapanStatica
@@ -9,9 +10,20 @@ namespace SawapanStatica
         readonly int[] first;
         readonly double[][] a;
 
-        public Skyline(int[] first)
+        /// <summary>
+        /// The profile of elements over n unknowns: each row starts at the smallest unknown of the elements that hold it
+        /// (an element's negative entries, fixed DOFs, are left out).
+        /// </summary>
+        public Skyline(int n, IEnumerable<int[]> elements)
         {
-            this.first = first;
+            first = Enumerable.Range(0, n).ToArray();
+            foreach (int[] e in elements)
+            {
+                var ids = e.Where(d => d >= 0).ToList();
+                if (ids.Count == 0) continue;
+                int min = ids.Min();
+                foreach (int d in ids) first[d] = Math.Min(first[d], min);
+            }
             a = first.Select((f, i) => new double[i - f + 1]).ToArray();
         }
 

@@ -145,9 +145,7 @@ namespace SawapanStatica
                 if ((nd.SupportType & BOUNDARYCONDITIONS.NODE_X) != 0) { fix[2 * nd.id] = true; d[2 * nd.id] = nd.PrescribedDisplacement.x; }
                 if ((nd.SupportType & BOUNDARYCONDITIONS.NODE_Y) != 0) { fix[2 * nd.id + 1] = true; d[2 * nd.id + 1] = nd.PrescribedDisplacement.y; }
             }
-            var first = Enumerable.Range(0, n).ToArray();
-            foreach (var q in Quads.Values) { var g = Dofs(q); foreach (int i in g) first[i] = Math.Min(first[i], g.Min()); }
-            var a = new Skyline(first);
+            var a = new Skyline(n, Quads.Values.Select(Dofs));
             var r = (double[])f.Clone();
             foreach (var q in Quads.Values)
             {
