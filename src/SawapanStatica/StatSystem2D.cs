@@ -186,7 +186,8 @@ namespace SawapanStatica
                 var eps = new double[3];
                 var s = new double[3];
                 for (int i = 0; i < 3; i++) for (int k = 0; k < 8; k++) eps[i] += b[i, k] * u[g[k]];
-                for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) s[i] += Stiffness(q.Density, p) * D[i, j] * eps[j];
+                double e = Stiffness(q.Density, p);
+                for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) s[i] += e * D[i, j] * eps[j];
                 q.Stress.Set(s[0], s[2], s[1]);
                 q.VonMisesStress = q.Stress.VonMises;
                 foreach (var nd in q.nd) { nd.Stress.Set(nd.Stress.xx + s[0], nd.Stress.xy + s[2], nd.Stress.yy + s[1]); count[nd.id]++; }
