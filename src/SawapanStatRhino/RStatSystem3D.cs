@@ -130,8 +130,9 @@ namespace SawapanStatRhino
                 if (ev.TryGetValue(key, out int v)) return v;
                 double t = (iso - cv[a]) / (cv[b] - cv[a]);
                 raw.Add(cp[a] + (cp[b] - cp[a]) * t);
-                vv.Add(cval[a] + (cval[b] - cval[a]) * t);
-                // A corner with no node (the padding) moves with the node at the edge's other end.
+                // A corner with no node (the padding) moves with, and takes the value of, the node at the edge's other end.
+                double va = cu[a] == null ? cval[b] : cval[a], vb = cu[b] == null ? cval[a] : cval[b];
+                vv.Add(va + (vb - va) * t);
                 C_vector ua = cu[a] ?? cu[b], ub = cu[b] ?? cu[a];
                 return ev[key] = m.Vertices.Add((raw[raw.Count - 1] + (ua + (ub - ua) * t) * deflection).ToPoint3d());
             }
