@@ -131,9 +131,9 @@ namespace SawapanStatRhino
                 double t = (iso - cv[a]) / (cv[b] - cv[a]);
                 raw.Add(cp[a] + (cp[b] - cp[a]) * t);
                 // A corner with no node (the padding) moves with, and takes the value of, the node at the edge's other end.
-                double va = cu[a] == null ? cval[b] : cval[a], vb = cu[b] == null ? cval[a] : cval[b];
-                vv.Add(va + (vb - va) * t);
-                C_vector ua = cu[a] ?? cu[b], ub = cu[b] ?? cu[a];
+                int na = cu[a] == null ? b : a, nb = cu[b] == null ? a : b;
+                vv.Add(cval[na] + (cval[nb] - cval[na]) * t);
+                C_vector ua = cu[na], ub = cu[nb];
                 return ev[key] = m.Vertices.Add((raw[raw.Count - 1] + (ua + (ub - ua) * t) * deflection).ToPoint3d());
             }
             void Tri(int a, int b, int c, C_vector outward)
