@@ -92,7 +92,8 @@ namespace Millipede.Tests
             Assert.Equal(Color.Red.ToArgb(), r.VertexColors[r.Vertices.ToList().FindIndex(v => v.X == 2)].ToArgb());
             // The iso skin half a cell past the free end takes the value of its nodes there, the densest.
             Pick(iso, M.DENSITY);
-            Assert.Equal(255, ((Mesh)V(iso)[0]).Vertices.ToList().Zip(((Mesh)V(iso)[0]).VertexColors, (v, c) => v.X == 2.125 ? c.R : 0).Max());
+            var skin = (Mesh)V(iso)[0];
+            Assert.Equal(255, skin.Vertices.ToList().Zip(skin.VertexColors, (v, c) => v.X == 2.125 ? c.R : 0).Max());
             iso.Params.Input[2].SetPersistentData(2.0);
             Pick(iso, M.DISPLACEMENT);
             Assert.Equal(0, ((Mesh)V(iso)[0]).Faces.Count);
