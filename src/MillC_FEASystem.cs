@@ -53,11 +53,11 @@ namespace Millipede
             if (!DA.GetData(4, ref maxce)) return;
             if (!DA.GetData(5, ref tolcur)) return;
 
-            // Both objects are fields reused across solves. Clearing them first keeps parts added
-            // in an earlier solve out of this one. The same FESystem instance is output every
-            // time.
+            // presys is a field reused across solves; clearing it first keeps parts added in an
+            // earlier solve out of this one. Each solve outputs a model of its own, so the models
+            // of several iterations do not overwrite one another.
             presys.Clear();
-            FESystem.Clear();
+            FESystem = new RStatSystem();
 
             presys.CurveSubdivmaxLength = maxce;
             presys.CurveSubdivminLength = mince;

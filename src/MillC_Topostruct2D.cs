@@ -100,12 +100,9 @@ namespace Millipede
             int xres = 12;
             if (!DA.GetData(1, ref xres)) return;
 
-            // FESystem persists between solves, so its grid, regions and load cases are cleared first.
-            FESystem.Clear();
-            FESystem.ClearRegions();
-            FESystem.ClearBoundaries();
-            FESystem.LoadCases.Clear();
-            FESystem.CurrentLoadCase = 0;
+            // Each solve builds a model of its own, so nothing piles up on a recompute and the
+            // models of several iterations do not overwrite one another.
+            FESystem = new RStatSystem2D();
 
             // Regions (boundaries among them) are added before BuildSystem, which takes its extent from them.
             foreach (Grasshopper.Kernel.Types.GH_ObjectWrapper item in items)

@@ -95,14 +95,9 @@ namespace Millipede
             int xcellcount = 12;
             if (!DA.GetData(1, ref xcellcount)) return;
 
-            // FESystem persists between solves, so geometry, regions, boundaries and load cases
-            // must be cleared first. Otherwise they would pile up on every recompute.
-            FESystem.Clear();
-            FESystem.ClearRegions();
-            FESystem.ClearBoundaries();
-
-            FESystem.LoadCases.Clear();
-            FESystem.CurrentLoadCase = 0;
+            // Each solve builds a model of its own, so nothing piles up on a recompute and the
+            // models of several iterations do not overwrite one another.
+            FESystem = new RStatSystem3D();
 
 
             // Regions are added before BuildSystem. Load cases are attached and applied only after

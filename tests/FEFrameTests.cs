@@ -123,6 +123,10 @@ namespace Millipede.Tests
             fea.Params.Input[1].SetPersistentData(false);
             fea.ExpireSolution(true);
             Assert.Equal(8, ((RStatSystem)Out(fea)[0]).Nodes.Count);
+            // Two iterations, two models of their own.
+            fea.Params.Input[1].SetPersistentData(true, false);
+            fea.ExpireSolution(true);
+            Assert.Equal(new[] { 9, 8 }, Out(fea).Select(m => ((RStatSystem)m).Nodes.Count));
         }
 
         [Fact]

@@ -86,6 +86,10 @@ namespace Millipede.Tests
             Assert.Equal(new object[] { 72, new Point3d(1 / 12.0, 1 / 12.0, 0), 1 / 6.0 }, new[] { cp.Length, cp[0], V(m, 2)[0] });
             var fe = Fe(s);
             Assert.Equal(R(0, -2000 / 36.0), Loads(fe));
+            // Two resolutions, two models of their own.
+            var two = C<MillC_Topostruct2D>(Out(C<MillC_Topo2DRegionBoundary>(Q(0, 0, 4, 1))), new object[] { 4, 8 });
+            d.NewSolution(false);
+            Assert.Equal(new[] { 4, 16 }, V(two).Select(f => ((RStatSystem2D)f).Quads.Count));
             var dp = new Rhino.Display.DisplayPipeline();
             m.DrawViewportWires(new GH_PreviewArgs(dp));
             Assert.Equal(new[] { 6, 14 }, new[] { Color.DodgerBlue, Color.Red }.Select(c => dp.Drawn.Count(i => i.Color == c)));

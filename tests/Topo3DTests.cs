@@ -158,6 +158,12 @@ namespace Millipede.Tests
             Assert.Contains(Solver(d, Box(0, 0, 0, 1, 1, 1), 2, null).RuntimeMessages(GH_RuntimeMessageLevel.Error), e => e.Contains("no supports"));
             fe = Fe(Solver(d, Box(0, 0, 0, 1, 1, 1), 2, null, Sup(d, Box(-1, -1, -.01, 2, 2, .01), 63), Sup(d, Box(-1, -1, -.01, .01, 2, .01), 2, false)));
             Assert.Equal(new[] { 2, 2, 2, 7, 7, 7, 7, 7, 7 }, fe.Nodes.Values.Where(n => n.p.z == 0).Select(n => (int)n.SupportType).OrderBy(x => x));
+
+            // Two resolutions, two models of their own.
+            var two = C<MillC_Topostruct3D>(d, O(C<MillC_Topo3DRegionBoundary>(d, Box(0, 0, 0, 2, .5, .5))));
+            two.Params.Input[1].SetPersistentData(4, 8);
+            d.NewSolution(false);
+            Assert.Equal(new[] { 4, 32 }, V(two).Select(f => ((RStatSystem3D)f).Cubes.Count));
         }
 
         [Fact]

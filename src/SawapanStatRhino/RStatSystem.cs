@@ -30,14 +30,6 @@ namespace SawapanStatRhino
         ProgressWindow progress;
         double beamPenaltyUsed = 1, quadPenaltyUsed = 1; // the P of each kind's last optimisation
 
-        /// <summary>Removes nodes, elements, load cases and results.</summary>
-        public override void Clear()
-        {
-            base.Clear();
-            LoadCases.Clear();
-            CurrentLoadCase = 0;
-        }
-
         /// <summary>Solves the linear static system for CurrentLoadCase and fills all results.</summary>
         public void SolveSystem()
         {

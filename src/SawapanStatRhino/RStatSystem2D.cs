@@ -26,16 +26,6 @@ namespace SawapanStatRhino
             else Regions.Add(region);
         }
 
-        public void ClearRegions()
-        {
-            Regions.Clear();
-        }
-
-        public void ClearBoundaries()
-        {
-            Boundaries.Clear();
-        }
-
         /// <summary>True if v lies inside or on the closed curve in the XY plane.</summary>
         bool Inside(Curve c, C_vector2D v)
         {

@@ -29,16 +29,6 @@ namespace SawapanStatRhino
             else Regions.Add(region);
         }
 
-        public void ClearRegions()
-        {
-            Regions.Clear();
-        }
-
-        public void ClearBoundaries()
-        {
-            Boundaries.Clear();
-        }
-
         /// <summary>
         /// Builds the grid over the boundaries, less the voids, with xResolution cubic cells along
         /// X: sets ElementSize and ResolutionX and fills Nodes and Cubes.

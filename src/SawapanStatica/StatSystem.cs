@@ -50,16 +50,6 @@ namespace SawapanStatica
         /// <summary>Weight of the structure in the last solve [N].</summary>
         public double TotalWeight;
 
-        /// <summary>Removes nodes, elements and results.</summary>
-        public virtual void Clear()
-        {
-            Nodes.Clear();
-            Beams.Clear();
-            Quads.Clear();
-            MaximumDisplacement = 0;
-            TotalWeight = 0;
-        }
-
         public void ResetBeamStiffnessFactors(double value)
         {
             foreach (StatBeam b in Beams) b.StiffnessMultiplier = value;
