@@ -205,13 +205,16 @@ namespace Millipede
                 List<double> densities = new List<double>();
                 // Densities are applied only when the list has exactly one entry per quad; any
                 // other count is ignored. Entries are taken in Quads.Values order. A quad with a
-                // fixed density takes no entry, so later quads take earlier entries.
+                // fixed density keeps its density and its entry goes unused.
                 if (DA.GetDataList(6, densities))
                     if (densities.Count == fe.Quads.Count)
                     {
                         int i = 0;
                         foreach (StatPlate2DSquare quad in fe.Quads.Values)
-                            if (quad.IsDensityFixed == false) quad.Density = densities[i++];
+                        {
+                            if (quad.IsDensityFixed == false) quad.Density = densities[i];
+                            i++;
+                        }
                     }
                 // Reset solves once without optimising, then recomputes node densities so they
                 // follow the new element densities.
@@ -271,7 +274,10 @@ namespace Millipede
                     {
                         int i = 0;
                         foreach (StatPlate2DSquare quad in fe.Quads.Values)
-                            if (quad.IsDensityFixed == false) quad.Density = densities[i++];
+                        {
+                            if (quad.IsDensityFixed == false) quad.Density = densities[i];
+                            i++;
+                        }
                     }
 
                 // 0 iterations only solves, and a positive count runs that many optimisation

@@ -194,8 +194,8 @@ namespace Millipede
                 Ss.UpdatePropertiesFromRegions();
                 List<double> IntiDens = new List<double>();
                 // Initial densities are applied only when the list length equals the cube count;
-                // otherwise cube densities are left unchanged. Cubes with fixed density are
-                // skipped and do not advance the list index.
+                // otherwise cube densities are left unchanged. Entry i belongs to cube i; a cube
+                // with fixed density keeps its density and its entry goes unused.
                 if (DA.GetDataList(6, IntiDens) && IntiDens.Count == Ss.Cubes.Count)
                 {
                     int _i = 0;
@@ -203,8 +203,9 @@ namespace Millipede
                     {
                         if (!c.IsDensityFixed )
                         {
-                            c.Density = IntiDens[_i++];
+                            c.Density = IntiDens[_i];
                         }
+                        _i++;
                     }
                 }
                 // Reset re-solves right after restoring properties and densities, and then
@@ -257,8 +258,9 @@ namespace Millipede
                     {
                         if (!c.IsDensityFixed)
                         {
-                            c.Density = IntiDens[_i++];
+                            c.Density = IntiDens[_i];
                         }
+                        _i++;
                     }
                 }
                 // Optit 0 only analyses and a positive value optimises. A negative value does

@@ -149,6 +149,9 @@ namespace Millipede.Tests
             var q = fe.Quads.Values.Single(c => c.IsDensityFixed);
             // Eight cells round the hole; density 5 clamped to 1, kept.
             Assert.Equal(new[] { 8, 16, 2.5, 0.5, 1 }, new[] { fe.Quads.Count, fe.Nodes.Count, q.CentrePoint.x, q.CentrePoint.y, q.Density });
+            // One initial density per cell; the fixed cell's entry goes unused.
+            var given = S(4, 1, 4, new object[] { 2, -1, 6, new object[] { .9, .8, .7, .6 } }, Out(C<MillC_Topo2DRegionDensity>(Q(-.1, -.1, 1, 1.1), 1.0)), Left());
+            Assert.Equal(new[] { 1, .8, .7, .6 }, Fe(given).Quads.Values.Select(c => c.Density));
             Curve r = Q(.9, 0, 2.1, 1);
             var s = S(2, 1, 2, new object[] { 11, 5 }, Load(r, 0, -100), Case(Load(r, 100, 0)), Case(Load(r, 0, -300)), Left());
             Assert.Equal(R(0, -400), Loads(Fe(s)));

@@ -193,6 +193,10 @@ namespace Millipede.Tests
             Click(s, 1);
             Assert.Equal(u, V(s, 1)[0]);
             Assert.True(u > 0);
+            // Reset takes one initial density per cube; a fixed cube's entry goes unused.
+            s.Params.Input[6].SetPersistentData(cs.Select((c, i) => (object)(i % 7 / 10.0 + .1)).ToArray());
+            Click(s, 2);
+            Assert.Equal(cs.Select((c, i) => c.IsDensityFixed ? 1 : i % 7 / 10.0 + .1), cs.Select(c => c.Density));
         }
     }
 }
