@@ -195,10 +195,10 @@ namespace Millipede
                         ms1 = p[a] - p[c];
 
                         cn = Vector3d.CrossProduct(ms0, ns);
-                        // The length of cn is twice the triangle area. A zero-area triangle makes
-                        // l2inv infinite and carries non-finite values into its vertices.
+                        // The length of cn is twice the triangle area. A zero-area triangle has no
+                        // angles to weigh by, so it adds no cotangent terms.
                         l2sum = cn.Length;
-                        l2inv = 1.0 / l2sum;
+                        l2inv = l2sum > 0.0 ? 1.0 / l2sum : 0.0;
 
                         // These are the cotangents of the angles at a, b and c. For a=(0,0,0),
                         // b=(1,0,0) and c=(0,1,0), |cn| is 1, cosa1 is 0 (90°), and cosa2 and
@@ -282,7 +282,7 @@ namespace Millipede
 
                         cn = Vector3d.CrossProduct(ms0, ns);
                         l2sum = cn.Length;
-                        l2inv = 1.0 / l2sum;
+                        l2inv = l2sum > 0.0 ? 1.0 / l2sum : 0.0;
 
                         cosa1 = -(ns * ms1) * l2inv;
                         cosa2 = -(ms0 * ns) * l2inv;

@@ -163,6 +163,19 @@ namespace Millipede.Tests
             for (int i = 0; i < naked.Length; i++)
                 if (naked[i]) Assert.Equal(before.Vertices[i], after.Vertices[i]);
                 else Assert.NotEqual(before.Vertices[i], after.Vertices[i]);
+
+            // A zero-area triangle (0, 2, 1 on a line) adds nothing: the apex still sinks, and no vertex turns NaN.
+            var fan = new Mesh();
+            foreach (var v in new[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(2, 0, 0), new Point3d(2, 2, 0), new Point3d(0, 2, 0), new Point3d(1, 1, 1) }) fan.Vertices.Add(v.X, v.Y, v.Z);
+            for (int k = 0; k < 5; k++) fan.Faces.AddFace(k, (k + 1) % 5, 5);
+            fan.Faces.AddFace(0, 2, 1);
+            var z = Run.Solved(doc, new MillC_GeomMinisurf());
+            z.Params.Input[0].SetPersistentData(fan);
+            z.Params.Input[1].SetPersistentData(5);
+            z.ExpireSolution(true);
+            var sunk = ((Mesh)Run.Values(z.Params.Output[0]).Single()).Vertices.ToPoint3dArray();
+            Assert.InRange(sunk[5].Z, 0, 0.99);
+            Assert.InRange(sunk[1].Z, -1, 1);
         }
 
         [Fact]
