@@ -110,6 +110,9 @@ namespace Millipede
                 if (_curves[i].GetLength() > 0)
                     _cn.Add(_curves[i]);
             
+            // With no curve of any length there is no edge, and nothing is output.
+            if (_cn.Count == 0)
+                return;
             _curves.Clear();
             _curves.Add(_cn[0]);
             _cn.RemoveAt(0);
@@ -223,9 +226,11 @@ namespace Millipede
                 if (b != null && b.Faces.Count > 0)
                 {
                     _nsrfs.Add(b.Faces[0].ToNurbsSurface());
+                    // A failed patch adds no surface, so this patch's surface is the last one added.
+                    int last = _nsrfs.Count - 1;
                     // Both domains are set to [0,1] so the grid steps of st cover the whole patch.
-                    _nsrfs[i].SetDomain(0, intr);
-                    _nsrfs[i].SetDomain(1, intr);
+                    _nsrfs[last].SetDomain(0, intr);
+                    _nsrfs[last].SetDomain(1, intr);
 
                     var msurfclone = msurfsing.DuplicateMesh();
 
@@ -236,7 +241,7 @@ namespace Millipede
                         {
                             // Vertex k = j*m + ind1 sits at u = ind1*st, v = j*st, matching the
                             // template's row layout.
-                            msurfclone.Vertices.SetVertex(k, _nsrfs[i].PointAt(ind1 * st, j * st));
+                            msurfclone.Vertices.SetVertex(k, _nsrfs[last].PointAt(ind1 * st, j * st));
                             k++;
                         }
                     }
