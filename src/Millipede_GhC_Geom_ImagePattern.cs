@@ -251,11 +251,12 @@ namespace Millipede
             double vmax = S.Domain(1).Max;
             double llv = S.IsoCurve(0, (vmax + vmin) * 0.5).GetLength();
             double llu = S.IsoCurve(1, (umax + umin) * 0.5).GetLength();
-            // Resolution is clamped to 1..500 nodes per direction.
-            int xs = n; if (xs < 1) { xs = 1; } else if (xs > 500) { xs = 500; }
+            // Resolution is clamped to 2..500 nodes along u; v takes as many in proportion to its
+            // length, clamped the same way.
+            int xs = n; if (xs < 2) { xs = 2; } else if (xs > 500) { xs = 500; }
             int ys = (int)(xs * (llu / llv));
 
-            ys = n; if (ys < 1) { ys = 1; } else if (ys > 500) { ys = 500; }
+            if (ys < 2) { ys = 2; } else if (ys > 500) { ys = 500; }
             // The spacing puts the last node exactly on the domain maximum. For domain 0..1 and 32
             // nodes, bu = 1/31.
             double bu = (umax - umin) / (double)(xs - 1);
@@ -306,6 +307,8 @@ namespace Millipede
                     k.Add(new C_vector(hh.X, hh.Y, hh.Z));
                 }
             }
+
+            img.Dispose();
 
             // k holds one direction per vertex in v, in the same order.
             RepSolveInstance(DA, v, f, k);

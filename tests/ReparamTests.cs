@@ -200,6 +200,10 @@ namespace Millipede.Tests
             doc.NewSolution(false);
             Assert.Single(Run.Values(r.Params.Output[0]));
             Assert.Equal(144, Run.Values(f.Params.Output[1]).Count(IsX));
+            // Twice as long along u as along v: 12 x 6 nodes.
+            r.Params.Input[1].SetPersistentData(NurbsSurface.CreateFromCorners(new Point3d(0, 0, 0), new Point3d(8, 0, 0), new Point3d(8, 4, 0), new Point3d(0, 4, 0)));
+            r.ExpireSolution(true);
+            Assert.Equal(72, Run.Values(f.Params.Output[1]).Length);
         }
 
         [Fact]
