@@ -138,7 +138,7 @@ namespace Millipede
             #endregion
 
             // The contour comes back as separate line segments, not joined curves.
-            List<Line> isos = obj.GetContour(iso);
+            List<Line> isos = obj.GetContour(iso, def);
 
             DA.SetDataList(0, isos);
         }

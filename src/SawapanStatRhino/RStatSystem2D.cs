@@ -203,8 +203,8 @@ namespace SawapanStatRhino
             return pts.Count < 2 ? null : new PolylineCurve(pts);
         }
 
-        /// <summary>The iso line of the node densities at value iso, as separate segments, one or two per cell.</summary>
-        public List<Line> GetContour(double iso)
+        /// <summary>The iso line of the node densities at value iso, as separate segments, one or two per cell, on the nodes moved by deflection × u.</summary>
+        public List<Line> GetContour(double iso, double deflection)
         {
             var lines = new List<Line>();
             foreach (var q in Quads.Values)
@@ -214,7 +214,8 @@ namespace SawapanStatRhino
                 {
                     StatNode2D a = q.nd[k], b = q.nd[(k + 1) % 4];
                     double fa = a.Density - iso, fb = b.Density - iso;
-                    if ((fa < 0) != (fb < 0)) cut.Add(new Point3d(a.p.x + fa / (fa - fb) * (b.p.x - a.p.x), a.p.y + fa / (fa - fb) * (b.p.y - a.p.y), 0));
+                    double ax = a.p.x + deflection * a.u.x, ay = a.p.y + deflection * a.u.y, bx = b.p.x + deflection * b.u.x, by = b.p.y + deflection * b.u.y;
+                    if ((fa < 0) != (fb < 0)) cut.Add(new Point3d(ax + fa / (fa - fb) * (bx - ax), ay + fa / (fa - fb) * (by - ay), 0));
                 }
                 if (cut.Count == 2) lines.Add(new Line(cut[0], cut[1]));
                 if (cut.Count != 4) continue;
