@@ -23,7 +23,7 @@ namespace Millipede
             double z = p.Z - cp.Z;
             return x * x + y * y + z * z;
         }
-        public override Point3d GetClosestPoint(Point3d p) { return p; }
+        public override Point3d GetClosestPoint(Point3d p) { return this.p; }
     }
 
     class MIsoCurve : MIsoObject
