@@ -10,7 +10,6 @@ namespace Millipede
     public class MillC_FEASystem : Grasshopper.Kernel.GH_Component
     {
         PreSystemModel presys = new PreSystemModel();
-        RStatSystem FESystem = new RStatSystem();
         public MillC_FEASystem() : base("FEA System", "FEA System", "Finite Element System [frames and shells]", "Millipede", "FESystem") { }
 
         public override Grasshopper.Kernel.GH_Exposure Exposure { get { return Grasshopper.Kernel.GH_Exposure.tertiary; } }
@@ -57,7 +56,7 @@ namespace Millipede
             // earlier solve out of this one. Each solve outputs a model of its own, so the models
             // of several iterations do not overwrite one another.
             presys.Clear();
-            FESystem = new RStatSystem();
+            RStatSystem FESystem = new RStatSystem();
 
             presys.CurveSubdivmaxLength = maxce;
             presys.CurveSubdivminLength = mince;
