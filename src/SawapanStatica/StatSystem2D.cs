@@ -122,7 +122,7 @@ namespace SawapanStatica
         /// <summary>Self weight (density × 9.81 × volume × DeadLoadFactor × the case's factor) per unit density, a quarter per corner, down Y.</summary>
         double Weight()
         {
-            return Mat.Density * 9.81 * ElementSize * ElementSize * DeadLoadFactor * SelfWeightFactor / 4;
+            return Mat.Density * RStatSystem.Gravity * ElementSize * ElementSize * DeadLoadFactor * SelfWeightFactor / 4;
         }
 
         void AddSelfWeight(double[] f, double w)

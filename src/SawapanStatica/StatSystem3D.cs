@@ -304,7 +304,7 @@ namespace SawapanStatica
         {
             int n = cs.Length, m = 3 * ns.Length;
             if (n > 0 && ns.All(x => x.SupportType == 0)) throw Fail("The model has no supports.");
-            double h = ElementSize, g = Mat.Density * 9.81 * h * h * h * DeadLoadFactor * (lc?.SelfWeightFactor ?? 1) / 8;
+            double h = ElementSize, g = Mat.Density * RStatSystem.Gravity * h * h * h * DeadLoadFactor * (lc?.SelfWeightFactor ?? 1) / 8;
             var s = new double[n];
             var f = new double[m];
             var x = new double[m];
