@@ -352,7 +352,7 @@ namespace SawapanStatica
             return nd;
         }
 
-        /// <summary>The four cells on grid square (i, j) of size h, corners in order round it.</summary>
+        /// <summary>The cell on grid square (i, j) of size h, its four corners in order round it.</summary>
         protected StatPlate2DSquare CellAt(Dictionary<(int, int), StatNode2D> at, int i, int j, double h)
         {
             return new StatPlate2DSquare(NodeAt(at, i, j, h), NodeAt(at, i + 1, j, h), NodeAt(at, i + 1, j + 1, h), NodeAt(at, i, j + 1, h));
