@@ -38,8 +38,8 @@ namespace Sawapansolversnet
         public void AddValue(uint row, uint col, double value)
         {
             var key = (CheckIndex(row), CheckIndex(col));
-            entries.TryGetValue(key, out double a);
-            entries[key] = a + value;
+            entries.TryGetValue(key, out double sum);
+            entries[key] = sum + value;
         }
 
         /// <summary>Fixes x[index] = value (a Dirichlet condition).</summary>
