@@ -21,7 +21,7 @@ namespace SawapanStatRhino
         double[][,] nodeTensor;
 
         /// <summary>Size (√area) of the quad that held the last point looked up.</summary>
-        double step;
+        double quadSize;
 
         public RstatLineTracer(RStatSystem system)
         {
@@ -83,7 +83,7 @@ namespace SawapanStatRhino
             var pts = new List<Point3d>();
             for (int i = 0; i < steps; i++)
             {
-                double h = 0.25 * step;
+                double h = 0.25 * quadSize;
                 C_vector k1 = Direction(ref p, direction, prev);
                 if (k1 == null) break;
                 C_vector mid = p + k1 * (0.5 * h);
@@ -99,7 +99,7 @@ namespace SawapanStatRhino
 
         /// <summary>
         /// Unit principal direction at p, turned to agree with prev; p is moved onto the plane of the quad that
-        /// holds it (and step set to that quad's size). Null when no quad holds p or the stress there is zero.
+        /// holds it (and quadSize set to that quad's size). Null when no quad holds p or the stress there is zero.
         /// </summary>
         C_vector Direction(ref C_vector p, int direction, C_vector prev)
         {
@@ -133,7 +133,7 @@ namespace SawapanStatRhino
                 }
                 if (!(Math.Abs(r) <= 1 + 1e-9 && Math.Abs(s) <= 1 + 1e-9)) continue;
                 p = p - c.Ez * (d * c.Ez);
-                step = size;
+                quadSize = size;
                 var T = new double[3, 3];
                 for (int i = 0; i < 4; i++)
                 {
