@@ -60,16 +60,16 @@ namespace Millipede
         {
             Point3d p0 = new Point3d();                      // start point
             Point3d p1 = new Point3d();                      // end point
-            GH_ObjectWrapper woolthickness = new GH_ObjectWrapper();
+            GH_ObjectWrapper cswrapper = new GH_ObjectWrapper();
             Vector3d v = new Vector3d();                     // vector in space
             Vector3d up = new Vector3d();                     // vector in space
 
             if (!DA.GetData(0, ref p0)) { return; }
             if (!DA.GetData(1, ref p1)) { return; }
             // Cross-section arrives as a generic wrapper and is checked for its type below.
-            if (!DA.GetData(2, ref woolthickness)) { return; }
+            if (!DA.GetData(2, ref cswrapper)) { return; }
 
-            StatCrossSection cs = woolthickness.Value as StatCrossSection;
+            StatCrossSection cs = cswrapper.Value as StatCrossSection;
 
             // A wrapper that does not hold a StatCrossSection gives no output and no message.
             if (cs == null)
