@@ -109,11 +109,11 @@ namespace Millipede
 
             
 
-            double beamfactor = 0.3;
-            double quadfactor = 2.0;
+            double target = 0.3;
+            double penalty = 2.0;
             // Inputs 4 and 5 default to 0.3 and 2.0, matching these initial values.
-            DA.GetData(4, ref beamfactor);
-            DA.GetData(5, ref quadfactor);
+            DA.GetData(4, ref target);
+            DA.GetData(5, ref penalty);
 
             int loadcase = 0;
             DA.GetData(6, ref loadcase);
@@ -173,7 +173,7 @@ namespace Millipede
                 {
                     sys.LaunhProgressWindow();
 
-                    sys.Optimization(quaditerations, beamiterations, optimizeAll, beamfactor, beamfactor, quadfactor, quadfactor);
+                    sys.Optimization(quaditerations, beamiterations, optimizeAll, target, target, penalty, penalty);
                 }
                 else
                 {
