@@ -190,7 +190,7 @@ namespace Millipede
             // MillAttributes is only set once CreateAttributes has run.
             if(MillAttributes!=null)
             {
-                ((MillipedeShared.MillC_UICapsule)MillAttributes).TheMessage = "U=" + sys.MaximumDisplacement;
+                MillAttributes.TheMessage = "U=" + sys.MaximumDisplacement;
             }
 
             
