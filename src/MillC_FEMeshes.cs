@@ -68,11 +68,11 @@ namespace Millipede
             m.Thickness = thickness;
 
             Vector3d load = new Vector3d();
-            double normalarealoadratio = 0;
+            double normalareaload = 0;
             // Each load is assigned only when its input yields a value; otherwise the FEMesh keeps
             // whatever its own default is.
             if (DA.GetData(3, ref load)) m.AppliedAreaLoad = load;
-            if (DA.GetData(4, ref normalarealoadratio)) m.NormalAreaLoad = normalarealoadratio;
+            if (DA.GetData(4, ref normalareaload)) m.NormalAreaLoad = normalareaload;
 
 
             DA.SetData(0, m);
