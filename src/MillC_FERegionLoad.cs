@@ -61,14 +61,14 @@ pManager[1].Optional = true;
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            object TestBox = null;
-            if (!DA.GetData<object>(0, ref TestBox)) { return; }
+            object boundary = null;
+            if (!DA.GetData<object>(0, ref boundary)) { return; }
             // Any other boundary type ends the solution with no output.
-            if (!(TestBox is GH_Box || TestBox is GH_Curve || TestBox is GH_Brep)) { return; }
+            if (!(boundary is GH_Box || boundary is GH_Curve || boundary is GH_Brep)) { return; }
             FERegionLoad f = new FERegionLoad();
-            if (TestBox is GH_Box) { f.Geom = (TestBox as GH_Box).Value; }
-            else if (TestBox is GH_Curve) { f.Geom = (TestBox as GH_Curve).Value; }
-            else if (TestBox is GH_Brep) { f.Geom = (TestBox as GH_Brep).Value; }
+            if (boundary is GH_Box) { f.Geom = (boundary as GH_Box).Value; }
+            else if (boundary is GH_Curve) { f.Geom = (boundary as GH_Curve).Value; }
+            else if (boundary is GH_Brep) { f.Geom = (boundary as GH_Brep).Value; }
 
             Vector3d v_nodal = new Vector3d();
 
