@@ -48,12 +48,12 @@ namespace Millipede
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<GH_ObjectWrapper> loaderlements = new List<GH_ObjectWrapper>();
+            List<GH_ObjectWrapper> loadelements = new List<GH_ObjectWrapper>();
             double selfweightfactor = 0;
 
             // With no readable load element list the component returns early, so the LoadCase
             // output stays empty.
-            if (!DA.GetDataList(0, loaderlements))
+            if (!DA.GetDataList(0, loadelements))
                 return;
 
             // Self weight factor defaults to 1 when the input is left unconnected.
@@ -65,7 +65,7 @@ namespace Millipede
             
             // Each wrapper's Value is added as is, with no type check, so any object type reaches
             // the load case.
-            foreach(var item in loaderlements)
+            foreach(var item in loadelements)
             {
                 lcase.Loads.Add(item.Value);
             }
