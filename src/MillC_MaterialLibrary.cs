@@ -17,7 +17,7 @@ namespace Millipede
     public class MillC_MaterialAttributes : MillipedeShared.MillC_UICapsule
     {
         public MillC_MaterialAttributes(MillC_StockMaterial _owner)
-          : base((GH_Component)_owner)
+          : base(_owner)
         {
             ComponentImage = Millipede.Properties.Resources.MatIcon_01;
             FillBack = false;
@@ -99,7 +99,7 @@ namespace Millipede
             // When the key is missing, enum value 2 is used.
             int it = 2;
             reader.TryGetInt32("MaterialType", ref it);
-            SetMaterial((MATERIALTYPES)(it));
+            SetMaterial((MATERIALTYPES)it);
             return base.Read(reader);
         }
         public override void CreateAttributes()
