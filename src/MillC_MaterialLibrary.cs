@@ -97,7 +97,7 @@ namespace Millipede
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
             // When the key is missing, enum value 2 is used.
-            int it = 2;
+            int it = (int)MATERIALTYPES.Steel;
             reader.TryGetInt32("MaterialType", ref it);
             SetMaterial((MATERIALTYPES)it);
             return base.Read(reader);
