@@ -173,7 +173,7 @@ namespace Millipede
         }
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            int _rt=1;
+            int _rt=(int)SawapanStatica.CROSSSECTIONS.CircHollow;
             reader.TryGetInt32("CrossSectionType", ref _rt);
             // The type is applied before base.Read, so the input list already has the saved type's
             // layout when the base reads the parameters. If the key is absent, 1 is cast to the
