@@ -48,7 +48,7 @@ namespace Millipede
             Grasshopper.Kernel.Types.GH_ObjectWrapper goo = new Grasshopper.Kernel.Types.GH_ObjectWrapper();
             if (!DA.GetData(0, ref goo)) return;
             if (!(goo.Value is RStatSystem2D)) return;
-            RStatSystem2D obj = (goo.Value) as RStatSystem2D;
+            RStatSystem2D obj = goo.Value as RStatSystem2D;
             #endregion
 
             List<Point3d> pts = new List<Point3d>();
@@ -129,7 +129,7 @@ namespace Millipede
             Grasshopper.Kernel.Types.GH_ObjectWrapper goo = new Grasshopper.Kernel.Types.GH_ObjectWrapper();
             if (!DA.GetData(0, ref goo)) return;
             if (!(goo.Value is RStatSystem2D)) return;
-            RStatSystem2D obj = (goo.Value) as RStatSystem2D;
+            RStatSystem2D obj = goo.Value as RStatSystem2D;
 
             double def = 0.0;
             double iso = 0.5;

@@ -58,7 +58,7 @@ namespace Millipede
             Grasshopper.Kernel.Types.GH_ObjectWrapper goo = new Grasshopper.Kernel.Types.GH_ObjectWrapper();
             if (!DA.GetData(0, ref goo)) return;
             if (!(goo.Value is RStatSystem)) return;
-            RStatSystem sys = (goo.Value) as RStatSystem;
+            RStatSystem sys = goo.Value as RStatSystem;
 
             List<Point3d> seedpoints = new List<Point3d>();
             // A missing seed list ends the solve with no curves output.
