@@ -48,62 +48,62 @@ namespace Millipede
             MillC_FactoryAttr fatr = new MillC_FactoryAttr(this);
             fatr.ShowIcon = false;
 
-            MillC_Button bn = new MillC_Button("Step", fatr, 0, 0, fatr.Bounds.Width, 12);
-            bn.c = System.Drawing.Color.FromArgb(0, 0, 0);
-            bn.MouseDownEvent += new MillC_Handler(bn_MouseDownEvent);
+            MillC_Button stepButton = new MillC_Button("Step", fatr, 0, 0, fatr.Bounds.Width, 12);
+            stepButton.c = System.Drawing.Color.FromArgb(0, 0, 0);
+            stepButton.MouseDownEvent += new MillC_Handler(stepButton_MouseDownEvent);
 
-            MillC_Button bn4 = new MillC_Button("Analyze", fatr, 0, 13, fatr.Bounds.Width, 12);
-            bn4.c = System.Drawing.Color.FromArgb(0, 0, 0);
-            bn4.MouseDownEvent += new MillC_Handler(bn4_MouseDownEvent);
+            MillC_Button analyseButton = new MillC_Button("Analyze", fatr, 0, 13, fatr.Bounds.Width, 12);
+            analyseButton.c = System.Drawing.Color.FromArgb(0, 0, 0);
+            analyseButton.MouseDownEvent += new MillC_Handler(analyseButton_MouseDownEvent);
 
-            MillC_Button bn2 = new MillC_Button("Reset", fatr, 0, 26, fatr.Bounds.Width, 12);
-            bn2.c = System.Drawing.Color.FromArgb(0, 0, 0);
-            bn2.MouseDownEvent += new MillC_Handler(bn2_MouseDownEvent);
+            MillC_Button resetButton = new MillC_Button("Reset", fatr, 0, 26, fatr.Bounds.Width, 12);
+            resetButton.c = System.Drawing.Color.FromArgb(0, 0, 0);
+            resetButton.MouseDownEvent += new MillC_Handler(resetButton_MouseDownEvent);
 
-            MillC_Button bn3 = new MillC_Button("Smooth", fatr, 0, 39, fatr.Bounds.Width, 12);
-            bn3.c = System.Drawing.Color.FromArgb(0, 0, 0);
-            bn3.MouseDownEvent += new MillC_Handler(bn3_MouseDownEvent);
+            MillC_Button smoothButton = new MillC_Button("Smooth", fatr, 0, 39, fatr.Bounds.Width, 12);
+            smoothButton.c = System.Drawing.Color.FromArgb(0, 0, 0);
+            smoothButton.MouseDownEvent += new MillC_Handler(smoothButton_MouseDownEvent);
 
-            MillC_Button bn5 = new MillC_Button("Delete", fatr, 0, 52, fatr.Bounds.Width, 12);
-            bn5.c = System.Drawing.Color.FromArgb(0, 0, 0);
-            bn5.MouseDownEvent += new MillC_Handler(bn5_MouseDownEvent);
+            MillC_Button deleteButton = new MillC_Button("Delete", fatr, 0, 52, fatr.Bounds.Width, 12);
+            deleteButton.c = System.Drawing.Color.FromArgb(0, 0, 0);
+            deleteButton.MouseDownEvent += new MillC_Handler(deleteButton_MouseDownEvent);
 
-            MillC_Button bn6 = new MillC_Button("Subdivide", fatr, 0, 65, fatr.Bounds.Width, 12);
-            bn6.c = System.Drawing.Color.FromArgb(0, 0, 0);
-            bn6.MouseDownEvent += new MillC_Handler(bn6_MouseDownEvent);
+            MillC_Button subdivideButton = new MillC_Button("Subdivide", fatr, 0, 65, fatr.Bounds.Width, 12);
+            subdivideButton.c = System.Drawing.Color.FromArgb(0, 0, 0);
+            subdivideButton.MouseDownEvent += new MillC_Handler(subdivideButton_MouseDownEvent);
 
             Attributes = fatr;
         }
 
-        private void bn5_MouseDownEvent(object sender)
+        private void deleteButton_MouseDownEvent(object sender)
         {
             deleteflag = true;
             // ExpireSolution(true) asks for a new solution right away, so the next SolveInstance
             // sees the flag.
             this.ExpireSolution(true);
         }
-        private void bn6_MouseDownEvent(object sender)
+        private void subdivideButton_MouseDownEvent(object sender)
         {
             subdivideflag = true;
             this.ExpireSolution(true);
         }
-        private void bn_MouseDownEvent(object sender)
+        private void stepButton_MouseDownEvent(object sender)
         {
             stepflag = true;
             this.ExpireSolution(true);
         }
-        private void bn2_MouseDownEvent(object sender)
+        private void resetButton_MouseDownEvent(object sender)
         {
             resetflag = true;
             this.ExpireSolution(true);
         }
-        private void bn4_MouseDownEvent(object sender)
+        private void analyseButton_MouseDownEvent(object sender)
         {
             analyseflag = true;
             this.ExpireSolution(true);
         }
 
-        private void bn3_MouseDownEvent(object sender)
+        private void smoothButton_MouseDownEvent(object sender)
         {
             smoothflag = true;
             this.ExpireSolution(true);
