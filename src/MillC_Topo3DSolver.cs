@@ -48,59 +48,59 @@ namespace Millipede
             UICapsule.ShowIcon = false;
             // Buttons are stacked 13 units apart and are 12 high, so each row leaves a one-unit
             // gap.
-            MillC_Button bn = new MillC_Button("Step", UICapsule, 0, 0, UICapsule.Bounds.Width, 12);
-            bn.c = Color.FromArgb(0,0,0);
-            bn.MouseDownEvent += bn_MouseDownEvent;
-            MillC_Button bn4 = new MillC_Button("Analyze", UICapsule, 0, 13, UICapsule.Bounds.Width, 12);
-            bn4.c = Color.FromArgb(0,0,0);
-            bn4.MouseDownEvent += bn4_MouseDownEvent;
-            MillC_Button bn2 = new MillC_Button("Reset", UICapsule, 0, 26, UICapsule.Bounds.Width, 12);
-            bn2.c = Color.FromArgb(0, 0, 0);
-            bn2.MouseDownEvent += bn2_MouseDownEvent;
-            MillC_Button bn3 = new MillC_Button("Smooth", UICapsule, 0, 39, UICapsule.Bounds.Width, 12);
-            bn3.c = Color.FromArgb(0, 0, 0);
-            bn3.MouseDownEvent += bn3_MouseDownEvent;
-            MillC_Button bn5 = new MillC_Button("Delete", UICapsule, 0, 52, UICapsule.Bounds.Width, 12);
-            bn5.c = Color.FromArgb(0, 0, 0);
-            bn5.MouseDownEvent += bn5_MouseDownEvent;
-            MillC_Button bn6 = new MillC_Button("Subdivide", UICapsule, 0, 65, UICapsule.Bounds.Width, 12);
-            bn6.c = Color.FromArgb(0, 0, 0);
-            bn6.MouseDownEvent += bn6_MouseDownEvent;
+            MillC_Button stepButton = new MillC_Button("Step", UICapsule, 0, 0, UICapsule.Bounds.Width, 12);
+            stepButton.c = Color.FromArgb(0,0,0);
+            stepButton.MouseDownEvent += stepButton_MouseDownEvent;
+            MillC_Button analyseButton = new MillC_Button("Analyze", UICapsule, 0, 13, UICapsule.Bounds.Width, 12);
+            analyseButton.c = Color.FromArgb(0,0,0);
+            analyseButton.MouseDownEvent += analyseButton_MouseDownEvent;
+            MillC_Button resetButton = new MillC_Button("Reset", UICapsule, 0, 26, UICapsule.Bounds.Width, 12);
+            resetButton.c = Color.FromArgb(0, 0, 0);
+            resetButton.MouseDownEvent += resetButton_MouseDownEvent;
+            MillC_Button smoothButton = new MillC_Button("Smooth", UICapsule, 0, 39, UICapsule.Bounds.Width, 12);
+            smoothButton.c = Color.FromArgb(0, 0, 0);
+            smoothButton.MouseDownEvent += smoothButton_MouseDownEvent;
+            MillC_Button deleteButton = new MillC_Button("Delete", UICapsule, 0, 52, UICapsule.Bounds.Width, 12);
+            deleteButton.c = Color.FromArgb(0, 0, 0);
+            deleteButton.MouseDownEvent += deleteButton_MouseDownEvent;
+            MillC_Button subdivideButton = new MillC_Button("Subdivide", UICapsule, 0, 65, UICapsule.Bounds.Width, 12);
+            subdivideButton.c = Color.FromArgb(0, 0, 0);
+            subdivideButton.MouseDownEvent += subdivideButton_MouseDownEvent;
             Attributes = UICapsule;
         }
 
-        void bn5_MouseDownEvent(object sender)//delete
+        void deleteButton_MouseDownEvent(object sender)//delete
         {
             deleteflag = true;
             // Expiring forces a new SolveInstance, which is where the flag is acted on.
             ExpireSolution(true);
         }
 
-        void bn6_MouseDownEvent(object sender)//subdivide
+        void subdivideButton_MouseDownEvent(object sender)//subdivide
         {
             subdivideflag = true;
             ExpireSolution(true);
         }
 
-        void bn_MouseDownEvent(object sender)
+        void stepButton_MouseDownEvent(object sender)
         {
             stepflag = true;
             ExpireSolution(true);
         }
 
-        void bn2_MouseDownEvent(object sender)//reset
+        void resetButton_MouseDownEvent(object sender)//reset
         {
             resetflag = true;
             ExpireSolution(true);
         }
 
-        void bn4_MouseDownEvent(object sender)//analyse
+        void analyseButton_MouseDownEvent(object sender)//analyse
         {
             analyseflag = true;
             ExpireSolution(true);
         }
 
-        void bn3_MouseDownEvent(object sender)//smoothing
+        void smoothButton_MouseDownEvent(object sender)//smoothing
         {
             smoothflag = true;
             ExpireSolution(true);
