@@ -44,29 +44,29 @@ namespace Millipede
 
         public override void CreateAttributes()
         {
-            MillC_FactoryAttr UICapsule = new MillC_FactoryAttr(this);
-            UICapsule.ShowIcon = false;
+            MillC_FactoryAttr fatr = new MillC_FactoryAttr(this);
+            fatr.ShowIcon = false;
             // Buttons are stacked 13 units apart and are 12 high, so each row leaves a one-unit
             // gap.
-            MillC_Button stepButton = new MillC_Button("Step", UICapsule, 0, 0, UICapsule.Bounds.Width, 12);
+            MillC_Button stepButton = new MillC_Button("Step", fatr, 0, 0, fatr.Bounds.Width, 12);
             stepButton.c = Color.FromArgb(0,0,0);
             stepButton.MouseDownEvent += stepButton_MouseDownEvent;
-            MillC_Button analyseButton = new MillC_Button("Analyze", UICapsule, 0, 13, UICapsule.Bounds.Width, 12);
+            MillC_Button analyseButton = new MillC_Button("Analyze", fatr, 0, 13, fatr.Bounds.Width, 12);
             analyseButton.c = Color.FromArgb(0,0,0);
             analyseButton.MouseDownEvent += analyseButton_MouseDownEvent;
-            MillC_Button resetButton = new MillC_Button("Reset", UICapsule, 0, 26, UICapsule.Bounds.Width, 12);
+            MillC_Button resetButton = new MillC_Button("Reset", fatr, 0, 26, fatr.Bounds.Width, 12);
             resetButton.c = Color.FromArgb(0, 0, 0);
             resetButton.MouseDownEvent += resetButton_MouseDownEvent;
-            MillC_Button smoothButton = new MillC_Button("Smooth", UICapsule, 0, 39, UICapsule.Bounds.Width, 12);
+            MillC_Button smoothButton = new MillC_Button("Smooth", fatr, 0, 39, fatr.Bounds.Width, 12);
             smoothButton.c = Color.FromArgb(0, 0, 0);
             smoothButton.MouseDownEvent += smoothButton_MouseDownEvent;
-            MillC_Button deleteButton = new MillC_Button("Delete", UICapsule, 0, 52, UICapsule.Bounds.Width, 12);
+            MillC_Button deleteButton = new MillC_Button("Delete", fatr, 0, 52, fatr.Bounds.Width, 12);
             deleteButton.c = Color.FromArgb(0, 0, 0);
             deleteButton.MouseDownEvent += deleteButton_MouseDownEvent;
-            MillC_Button subdivideButton = new MillC_Button("Subdivide", UICapsule, 0, 65, UICapsule.Bounds.Width, 12);
+            MillC_Button subdivideButton = new MillC_Button("Subdivide", fatr, 0, 65, fatr.Bounds.Width, 12);
             subdivideButton.c = Color.FromArgb(0, 0, 0);
             subdivideButton.MouseDownEvent += subdivideButton_MouseDownEvent;
-            Attributes = UICapsule;
+            Attributes = fatr;
         }
 
         void deleteButton_MouseDownEvent(object sender)//delete
