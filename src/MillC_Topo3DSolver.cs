@@ -192,18 +192,18 @@ namespace Millipede
             if (resetflag) //reset
             {
                 Ss.UpdatePropertiesFromRegions();
-                List<double> IntiDens = new List<double>();
+                List<double> InitDens = new List<double>();
                 // Initial densities are applied only when the list length equals the cube count;
                 // otherwise cube densities are left unchanged. Entry i belongs to cube i; a cube
                 // with fixed density keeps its density and its entry goes unused.
-                if (DA.GetDataList(6, IntiDens) && IntiDens.Count == Ss.Cubes.Count)
+                if (DA.GetDataList(6, InitDens) && InitDens.Count == Ss.Cubes.Count)
                 {
                     int _i = 0;
                     foreach (StatCube c in Ss.Cubes.Values)
                     {
                         if (!c.IsDensityFixed )
                         {
-                            c.Density = IntiDens[_i];
+                            c.Density = InitDens[_i];
                         }
                         _i++;
                     }
@@ -250,15 +250,15 @@ namespace Millipede
                 // initial densities before solving or optimising.
                 Ss.UpdatePropertiesFromRegions();
                 //INITIAL DENSITIES must be kept like that for minimization
-                List<double> IntiDens = new List<double>();
-                if (DA.GetDataList(6, IntiDens) && IntiDens.Count == Ss.Cubes.Count)
+                List<double> InitDens = new List<double>();
+                if (DA.GetDataList(6, InitDens) && InitDens.Count == Ss.Cubes.Count)
                 {
                     int _i = 0;
                     foreach (StatCube c in Ss.Cubes.Values)
                     {
                         if (!c.IsDensityFixed)
                         {
-                            c.Density = IntiDens[_i];
+                            c.Density = InitDens[_i];
                         }
                         _i++;
                     }
