@@ -146,7 +146,7 @@ namespace Millipede
             Grasshopper.Kernel.Types.GH_ObjectWrapper goo = new Grasshopper.Kernel.Types.GH_ObjectWrapper();
             if (!DA.GetData(0, ref goo)) return;
             if (!(goo.Value is RStatSystem2D)) return;
-            RStatSystem2D fe = (goo.Value) as RStatSystem2D;
+            RStatSystem2D fe = goo.Value as RStatSystem2D;
             // fe is modified in place, and this same reference is what gets output.
             fe.LaunhProgressWindow();
 

@@ -52,7 +52,7 @@ namespace Millipede
             Grasshopper.Kernel.Types.GH_ObjectWrapper goo = new Grasshopper.Kernel.Types.GH_ObjectWrapper();
             if (!DA.GetData(0, ref goo)) return;
             if (!(goo.Value is RStatSystem3D)) return;
-            RStatSystem3D sys = (goo.Value) as RStatSystem3D;
+            RStatSystem3D sys = goo.Value as RStatSystem3D;
 
             Rhino.Geometry.Point3d seeds = Rhino.Geometry.Point3d.Origin;
             // Without a seed point the solve ends and no curves are output.
