@@ -57,17 +57,17 @@ namespace Millipede
             // element long: element 10 and max load 500 give 0.018, so that load draws 9 long.
             // With no loads the scale stays 1, which avoids dividing by zero.
             double r = FESystem.ElementSize * 0.2;
-            double forcesseize = 1;
+            double loadScale = 1;
             if (maximumload > 0)
             {
-                forcesseize = FESystem.ElementSize * 0.9 / maximumload;
+                loadScale = FESystem.ElementSize * 0.9 / maximumload;
             }
 
             foreach (StatNode3D n in FESystem.Nodes.Values)
             {
                 if (n.AppliedLoad.x != 0 || n.AppliedLoad.y != 0 || n.AppliedLoad.z != 0)
                 {
-                    args.Display.DrawLine(n.p.ToPoint3d(), (n.p + n.AppliedLoad * forcesseize).ToPoint3d(), System.Drawing.Color.DodgerBlue, 1);
+                    args.Display.DrawLine(n.p.ToPoint3d(), (n.p + n.AppliedLoad * loadScale).ToPoint3d(), System.Drawing.Color.DodgerBlue, 1);
                 }
                 // SupportType is a bit set, and each fixed axis draws its own red tick. A fully
                 // fixed node therefore shows three crossing ticks.
