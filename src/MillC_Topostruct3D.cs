@@ -10,8 +10,8 @@ namespace Millipede
 {
     /// <summary>
     /// Builds a voxel 3D topology model from regions and load cases, then previews its loads and
-    /// supports. The model is one field reused for every solve, so the same object is output each
-    /// time.
+    /// supports. Each solve builds a new model and outputs it; the field keeps the last one for the
+    /// preview.
     /// </summary>
     public class MillC_Topostruct3D : GH_Component
     {
