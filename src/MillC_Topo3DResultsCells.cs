@@ -63,7 +63,7 @@ namespace Millipede
 
             //results lists
             List<Plane> pl = new List<Plane>();
-            List<Vector3d> p_euler = new List<Vector3d>();
+            List<Vector3d> pstress = new List<Vector3d>();
             List<double> vm = new List<double>();
             List<double> den = new List<double>();
 
@@ -80,7 +80,7 @@ namespace Millipede
                 // The three principal stress values go into X, Y and Z in index order 0, 1 and 2.
                 // The plane above was built from principal directions 0 and 1, which match the
                 // first two of these values.
-                p_euler.Add(new Vector3d(psystem.Values[0],psystem.Values[1],psystem.Values[2]));
+                pstress.Add(new Vector3d(psystem.Values[0],psystem.Values[1],psystem.Values[2]));
 
                 //density
                 den.Add(cell.Density);
@@ -88,7 +88,7 @@ namespace Millipede
 
             //setting the output
             DA.SetDataList(0, pl);
-            DA.SetDataList(1, p_euler);
+            DA.SetDataList(1, pstress);
             DA.SetDataList(2, vm);
             DA.SetDataList(3, den);
         }
