@@ -70,9 +70,9 @@ namespace Millipede
 
 
 
-            RStatDensityRegion3D density = new RStatDensityRegion3D(bp, d);
+            RStatDensityRegion3D reg = new RStatDensityRegion3D(bp, d);
 
-            DA.SetData(0, density);
+            DA.SetData(0, reg);
         }
         #region I/O settings
         public override Guid ComponentGuid
