@@ -15,7 +15,7 @@ namespace Millipede
       /// <summary>
       /// Defaults to mode 1, the same value Read falls back on when a file has no stored mode.
       /// </summary>
-      StatSystem3D.MESHCOLORMODE m_colorMode = (StatSystem3D.MESHCOLORMODE)1;
+      StatSystem3D.MESHCOLORMODE m_colorMode = StatSystem3D.MESHCOLORMODE.VONMISESSTRESS;
 
       public MillC_Topo3DResultsMesh()
           : base("3D Mesh Results", "3D Mesh Results", "3D Mesh Results", "Millipede", "Topostruct3D")
