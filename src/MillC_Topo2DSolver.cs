@@ -171,7 +171,7 @@ namespace Millipede
             double mnd = 0.001;
             DA.GetData(7, ref mnd); fe.OptMinimumAllowedDensity = mnd;
 
-            double dth = 1.0 - 0.5;
+            double dth = 0.5;
             // dth is read only by the Delete action.
             DA.GetData(8, ref dth);
 
