@@ -48,7 +48,7 @@ namespace Millipede
             if (!DA.GetData(0, ref gh_typewrapper)) return;
 
             if (!(gh_typewrapper.Value is REigenMesh)) return;
-            REigenMesh FESystem = gh_typewrapper.Value as REigenMesh;
+            REigenMesh eigenMesh = gh_typewrapper.Value as REigenMesh;
 
             List<double> spectrum = new List<double>();
             // The return values are not checked. If retrieval fails, an empty spectrum and a
@@ -58,7 +58,7 @@ namespace Millipede
             DA.GetData(2, ref displacementfactor);
             BigVector values;
             // values is filled as an out parameter, and its U array becomes the Values output.
-            Mesh m = FESystem.DisplacementBySpectrum(displacementfactor, spectrum.ToArray(), out values);
+            Mesh m = eigenMesh.DisplacementBySpectrum(displacementfactor, spectrum.ToArray(), out values);
             DA.SetData(0, m);
             DA.SetDataList(1, values.U);
         }
