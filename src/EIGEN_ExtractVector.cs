@@ -54,11 +54,11 @@ namespace Millipede
 
       protected override void SolveInstance(IGH_DataAccess DA)
       {
-          GH_ObjectWrapper ggoo = new GH_ObjectWrapper();
-          if (!DA.GetData<GH_ObjectWrapper>(0, ref ggoo)) return;
+          GH_ObjectWrapper goo = new GH_ObjectWrapper();
+          if (!DA.GetData<GH_ObjectWrapper>(0, ref goo)) return;
           // Any wrapped value other than an REigenMesh ends the solve with both outputs empty.
-          if (!(ggoo.Value is REigenMesh)) return;
-          REigenMesh bigEigen = ggoo.Value as REigenMesh;
+          if (!(goo.Value is REigenMesh)) return;
+          REigenMesh bigEigen = goo.Value as REigenMesh;
           int selec = 1;
           DA.GetData<int>(1, ref selec);
 
