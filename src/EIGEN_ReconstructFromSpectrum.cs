@@ -55,20 +55,20 @@ namespace Millipede
         protected override void SolveInstance(IGH_DataAccess DA)
         {
 
-            GH_ObjectWrapper feoo = new GH_ObjectWrapper();
-            if (!DA.GetData(0, ref feoo)) { return; }
+            GH_ObjectWrapper goo = new GH_ObjectWrapper();
+            if (!DA.GetData(0, ref goo)) { return; }
             // Only a REigenMesh wrapper is accepted. Anything else gives no output.
-            if (!(feoo.Value is REigenMesh)) { return; }
+            if (!(goo.Value is REigenMesh)) { return; }
 
-            REigenMesh eigenmesh = feoo.Value as REigenMesh;
+            REigenMesh eigenmesh = goo.Value as REigenMesh;
 
-            List<double> doubles = new List<double>();
+            List<double> weights = new List<double>();
             // The result of GetDataList is not checked. With no weights connected, an empty array
             // is passed on.
-            DA.GetDataList(1, doubles);
+            DA.GetDataList(1, weights);
 
 
-            DA.SetData(0, eigenmesh.ReconstructFromSpectrumWeights(doubles.ToArray()));
+            DA.SetData(0, eigenmesh.ReconstructFromSpectrumWeights(weights.ToArray()));
 
 
         }
