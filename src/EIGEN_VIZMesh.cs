@@ -53,7 +53,7 @@ namespace Millipede
             if (!DA.GetData(0, ref goo)) return;
             // Any input other than an REigenMesh ends the solve with both outputs left empty.
             if (!(goo.Value is REigenMesh)) return;
-            REigenMesh ei = (goo.Value) as REigenMesh;
+            REigenMesh ei = goo.Value as REigenMesh;
 
             Int32 sel = 1;
             DA.GetData(1, ref sel);
