@@ -76,10 +76,10 @@ namespace Millipede
             for (int i=0; i<mesh.Vertices.Count; i++)
             {
                 Tvex tvex = new Tvex();
-                tvex.p = (Point3d)mesh.Vertices[i];
+                tvex.p = mesh.Vertices[i];
                 // The frame's Z axis is the vertex normal. Its X and Y axes are whatever in-plane
                 // axes the Plane constructor picks.
-                Plane p = new Plane((Point3d)mesh.Vertices[i], (Vector3d)mesh.Normals[i]);
+                Plane p = new Plane(mesh.Vertices[i], mesh.Normals[i]);
                 tvex.sys = new CCoordSystem(p.Origin.ToCVector(), p.XAxis.ToCVector(), p.YAxis.ToCVector(), p.ZAxis.ToCVector());
                 tvexes.Add(tvex);
             }
