@@ -89,13 +89,13 @@ namespace Millipede
             {
                 if ((goo[i].Value as GH_Curve)!=null)      
                 {
-                    Rhino.Geometry.Curve line = (goo[i].Value as GH_Curve).Value;
+                    Rhino.Geometry.Curve curve = (goo[i].Value as GH_Curve).Value;
 
                     for (int j=0; j<tvexes.Count; j++)
                     {
                         double param = 0;
-                        line.ClosestPoint(tvexes[j].p, out param);
-                        Point3d closest = line.PointAt(param);
+                        curve.ClosestPoint(tvexes[j].p, out param);
+                        Point3d closest = curve.PointAt(param);
 
                         Vector3d dist = closest - tvexes[j].p;
                         double len = dist.Length;
@@ -104,7 +104,7 @@ namespace Millipede
                         // A curve adds its tangent at the closest point. The weight is
                         // exp(-blending * d^2): with blending 1, d=1 gives about 0.368 and d=2
                         // about 0.018. With blending 0 every vertex gets full weight.
-                        Vector3d t = line.TangentAt(param);
+                        Vector3d t = curve.TangentAt(param);
 
                         tvexes[j].AddVector(t, Math.Exp(-1.0 * blending * len * len));
                     }
