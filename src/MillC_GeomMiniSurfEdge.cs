@@ -56,7 +56,7 @@ namespace Millipede
             if(!DA.GetData(3, ref _dr))return;
             if(!DA.GetData(4, ref _resolution))return;
 
-            var _edges = new List<Point3d>();
+            var _midpoints = new List<Point3d>();
             int i;
             int j;
             int k;
@@ -144,9 +144,9 @@ namespace Millipede
         	}
 
             var _crv = new List<NurbsCurve>();
-            var _cmp1 = new List<NurbsCurve>();
-            var _cmp2 = new List<NurbsCurve>();
-            var mid = new List<NurbsCurve>();
+            var _firstHalves = new List<NurbsCurve>();
+            var _secondHalves = new List<NurbsCurve>();
+            var spokes = new List<NurbsCurve>();
             var _nsrfs = new List<NurbsSurface>();
 
             for (i = 0; i < _curves.Count; i++)
@@ -154,15 +154,15 @@ namespace Millipede
                 _crv.Add(_curves[i].ToNurbsCurve());
                 _crv[i].Domain = new Interval(0, 1);
 
-                _edges.Add(_crv[i].PointAt(0.5));
+                _midpoints.Add(_crv[i].PointAt(0.5));
                 cen += _crv[i].PointAt(0.5);
                 cen += _crv[i].PointAt(0.0);
 
                 Curve[] _crvspl = _crv[i].Split(0.5);
                 if (_crvspl != null && _crvspl.Length == 2)
                 {
-                    _cmp1.Add(_crvspl[0].ToNurbsCurve());
-                    _cmp2.Add(_crvspl[1].ToNurbsCurve());
+                    _firstHalves.Add(_crvspl[0].ToNurbsCurve());
+                    _secondHalves.Add(_crvspl[1].ToNurbsCurve());
 
                 }
                 else
@@ -177,8 +177,8 @@ namespace Millipede
             cen *= 1.0 / (_crv.Count * 2.0);
             for (i = 0; i < _crv.Count; i++)
             {
-                LineCurve l = new LineCurve(_edges[i], cen);
-                mid.Add(l.ToNurbsCurve());
+                LineCurve l = new LineCurve(_midpoints[i], cen);
+                spokes.Add(l.ToNurbsCurve());
             }
             // The template grid has m by m vertices stored row by row (index = row*m + column) and
             // (m-1)² quads. With m = 6 there are 36 vertices, 25 faces and a parameter step st of
@@ -217,9 +217,9 @@ namespace Millipede
 
                 NurbsCurve[] capcrvs = 
                 {
-                    _cmp2[ind0],
-                    _cmp1[i],
-                    mid[i],mid[ind0]
+                    _secondHalves[ind0],
+                    _firstHalves[i],
+                    spokes[i],spokes[ind0]
                 };
                 Brep b = Brep.CreateEdgeSurface(capcrvs);
 
