@@ -126,18 +126,18 @@ namespace Millipede
                 A[i] = 0.0;
             }
             
-            bool[] freep;  // flag to mark vertices that stay fixed
+            bool[] isFixed;  // flag to mark vertices that stay fixed
             // A true entry means the vertex is held in place. With boundaries fixed, every
             // naked-edge vertex starts out true.
             if (_fixboundaries)
             {
-                freep = ms.GetNakedEdgePointStatus();
+                isFixed = ms.GetNakedEdgePointStatus();
             } else
             {
-                freep = new bool[nV];
-                for (i = 0; i < freep.Length; i++ )
+                isFixed = new bool[nV];
+                for (i = 0; i < isFixed.Length; i++ )
                 {
-                    freep[i] = false;
+                    isFixed[i] = false;
                 }
             }
 
@@ -150,13 +150,13 @@ namespace Millipede
                 {
                     for (i = 0; i < nV; i++)
                     {
-                        if (freep[i])
+                        if (isFixed[i])
                         {
                             continue;
                         }
                         else if (_fixedp[j].DistanceTo(p[i]) < 0.0001)
                         {
-                            freep[i] = true;
+                            isFixed[i] = true;
                         }
                     }
                 }
@@ -241,7 +241,7 @@ namespace Millipede
                     // every iteration.
                     for (i = 0; i < nV; ++i)
                     {
-                        if (freep[i])
+                        if (isFixed[i])
                         {
                             continue;
                         }
@@ -308,7 +308,7 @@ namespace Millipede
 
                     for (i = 0; i < nV; ++i)
                     {
-                        if (freep[i])
+                        if (isFixed[i])
                         {
                             continue;
                         }
