@@ -168,9 +168,9 @@ namespace Millipede
             Vector3d ms1 = new Vector3d();
             Vector3d cn = new Vector3d();
 
-            double cosa1 = 0.0;
-            double cosa2 = 0.0;
-            double cosa3 = 0.0;
+            double cota1 = 0.0;
+            double cota2 = 0.0;
+            double cota3 = 0.0;
             double l2sum = 0.0;
             double l2inv = 0.0;
 
@@ -201,11 +201,11 @@ namespace Millipede
                         l2inv = l2sum > 0.0 ? 1.0 / l2sum : 0.0;
 
                         // These are the cotangents of the angles at a, b and c. For a=(0,0,0),
-                        // b=(1,0,0) and c=(0,1,0), |cn| is 1, cosa1 is 0 (90°), and cosa2 and
-                        // cosa3 are both 1 (45°).
-                        cosa1 = -(ns * ms1) * l2inv;
-                        cosa2 = -(ms0 * ns) * l2inv;
-                        cosa3 = -(ms1 * ms0) * l2inv;
+                        // b=(1,0,0) and c=(0,1,0), |cn| is 1, cota1 is 0 (90°), and cota2 and
+                        // cota3 are both 1 (45°).
+                        cota1 = -(ns * ms1) * l2inv;
+                        cota2 = -(ms0 * ns) * l2inv;
+                        cota3 = -(ms1 * ms0) * l2inv;
 
                         l2sum *= 0.5;
 
@@ -225,9 +225,9 @@ namespace Millipede
                         // Each edge is weighted by the cotangent of its opposite angle. Summed
                         // over both triangles sharing an edge, this gives the cotangent Laplacian
                         // along the mean curvature normal.
-                        ns *= cosa3;
-                        ms0 *= cosa1;
-                        ms1 *= cosa2;
+                        ns *= cota3;
+                        ms0 *= cota1;
+                        ms1 *= cota2;
 
                         dx[a] += ns;
                         dx[a] -= ms1;
@@ -284,9 +284,9 @@ namespace Millipede
                         l2sum = cn.Length;
                         l2inv = l2sum > 0.0 ? 1.0 / l2sum : 0.0;
 
-                        cosa1 = -(ns * ms1) * l2inv;
-                        cosa2 = -(ms0 * ns) * l2inv;
-                        cosa3 = -(ms1 * ms0) * l2inv;
+                        cota1 = -(ns * ms1) * l2inv;
+                        cota2 = -(ms0 * ns) * l2inv;
+                        cota3 = -(ms1 * ms0) * l2inv;
 
                         l2sum *= 0.5;
 
@@ -294,9 +294,9 @@ namespace Millipede
                         A[b] = A[b] + l2sum;
                         A[c] = A[c] + l2sum;
 
-                        ns *= cosa3;
-                        ms0 *= cosa1;
-                        ms1 *= cosa2;
+                        ns *= cota3;
+                        ms0 *= cota1;
+                        ms1 *= cota2;
 
                         dx[a] += ns;
                         dx[a] -= ms1;
