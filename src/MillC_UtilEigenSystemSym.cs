@@ -60,12 +60,12 @@ namespace Millipede
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<double> mat1 = new List<double>();
-            List<double> mat2 = new List<double>();
+            List<double> realMatrix = new List<double>();
+            List<double> imagMatrix = new List<double>();
 
-            if (!DA.GetDataList<double>(0, mat1)) { return; }
+            if (!DA.GetDataList<double>(0, realMatrix)) { return; }
             // An empty or single-value list cannot form a matrix, so no output is set.
-            if (mat1.Count <= 1) { return; }
+            if (realMatrix.Count <= 1) { return; }
             
             int res = 0;
             if (!DA.GetData<int>(2, ref res)) { return; }
@@ -80,16 +80,16 @@ namespace Millipede
             GH_Structure<GH_ComplexNumber> eigenV = new GH_Structure<GH_ComplexNumber>();
 
             // The solver is chosen by whether ImMatrix delivers data at all, not by its values.
-            if (!DA.GetDataList<double>(1, mat2))
+            if (!DA.GetDataList<double>(1, imagMatrix))
             {
                 // ENum 0 asks for the complete system, as the input description says.
                 if (numEigenVectors == 0)
                 {
-                    eigenr.CalculateCompleteEigenSystem(mat1, res);
+                    eigenr.CalculateCompleteEigenSystem(realMatrix, res);
                 }
                 else
                 {
-                    eigenr.CalculateEigenSystem(mat1, res, numEigenVectors);
+                    eigenr.CalculateEigenSystem(realMatrix, res, numEigenVectors);
                 }
 
                 // EigenVectors is one flat list, vector after vector, each Dimension long, and
@@ -113,11 +113,11 @@ namespace Millipede
             {
                 if(numEigenVectors == 0)
                 {
-                    eigenc.CalculateCompleteEigenSystem(mat1, mat2, res);
+                    eigenc.CalculateCompleteEigenSystem(realMatrix, imagMatrix, res);
                 }
                 else
                 {
-                    eigenc.CalculateEigenSystem(mat1, mat2, res, numEigenVectors);
+                    eigenc.CalculateEigenSystem(realMatrix, imagMatrix, res, numEigenVectors);
                 }
 
 
