@@ -71,14 +71,14 @@ namespace Millipede
             else
                 fft.BackwardTransform(ref re, ref im);
 
-            List<Complex> comdpx = new List<Complex>();
+            List<Complex> complexOut = new List<Complex>();
 
             for(int i =0; i < re.Count;i++)
             {
-                comdpx.Add(new Complex(re[i], im[i]));
+                complexOut.Add(new Complex(re[i], im[i]));
             }
 
-            DA.SetDataList(0, comdpx);
+            DA.SetDataList(0, complexOut);
         }
 
         public override Guid ComponentGuid
