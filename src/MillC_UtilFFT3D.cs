@@ -60,9 +60,9 @@ namespace Millipede
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<GH_Curve> curves2 = new List<GH_Curve>();
+            List<GH_Curve> curves = new List<GH_Curve>();
             double maxU = 0;
-            if (DA.GetDataList<GH_Curve>(0,curves2))
+            if (DA.GetDataList<GH_Curve>(0,curves))
             {
                 DA.GetData<double>(8, ref maxU);
             }
