@@ -108,8 +108,8 @@ namespace Millipede
             if (v == null || f == null) { return null; }
 
             double omega_mult = 0;
-            bool a = true;
-            bool b = true;
+            bool scaleField = true;
+            bool useLambda = true;
           
             double sm_fac = 0.0;
             int sm_mod = 1;
@@ -118,8 +118,8 @@ namespace Millipede
 
             // Any missing shared input aborts with no output.
             if (!DA.GetData<double>(BaseInputIndex, ref omega_mult)) { return null; }
-            if (!DA.GetData<bool>(BaseInputIndex + 1, ref a)) { return null; }
-            if (!DA.GetData<bool>(BaseInputIndex + 2, ref b)) { return null; }
+            if (!DA.GetData<bool>(BaseInputIndex + 1, ref scaleField)) { return null; }
+            if (!DA.GetData<bool>(BaseInputIndex + 2, ref useLambda)) { return null; }
             if (!DA.GetData<double>(BaseInputIndex + 3, ref sm_fac)) { return null; }
             if (!DA.GetData<int>(BaseInputIndex + 4, ref sm_mod)) { return null; }
             if (!DA.GetData<int>(BaseInputIndex + 5, ref iterations)) { return null; }
@@ -130,14 +130,14 @@ namespace Millipede
             else if (density > 20) { density = 20; }
 
             RReparam R = new RReparam();
-            // uselambda (b) must be given at Build, while scalefield (a) is assigned afterwards as
+            // uselambda must be given at Build, while scalefield is assigned afterwards as
             // a property.
-            R.Build(v, f, k, null, b);
+            R.Build(v, f, k, null, useLambda);
 
             R.RemoveOrphanVertices();
 
             R.OmegaMultiplier = omega_mult;
-            R.ScaleField = a;
+            R.ScaleField = scaleField;
             R.SmoothingFactor = sm_fac;
             R.SmoothingModulo = sm_mod;
             R.NetDensity = density;
