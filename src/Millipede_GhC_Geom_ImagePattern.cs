@@ -198,16 +198,16 @@ namespace Millipede
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            string s = "";
+            string path = "";
             Surface S = null;
             int n = 32;
-            if(!DA.GetData<string>(0,ref s)) {return;}
+            if(!DA.GetData<string>(0,ref path)) {return;}
             if(!DA.GetData<Surface>(1,ref S)) {return;}
             if(!DA.GetData<int>(2,ref n)) {return;}
             // If the file does not exist, no output is set.
-            if(!File.Exists(s)) {return;}
+            if(!File.Exists(path)) {return;}
 
-            Bitmap img = new Bitmap(s);
+            Bitmap img = new Bitmap(path);
 
             // C is 1/765, so v = (R+G+B)/765 lies in 0..1. White gives 1.0 and black gives 0.
             double C = 1.0 / 255.0 * (1.0 / 3.0);
