@@ -241,7 +241,7 @@ namespace Millipede
             }
 
             List<C_vector> v = new List<C_vector>();
-            List<RPixel> im2 = new List<RPixel>();
+            List<RPixel> sampledPixels = new List<RPixel>();
             List<int> f = new List<int>();
             List<C_vector> k = new List<C_vector>();
 
@@ -298,13 +298,13 @@ namespace Millipede
                         qx = img.Width - 1;
                     }
                     if (qy < 0) { qy = 0; } else if (qy >= img.Height) { qy = img.Height - 1; }
-                    RPixel q2 = im[qx, qy];
-                    im2.Add(q2);
+                    RPixel pixel = im[qx, qy];
+                    sampledPixels.Add(pixel);
                     // gx runs along the frame's XAxis and gy along its YAxis, so the direction
                     // lies in the surface tangent plane.
-                    Vector3d hh = q2.gx * p.XAxis + q2.gy * p.YAxis;
-                    hh.Unitize();
-                    k.Add(new C_vector(hh.X, hh.Y, hh.Z));
+                    Vector3d direction = pixel.gx * p.XAxis + pixel.gy * p.YAxis;
+                    direction.Unitize();
+                    k.Add(new C_vector(direction.X, direction.Y, direction.Z));
                 }
             }
 
