@@ -259,8 +259,8 @@ namespace Millipede
             if (ys < 2) { ys = 2; } else if (ys > 500) { ys = 500; }
             // The spacing puts the last node exactly on the domain maximum. For domain 0..1 and 32
             // nodes, bu = 1/31.
-            double bu = (umax - umin) / (double)(xs - 1);
-            double bv = (vmax - vmin) / (double)(ys - 1);
+            double bu = (umax - umin) / (xs - 1);
+            double bv = (vmax - vmin) / (ys - 1);
 
             for (int y = 0; y < ys; y++)
             {
