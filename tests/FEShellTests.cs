@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using GH_IO.Serialization;
 using Grasshopper.Kernel;
@@ -100,7 +101,7 @@ namespace Millipede.Tests
             Assert.Equal(new Interval(0, Num(s, 1)[0]), Out(viz, 1)[0]);
             var menu = new ContextMenuStrip();
             viz.AppendMenuItems(menu);
-            typeof(ToolStrip).GetMethod("OnItemClicked", (System.Reflection.BindingFlags)36).Invoke(menu, new object[] { new ToolStripItemClickedEventArgs(menu.Items[5]) });
+            typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, new object[] { new ToolStripItemClickedEventArgs(menu.Items[5]) });
             Assert.Equal(1e7, ((Interval)Out(viz, 1)[0]).Mid, 3);
             var k = new GH_Chunk("v");
             var r = new MillC_FEVizMeshes();

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using GH_IO.Serialization;
 using Grasshopper.GUI;
@@ -61,7 +62,7 @@ namespace Millipede.Tests
             var m = new ContextMenuStrip();
             c.AppendMenuItems(m);
             var e = new ToolStripItemClickedEventArgs(m.Items.Cast<ToolStripItem>().First(i => Equals(i.Tag, mode)));
-            typeof(ToolStrip).GetMethod("OnItemClicked", (System.Reflection.BindingFlags)36).Invoke(m, new object[] { e });
+            typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m, new object[] { e });
         }
 
         [Fact]
