@@ -73,7 +73,7 @@ namespace Millipede.Tests
             var frames = Add(new MillC_FEResultFrames(), s);
             Assert.Equal(1000 * 8 / (3 * EI), (double)Out(s, 1)[0], 12);
             Assert.Equal(1000 * 4 / (2 * EI), ((Vector3d)Out(nodes, 2).Last()).Y, 12);
-            Assert.Equal(7850 * 9.81 * 0.01 * 2, (double)Out(s, 2)[0], 6);
+            Assert.Equal(7850 * RStatSystem.Gravity * 0.01 * 2, (double)Out(s, 2)[0], 6);
             Assert.Equal(-2000, ((Vector3d)Out(frames, 2)[0]).Y, 6);
             Assert.Equal(-1000, ((Vector3d)Out(frames, 1)[0]).Z, 6);
             Assert.Equal(2000 / (1e-3 / 6), (double)Out(frames, 4)[0], 3);
@@ -92,7 +92,7 @@ namespace Millipede.Tests
             Assert.Equal(1e5 * 2 / (210e9 * 0.01), (double)Out(s, 1)[0], 12);
             s.Params.Input[6].SetPersistentData(1);
             s.ExpireSolution(true);
-            double q = 1000 + 7850 * 9.81 * 0.01;
+            double q = 1000 + 7850 * RStatSystem.Gravity * 0.01;
             Assert.Equal(q * 16 / (8 * EI), (double)Out(s, 1)[0], 12);
 
             // Regions: a curve at the origin amends, a box at the end replaces: propped, R = 3qL/8.

@@ -71,7 +71,7 @@ namespace Millipede.Tests
             var quads = Add(new MillC_FEResultQuads(), s);
             double w = Num(s, 1)[0];
             Assert.Equal(1, w / (0.00406 * 1000 * 12 * 0.91 / 210e3), 2);
-            Assert.Equal(new[] { 7850 * 9.81 * 0.01, 0.01, 0.01 }, new[] { Num(s, 2)[0], Num(quads, 1).Min(), Num(quads, 1).Max() }.Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 7850 * SawapanStatRhino.RStatSystem.Gravity * 0.01, 0.01, 0.01 }, new[] { Num(s, 2)[0], Num(quads, 1).Min(), Num(quads, 1).Max() }.Select(v => Math.Round(v, 6)));
             double[] top = Num(quads, 4), low = Num(quads, 5);
             Assert.True(top.Select((a, i) => a - low[i]).Min() >= 0 && top[55] < 0 && Num(quads, 2)[55] < -.9 * w);
             quads.Params.Input[1].SetPersistentData(-1.0);

@@ -159,7 +159,7 @@ namespace Millipede.Tests
             s.ExpireSolution(true);
             Assert.Equal(R(100, -100), Loads(Fe(s)));
             var sw = S(2, 2, 2, new object[] { 5, 1.0, 1, 0.5 }, Left());
-            var area = S(2, 2, 2, new object[] { 5, 1.0 }, Left(), Load(Q(-1, -1, 3, 3), 0, -7850 * 9.81 * 0.5));
+            var area = S(2, 2, 2, new object[] { 5, 1.0 }, Left(), Load(Q(-1, -1, 3, 3), 0, -7850 * RStatSystem.Gravity * 0.5));
             Assert.Equal(Fe(area).MaxDeflection, Fe(sw).MaxDeflection, 12);
         }
 

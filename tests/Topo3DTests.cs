@@ -153,7 +153,7 @@ namespace Millipede.Tests
 
             // Self weight alone, case factor 2 (a point element is skipped): top u_z near 2 rho g L^2 / 2E.
             var col = Fe(Solver(d, Box(0, 0, 0, .25, .25, 1), 2, new object[] { 5, 1.0, 1, 1.0 }, Sup(d, Box(-1, -1, -.01, 1, 1, .01), 63), O(C<MillC_LoadCase>(d, new Point3d(), 2.0))));
-            Assert.InRange(col.Nodes.Values.Where(n => n.p.z == 1).Average(n => n.u.z) / (-7850 * 9.81 / 210e9), .97, 1.01);
+            Assert.InRange(col.Nodes.Values.Where(n => n.p.z == 1).Average(n => n.u.z) / (-7850 * RStatSystem.Gravity / 210e9), .97, 1.01);
 
             // No supports: an error; a later replacing support sets Y alone.
             Assert.Contains(Solver(d, Box(0, 0, 0, 1, 1, 1), 2, null).RuntimeMessages(GH_RuntimeMessageLevel.Error), e => e.Contains("no supports"));
