@@ -105,7 +105,7 @@ namespace Millipede.Tests
             Assert.Equal(1e7, ((Interval)Out(viz, 1)[0]).Mid, 3);
             var k = new GH_Chunk("v");
             var r = new MillC_FEVizMeshes();
-            Assert.True(viz.Write(k) && r.Read(k) && (int)r.ColorMode == 5);
+            Assert.True(viz.Write(k) && r.Read(k) && r.ColorMode == SawapanStatica.StatSystem.MESHCOLORMODE.PRINCIPAL_STRESS_1);
             // A slab as thick as the shell, coloured over a given range.
             viz.Params.Input[3].SetPersistentData(new Interval(0, 1.6e7));
             viz.Params.Input[4].SetPersistentData(true);
