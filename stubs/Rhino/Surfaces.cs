@@ -91,7 +91,7 @@ namespace Rhino.Geometry
             du = da / hu; dv = db / hv;
         }
         internal static double[] Steps(int n, double length) { var a = new double[n]; for (int i = 0; i < n; i++) a[i] = length * i / (n - 1); return a; }
-        /// <summary>The planar patch with corners a (0,0), b (1,0), c (1,1), d (0,1).</summary>
+        /// <summary>The planar patch with corner1 at (0,0), corner2 at (1,0), corner3 at (1,1) and corner4 at (0,1).</summary>
         public static NurbsSurface CreateFromCorners(Point3d corner1, Point3d corner2, Point3d corner3, Point3d corner4)
         {
             var g = new Point3d[2, 2]; g[0, 0] = corner1; g[1, 0] = corner2; g[1, 1] = corner3; g[0, 1] = corner4;
