@@ -48,25 +48,25 @@ namespace Rhino.Geometry.Intersect
                     double pa(double s) => TA[i] + s * (TA[i + 1] - TA[i]);
                     double pb(double s) => TB[j] + s * (TB[j + 1] - TB[j]);
                     var cross = Vector3d.CrossProduct(da, db);
-                    var la0 = new Line(a0, a1); var lb0 = new Line(b0, b1);
-                    if (cross.Length <= 1e-9 * la * lb && lb0.DistanceTo(a0, false) <= tol)
+                    var lineA = new Line(a0, a1); var lineB = new Line(b0, b1);
+                    if (cross.Length <= 1e-9 * la * lb && lineB.DistanceTo(a0, false) <= tol)
                     {
                         // parallel and collinear within tolerance: the common stretch, measured along A
-                        double s0 = la0.ClosestParameter(b0), s1 = la0.ClosestParameter(b1);
+                        double s0 = lineA.ClosestParameter(b0), s1 = lineA.ClosestParameter(b1);
                         double lo = Math.Max(0, Math.Min(s0, s1)), hi = Math.Min(1, Math.Max(s0, s1));
                         if (hi < lo - tol / la) continue;
                         if ((hi - lo) * la > Math.Max(overlapTolerance, tol))
                         {
-                            var p0 = la0.PointAt(lo); var p1 = la0.PointAt(hi);
-                            double u0 = Math.Max(0, Math.Min(1, lb0.ClosestParameter(p0))), u1 = Math.Max(0, Math.Min(1, lb0.ClosestParameter(p1)));
-                            r.E.Add(new IntersectionEvent { IsOverlap = true, PointA = p0, PointA2 = p1, PointB = lb0.PointAt(u0),
+                            var p0 = lineA.PointAt(lo); var p1 = lineA.PointAt(hi);
+                            double u0 = Math.Max(0, Math.Min(1, lineB.ClosestParameter(p0))), u1 = Math.Max(0, Math.Min(1, lineB.ClosestParameter(p1)));
+                            r.E.Add(new IntersectionEvent { IsOverlap = true, PointA = p0, PointA2 = p1, PointB = lineB.PointAt(u0),
                                 ParameterA = pa(lo), ParameterB = pb(u0), OverlapA = new Interval(pa(lo), pa(hi)), OverlapB = new Interval(pb(u0), pb(u1)) });
                         }
                         else
                         {
-                            double s = Math.Max(0, Math.Min(1, 0.5 * (lo + hi))); var p = la0.PointAt(s);
-                            double u = Math.Max(0, Math.Min(1, lb0.ClosestParameter(p)));
-                            AddPoint(r, p, lb0.PointAt(u), pa(s), pb(u), tol);
+                            double s = Math.Max(0, Math.Min(1, 0.5 * (lo + hi))); var p = lineA.PointAt(s);
+                            double u = Math.Max(0, Math.Min(1, lineB.ClosestParameter(p)));
+                            AddPoint(r, p, lineB.PointAt(u), pa(s), pb(u), tol);
                         }
                         continue;
                     }
