@@ -51,13 +51,13 @@ namespace Millipede
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             // get goo
-            GH_ObjectWrapper m_goo = new GH_ObjectWrapper();
-            if (!DA.GetData(0, ref m_goo)) return;
+            GH_ObjectWrapper goo = new GH_ObjectWrapper();
+            if (!DA.GetData(0, ref goo)) return;
             // Input other than an REigenMesh ends the solve and leaves all three lists empty.
-            if (!(m_goo.Value is REigenMesh)) return;
+            if (!(goo.Value is REigenMesh)) return;
 
             // retrieve the mesh
-            var emesh = m_goo.Value as REigenMesh;
+            var emesh = goo.Value as REigenMesh;
 
             // Each list comes straight from its own spectrum's U values, and nothing here makes
             // the three lists equal in length.

@@ -97,15 +97,15 @@ namespace Millipede
         }
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_ObjectWrapper feoo = new GH_ObjectWrapper();
-            if (!DA.GetData(0, ref feoo)) { return; }
-            if (!(feoo.Value is RStatSystem)) { return; }
+            GH_ObjectWrapper goo = new GH_ObjectWrapper();
+            if (!DA.GetData(0, ref goo)) { return; }
+            if (!(goo.Value is RStatSystem)) { return; }
 
             double SWC = 0;
             if (!DA.GetData(1, ref SWC)) { return; }
 
 
-            RStatSystem sys = feoo.Value as RStatSystem;
+            RStatSystem sys = goo.Value as RStatSystem;
 
             
 

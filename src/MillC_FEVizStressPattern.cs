@@ -58,11 +58,11 @@ namespace Millipede
 
       protected override void SolveInstance(IGH_DataAccess DA)
       {
-          GH_ObjectWrapper ggoo = new GH_ObjectWrapper();
-          if (!DA.GetData<GH_ObjectWrapper>(0, ref ggoo)) return;
-          if (!(ggoo.Value is RStatSystem)) return;
+          GH_ObjectWrapper goo = new GH_ObjectWrapper();
+          if (!DA.GetData<GH_ObjectWrapper>(0, ref goo)) return;
+          if (!(goo.Value is RStatSystem)) return;
 
-          RStatSystem stSys = ggoo.Value as RStatSystem;
+          RStatSystem stSys = goo.Value as RStatSystem;
           double layerVal = 1;
           double thickness = 0;
           bool bending = false;

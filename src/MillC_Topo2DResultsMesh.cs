@@ -52,13 +52,13 @@ namespace Millipede
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_ObjectWrapper m_goo = new GH_ObjectWrapper();
-            if (!DA.GetData(0, ref m_goo))
+            GH_ObjectWrapper goo = new GH_ObjectWrapper();
+            if (!DA.GetData(0, ref goo))
                 return;
-            if (!(m_goo.Value is RStatSystem2D))
+            if (!(goo.Value is RStatSystem2D))
                 return;
 
-            var statsys = m_goo.Value as RStatSystem2D;
+            var statsys = goo.Value as RStatSystem2D;
 
             double deflection = 0;
             DA.GetData(1, ref deflection);

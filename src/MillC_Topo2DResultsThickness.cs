@@ -42,14 +42,14 @@ namespace Millipede
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_ObjectWrapper m_goo = new GH_ObjectWrapper();
-            if (!DA.GetData(0, ref m_goo))
+            GH_ObjectWrapper goo = new GH_ObjectWrapper();
+            if (!DA.GetData(0, ref goo))
                 return;
             // Any input that isn't an RStatSystem2D ends the solve with no output and no warning.
-            if (!(m_goo.Value is RStatSystem2D))
+            if (!(goo.Value is RStatSystem2D))
                 return;
 
-            var statsys = m_goo.Value as RStatSystem2D;
+            var statsys = goo.Value as RStatSystem2D;
 
             double thickness = 0;
             // With nothing connected, the registered default of 0.1 applies. The local 0 remains

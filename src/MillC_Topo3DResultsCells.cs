@@ -52,14 +52,14 @@ namespace Millipede
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_ObjectWrapper m_goo = new GH_ObjectWrapper();
-            if (!DA.GetData(0, ref m_goo))
+            GH_ObjectWrapper goo = new GH_ObjectWrapper();
+            if (!DA.GetData(0, ref goo))
                 return;
             // Any input other than an RStatSystem3D ends the solve with all outputs empty.
-            if (!(m_goo.Value is RStatSystem3D))
+            if (!(goo.Value is RStatSystem3D))
                 return;
 
-            var statsys = m_goo.Value as RStatSystem3D;
+            var statsys = goo.Value as RStatSystem3D;
 
             //results lists
             List<Plane> pl = new List<Plane>();

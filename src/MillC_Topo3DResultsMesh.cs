@@ -51,10 +51,10 @@ namespace Millipede
 
       protected override void SolveInstance(IGH_DataAccess DA)
       {
-          GH_ObjectWrapper ggoo = new GH_ObjectWrapper();
-          if (!DA.GetData<GH_ObjectWrapper>(0, ref ggoo)) return;
-          if (!(ggoo.Value is RStatSystem3D)) return;
-          RStatSystem3D stSys = ggoo.Value as RStatSystem3D;
+          GH_ObjectWrapper goo = new GH_ObjectWrapper();
+          if (!DA.GetData<GH_ObjectWrapper>(0, ref goo)) return;
+          if (!(goo.Value is RStatSystem3D)) return;
+          RStatSystem3D stSys = goo.Value as RStatSystem3D;
           double sclFac = 0;
           // The fetch result is unchecked; an unconnected input takes the registered default of 0.
           DA.GetData<double>(1, ref sclFac);
