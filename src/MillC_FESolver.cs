@@ -50,23 +50,23 @@ namespace Millipede
 
             // The two buttons are stacked at y=0 and y=13, each 12 high and as wide as the
             // component.
-            MillipedeShared.MillC_Button bn = new MillipedeShared.MillC_Button("Step", MillAttributes, 0, 0, MillAttributes.Bounds.Width, 12);
-            bn.c = Color.FromArgb(0, 0, 0);
-            bn.MouseDownEvent += new MillipedeShared.MillC_Handler(bn_MouseDownEvent);
+            MillipedeShared.MillC_Button stepButton = new MillipedeShared.MillC_Button("Step", MillAttributes, 0, 0, MillAttributes.Bounds.Width, 12);
+            stepButton.c = Color.FromArgb(0, 0, 0);
+            stepButton.MouseDownEvent += new MillipedeShared.MillC_Handler(stepButton_MouseDownEvent);
 
-            MillipedeShared.MillC_Button bn2 = new MillipedeShared.MillC_Button("Reset", MillAttributes, 0, 13, MillAttributes.Bounds.Width, 12);
-            bn2.c = Color.FromArgb(0, 0, 0);
-            bn2.MouseDownEvent += new MillipedeShared.MillC_Handler(bn2_MouseDownEvent);
+            MillipedeShared.MillC_Button resetButton = new MillipedeShared.MillC_Button("Reset", MillAttributes, 0, 13, MillAttributes.Bounds.Width, 12);
+            resetButton.c = Color.FromArgb(0, 0, 0);
+            resetButton.MouseDownEvent += new MillipedeShared.MillC_Handler(resetButton_MouseDownEvent);
 
             this.Attributes = MillAttributes;
         }
-        private void bn2_MouseDownEvent(object sender)
+        private void resetButton_MouseDownEvent(object sender)
         {
             // Reset only raises the flag. The next solve does the actual reset.
             resetflag = true;
             this.ExpireSolution(true);
         }
-        private void bn_MouseDownEvent(object sender)
+        private void stepButton_MouseDownEvent(object sender)
         {
             // Step only re-runs the solve. Because resetflag is false after the first run, any
             // re-solve, not only Step, takes the optimisation branch.
